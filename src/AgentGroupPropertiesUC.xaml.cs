@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 
 using BelveNex.Constructs.v11;
 using BelveNex.Utilities.v11;
-using BelveNex.Messages.v11;
 
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.SMC.GUI.RepositoryUCs;
@@ -21,7 +20,7 @@ namespace BelveNex.SMC.GUI
         /// Each detail panel is created on first use and then reused, so it keeps its instance and
         /// state between openings.
         /// </summary>
-        protected DetailsUC m_DetailsPanel;
+        protected AgentGroupUCs.DetailsUC m_DetailsPanel;
         protected NotesUC m_NotesPanel;
         protected SecurityUC m_SecurityPanel;
         protected ModifyAgentGroupsUC m_ModifyAgentGroupsPanel;
@@ -98,7 +97,7 @@ namespace BelveNex.SMC.GUI
                         break;
                     case BelvenexDetailProperties.Details:
                         if (m_DetailsPanel == null)
-                            m_DetailsPanel = new DetailsUC() { OperationManager = m_OperationManager };
+                            m_DetailsPanel = new AgentGroupUCs.DetailsUC() { OperationManager = m_OperationManager };
                         m_OperationManager.ShowPropertyPanel(m_DetailsPanel);
                         break;
                     case BelvenexDetailProperties.Notes:

@@ -2,40 +2,6 @@ using System.Windows;
 
 namespace BelveNex.SMC.GUI
 {
-    #region Enums
-
-    /// <summary>
-    /// Each value names one detail panel. List entries carry one, and ShowDetailProperty switches
-    /// on it, so a value with no case in that switch opens nothing.
-    /// </summary>
-    public enum BelvenexDetailProperties
-    {
-        Security,
-        Versions,
-        Details,
-        Notes,
-        Triggers,
-        Commands,
-        Execution,
-        ToolTip,
-        Logon,
-        ReportDetails,
-        ReportFilters,
-        ReportColumns,
-        ReportTotals,
-        TaskExclusions,
-        TriggerManagement,
-        TaskPriorities,
-        TriggerUsage,
-        LaunchAnalysis,
-        Isolation,
-        OnTaskError,
-        OnWorkflowError,
-        LaunchEdit
-    }
-
-    #endregion
-
     #region Structs
 
     /// <summary>

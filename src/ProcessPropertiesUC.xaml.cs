@@ -28,7 +28,7 @@ namespace BelveNex.SMC.GUI
 		/// Each panel is created on its first request in ShowDetailProperty and then reused,
 		/// keeping the OperationManager it was built with.
 		/// </summary>
-		protected DetailsUC m_DetailsPanel;
+		protected ProcessUCs.DetailsUC m_DetailsPanel;
 		protected NotesUC m_NotesPanel;
 		protected SecurityUC m_SecurityPanel;
 		protected ModifyProcessUC m_ModifyProcessPanel;
@@ -165,7 +165,7 @@ namespace BelveNex.SMC.GUI
 						break;
 					case BelvenexDetailProperties.Details:
 						if( m_DetailsPanel == null )
-							m_DetailsPanel = new DetailsUC() { OperationManager = m_OperationManager };
+							m_DetailsPanel = new ProcessUCs.DetailsUC() { OperationManager = m_OperationManager };
 
 						m_OperationManager.ShowPropertyPanel( m_DetailsPanel  );
 						break;

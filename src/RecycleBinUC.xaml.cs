@@ -500,7 +500,7 @@ namespace BelveNex.SMC.GUI
             }
             catch (Exception ex)
             {
-                ExceptionManager.HandleException(ProductName, ex);
+                ExceptionManager.HandleException("Belvenex Management Console 2022", ex);
             }
         }
 

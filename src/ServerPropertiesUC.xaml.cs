@@ -142,7 +142,7 @@ namespace BelveNex.SMC.GUI
 
             // Staging is listed only when MultipleVersioning is licensed. Without the license, its
             // panel cannot be reached from this list.
-            if (this.m_OperationManager.EnableFeature(Constructs.v11.LicensedFeature.MultipleVersioning))
+            if (this.m_OperationManager.EnableFeature(BelveNex.Constructs.v11.LicensedFeature.MultipleVersioning))
             {
                 Properties.Add(new PropertyGUIConstruct(
                                    R.PropertiesStagingTitle, 
@@ -169,7 +169,7 @@ namespace BelveNex.SMC.GUI
                     BelvenexDetailProperties.SQLConnections));
 
             // The System Security entry depends on the SecurityModel license.
-            if (this.m_OperationManager.EnableFeature(Constructs.v11.LicensedFeature.SecurityModel))
+            if (this.m_OperationManager.EnableFeature(BelveNex.Constructs.v11.LicensedFeature.SecurityModel))
             {
                 Properties.Add(new PropertyGUIConstruct(
                                    R.PropertiesSystemSecurityTitle, 
@@ -200,7 +200,7 @@ namespace BelveNex.SMC.GUI
                     BelvenexDetailProperties.Sessions));
 
             // The API security entry is shown only with the RESTAPI license.
-            if (this.m_OperationManager.EnableFeature(Constructs.v11.LicensedFeature.RESTAPI))
+            if (this.m_OperationManager.EnableFeature(BelveNex.Constructs.v11.LicensedFeature.RESTAPI))
             {
                 Properties.Add(new PropertyGUIConstruct(
                                    R.PropertiesApiSecurityTitle, 
@@ -212,7 +212,7 @@ namespace BelveNex.SMC.GUI
 
             // Version history is listed only with the VersionControl license. Opening it also
             // needs VersionControlAccess, checked in HandleDoubleClick.
-            if (this.m_OperationManager.EnableFeature(Constructs.v11.LicensedFeature.VersionControl))
+            if (this.m_OperationManager.EnableFeature(BelveNex.Constructs.v11.LicensedFeature.VersionControl))
             {
                 Properties.Add(new PropertyGUIConstruct(
                                    R.PropertiesVersionsTitleServerProp, 

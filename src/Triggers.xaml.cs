@@ -40,7 +40,7 @@ namespace BelveNex.SMC.GUI
             m_ParentID = parentID;
             // The trigger list is filled once at construction; triggers loaded later do not
             // appear.
-            foreach (Trigger trigger in TriggerUISingleton.Instance.GetLoadedTriggers())
+            foreach (BelveNex.Triggers.Trigger trigger in TriggerUISingleton.Instance.GetLoadedTriggers())
             {
                 triggersList.Items.Add(new TriggerGUIConstruct(trigger));
             }

@@ -71,7 +71,7 @@ namespace BelveNex.SMC.GUI
             }
             catch (Exception ex)
             {
-                ExceptionManager.HandleException(ProductName, ex);
+                ExceptionManager.HandleException("Belvenex Management Console 2022", ex);
             }
         }
 
@@ -83,7 +83,7 @@ namespace BelveNex.SMC.GUI
             }
             catch (Exception ex)
             {
-                ExceptionManager.HandleException(ProductName, ex);
+                ExceptionManager.HandleException("Belvenex Management Console 2022", ex);
             }
         }
 

@@ -333,8 +333,8 @@ namespace BelveNex.SMC.GUI
             {
                 // Stored text may be encrypted or plain. Only encrypted text is decrypted before
                 // parsing.
-                if (Utilities.v11.StringManager.IsStringEncryptedWithMostAdvanced(_vaultConnectionConstruct.AuthorizationInformation))
-                    AuthorizationInformation = Utilities.v11.StringManager.DecryptWithMostAdvanced(_vaultConnectionConstruct.AuthorizationInformation);
+                if (BelveNex.Utilities.v11.StringManager.IsStringEncryptedWithMostAdvanced(_vaultConnectionConstruct.AuthorizationInformation))
+                    AuthorizationInformation = BelveNex.Utilities.v11.StringManager.DecryptWithMostAdvanced(_vaultConnectionConstruct.AuthorizationInformation);
                 else AuthorizationInformation = _vaultConnectionConstruct.AuthorizationInformation;
 
                 // Text that fails to parse, or parses to null, is ignored and the connection

@@ -24,7 +24,7 @@ namespace BelveNex.SMC.GUI
 		protected NotesUC m_NotesPanel;
 		protected SecurityUC m_SecurityPanel;
 		protected ExculsionsUC m_ExculsionsPanel;
-		protected DetailsUC m_DetailsPanel;
+		protected WorkFlowUCs.DetailsUC m_DetailsPanel;
 		protected VersionsUC	m_VersionsPanel;
 		protected DefaultAgentUC	m_DefaultAgentPanel;
 		protected BelveNex.SMC.GUI.WorkFlowUCs.PriorityUC	m_WorkflowPriorityPanel;
@@ -363,7 +363,7 @@ namespace BelveNex.SMC.GUI
                         // only at creation, so a later change to m_OperationManager does not reach
                         // panels that already exist.
                         if (m_DetailsPanel == null)
-							m_DetailsPanel = new DetailsUC( ) { OperationManager = m_OperationManager };
+							m_DetailsPanel = new WorkFlowUCs.DetailsUC( ) { OperationManager = m_OperationManager };
                         m_OperationManager.ShowPropertyPanel(m_DetailsPanel);
                         break;
                     case BelvenexDetailProperties.Notes:

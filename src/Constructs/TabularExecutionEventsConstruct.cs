@@ -4,6 +4,7 @@ namespace BelveNex.SMC.GUI.Constructs
 
     using BelveNex.Constructs.v11;
     using BelveNex.Resources.SMC.GUI;
+    using R = BelveNex.Resources.SMC.GUI.R;
     using BelveNex.Resources.SMC;
 
     /// <summary>

@@ -5,6 +5,7 @@ namespace BelveNex.SMC.GUI.Constructs
     using BelveNex.Constructs.v11;
     using BelveNex.Resources.SMC;
     using BelveNex.Resources.SMC.GUI;
+    using R = BelveNex.Resources.SMC.GUI.R;
 
     /// <summary>
     /// Read-only row for the user reports table. Values are set once in the constructor, and the

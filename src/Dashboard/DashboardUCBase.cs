@@ -136,7 +136,7 @@ namespace BelveNex.SMC.GUI.Dashboard
         public static DashboardCollectionConstruct FetchViews()
         {
             DashboardCollectionConstruct views = new DashboardCollectionConstruct();
-            DashboardViewConstruct view = new DashboardViewConstruct(Resources.SMC.GUI.R.DashboardDefaultViewName) { IsPresetView = true };
+            DashboardViewConstruct view = new DashboardViewConstruct(BelveNex.Resources.SMC.GUI.R.DashboardDefaultViewName) { IsPresetView = true };
             DashboardItemConstruct item = new DashboardItemConstruct(DashboardItemType.Running_Workflows) { Top = 10, Left = 10, Height = 220, Width = 440 };
             item.Settings = new DashboardItemSettings()
             {

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using BelveNex.SMC.GUI.Utilities;
 using System.Collections.ObjectModel;
+using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 
 namespace BelveNex.SMC.GUI.Dashboard

@@ -9,6 +9,7 @@ using BelveNex.Resources.SMC.GUI;
 using BelveNex.SMC.GUI.Constructs;
 using BelveNex.SMC.GUI.Utilities;
 using ActiproSoftware.Windows.Controls.Gauge;
+using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 using Microsoft.Research.DynamicDataDisplay.Charts;
 

@@ -8,6 +8,7 @@ using System.Windows.Data;
 using BelveNex.Constructs.v11;
 using BelveNex.Resources.SMC;
 using BelveNex.Resources.SMC.GUI;
+using R = BelveNex.Resources.SMC.GUI.R;
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.Utilities.v11;
 

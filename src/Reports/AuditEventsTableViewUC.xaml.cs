@@ -63,8 +63,8 @@ namespace BelveNex.SMC.GUI.Reports
 
             this.m_HelpTopic = HelpTopics.AuditEvents;
 
-            progressCircle.LoadAnimatedBitmap(Resources.circle);
-            loadProgress.LoadAnimatedBitmap(Resources.circle);
+            progressCircle.LoadAnimatedBitmap(Properties.Resources.circle);
+            loadProgress.LoadAnimatedBitmap(Properties.Resources.circle);
 
             // Computed once here, so the limit does not advance if the screen stays open past
             // midnight.

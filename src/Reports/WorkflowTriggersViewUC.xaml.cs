@@ -101,7 +101,7 @@ namespace BelveNex.SMC.GUI.Reports
                     }
                     else
                     {
-                        String type = Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(obj.AutomationObjectType);
+                        String type = BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(obj.AutomationObjectType);
 
                         repositoryObjectSelection.Text = String.Format(R.CommonRepositoryDropDownTextFormatObject,
                         type, obj.Name);

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using BelveNex.Messages.v11;
 using BelveNex.SMC.GUI.Constructs;
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.Utilities.v11;
@@ -28,7 +27,6 @@ using DevExpress.Xpf.Core;
 using System.Windows.Media;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
-using BelveNex.SMC.GUI.Constructs.Events;
 using C1.WPF;
 using System;
 

@@ -15,7 +15,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
         public DetailsUC()
         {
             InitializeComponent();
-            m_HelpTopic = Utilities.v11.HelpTopics.MDI_ObjectRepositoryDetails;
+            m_HelpTopic = BelveNex.Utilities.v11.HelpTopics.MDI_ObjectRepositoryDetails;
         }
 
         public override void BindData()

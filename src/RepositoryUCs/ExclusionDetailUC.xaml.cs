@@ -32,7 +32,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			{
 				// A new period gets a type with no case below, so it falls to the default and
 				// shows "(Select)". ValidateData then refuses to save until the user picks a type.
-				Exclusion = new Constructs.v11.ExclusionPeriod
+				Exclusion = new BelveNex.Constructs.v11.ExclusionPeriod
 				{
 					ScheduleType = ScheduleType.Secondly
 				};

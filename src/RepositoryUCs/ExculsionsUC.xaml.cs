@@ -1,6 +1,7 @@
 using BelveNex.Constructs.v11;
 using BelveNex.Resources.SMC;
 using BelveNex.Resources.SMC.GUI;
+using R = BelveNex.Resources.SMC.GUI.R;
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.Utilities.v11;
 using System.Collections.Generic;

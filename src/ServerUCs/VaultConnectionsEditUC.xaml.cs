@@ -9,10 +9,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using BelveNex.Client;
 using BelveNex.Constructs.v11;
 using BelveNex.SMC.GUI.Constructs;
-using BelveNex.SMC.GUI.Networking;
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.Utilities.v11;
 

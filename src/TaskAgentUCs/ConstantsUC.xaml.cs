@@ -109,7 +109,7 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 														m_ServerID,
 														m_WorkflowID,
 														m_AgentID,
-														m_TaskID);
+														m_TaskID, null);
 
 			BindDataPart2();
 		}
@@ -141,7 +141,7 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
                                                         m_ServerID,
                                                         m_WorkflowID,
                                                         m_AgentID,
-                                                        m_TaskID);
+                                                        m_TaskID, null);
             AgentPropertiesConstruct currentAgent = (AgentPropertiesConstruct)m_OperationManager.CurrentConstruct;
 
             //If the properties are owned by the Server, this will be a new copy on the Agent,

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using BelveNex.Resources.SMC;
 using BelveNex.Resources.SMC.GUI;
+using R = BelveNex.Resources.SMC.GUI.R;
 using BelveNex.Constructs.v11;
 using System.Collections.ObjectModel;
 using BelveNex.Utilities.v11;

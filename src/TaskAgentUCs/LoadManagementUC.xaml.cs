@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using ADODB;
 
 using BelveNex.Constructs.v11;
-using BelveNex.SMC.GUI.Classes;
 
 namespace BelveNex.SMC.GUI.TaskAgentUCs
 {

@@ -111,7 +111,7 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
                 case AgentDistributionTypes.Unspecified:
                 default:
 
-                    MessageBox.Show(Resources.SMC.GUI.R.PropertiesAgentGroupDistributionCodeWarning, Resources.SMC.GUI.R.PropertiesAgentGroupDistributionTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(BelveNex.Resources.SMC.GUI.R.PropertiesAgentGroupDistributionCodeWarning, BelveNex.Resources.SMC.GUI.R.PropertiesAgentGroupDistributionTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
 
                     break;
             }
@@ -190,7 +190,7 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
                     var selectedTreeViewItem = triggersTreeView.Tag as TreeViewItem;
                     if (selectedTreeViewItem == null)
                     {
-                        MessageBox.Show(Resources.SMC.GUI.R.PropertiesAgentGroupDistributionValidationMetrics, Resources.SMC.GUI.R.PropertiesAgentGroupDistributionTitle, MessageBoxButton.OK, MessageBoxImage.Stop);
+                        MessageBox.Show(BelveNex.Resources.SMC.GUI.R.PropertiesAgentGroupDistributionValidationMetrics, BelveNex.Resources.SMC.GUI.R.PropertiesAgentGroupDistributionTitle, MessageBoxButton.OK, MessageBoxImage.Stop);
                         triggersDropDown.Focus();
                         return false;
                     }
@@ -266,16 +266,16 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
                 {
                     // For a condition headed Disk Check, this shows the condition label followed
                     // by ": 'Disk Check'".
-                    triggersObjectSelection.Text = string.Format("{0}: '{1}'", Resources.SMC.GUI.R.ConstructTypeCondition, selectedTreeViewItem.Header);
+                    triggersObjectSelection.Text = string.Format("{0}: '{1}'", BelveNex.Resources.SMC.GUI.R.ConstructTypeCondition, selectedTreeViewItem.Header);
                 }
                 else
                 {
-                    triggersObjectSelection.Text = Resources.SMC.GUI.R.CommonRepositoryDropDownInvalidItem;
+                    triggersObjectSelection.Text = BelveNex.Resources.SMC.GUI.R.CommonRepositoryDropDownInvalidItem;
                 }
             }
             else
             {
-                triggersObjectSelection.Text = Resources.SMC.GUI.R.CommonRepositoryDropDownSelectItem;
+                triggersObjectSelection.Text = BelveNex.Resources.SMC.GUI.R.CommonRepositoryDropDownSelectItem;
             }
         }
 

@@ -9,7 +9,7 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
     /// <summary>
     /// Interaction logic for TimeoutUC.xaml
     /// </summary>
-    public partial class TimeoutUC : BelveNex.SMC.GUI.WorkFlowItemUCs.PropertyDetailUCBase
+    public partial class TimeoutUC : BelveNex.SMC.GUI.PropertyDetailUCBase
     {
         public string WorkflowID { set { m_WorkflowID = value; } }
 

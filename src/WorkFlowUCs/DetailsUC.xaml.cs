@@ -15,7 +15,7 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
     /// <summary>
     /// Interaction logic for DetailsUC.xaml
     /// </summary>
-    public partial class DetailsUC : BelveNex.SMC.GUI.PropertyUCs.PropertyDetailUCBase
+    public partial class DetailsUC : BelveNex.SMC.GUI.PropertyDetailUCBase
     {
         readonly ObservableCollection<AutomationObjectInfoConstruct> workflowCollection = new ObservableCollection<AutomationObjectInfoConstruct>();
         readonly CollectionViewSource workflowSource = new CollectionViewSource();

@@ -10,7 +10,7 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
     /// <summary>
     /// Interaction logic for ErrorNotificationUC.xaml
     /// </summary>
-    public partial class ErrorNotificationUC : BelveNex.SMC.GUI.PropertyUCs.PropertyDetailUCBase
+    public partial class ErrorNotificationUC : BelveNex.SMC.GUI.PropertyDetailUCBase
     {
         #region Constructor
         public ErrorNotificationUC()

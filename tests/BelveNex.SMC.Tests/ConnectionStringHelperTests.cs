@@ -1,10 +1,28 @@
+using BelveNex.Constructs.v11;
 using BelveNex.SMC.GUI.Utilities;
+using BelveNex.Utilities.v11;
 using Xunit;
 
 namespace BelveNex.SMC.Tests
 {
     public class ConnectionStringHelperTests
     {
+        [Theory]
+        [InlineData(DataStoreType.MSSQL, "Automation")]
+        [InlineData(DataStoreType.OracleODBC, "Automation")]
+        [InlineData(DataStoreType.SQLCe, null)]
+        public void FormedStringReadsBack(DataStoreType type, string database)
+        {
+            string formed = StringManager.GetFormedConnectionString((int)type, "db01", "Automation", "sa", "secret");
+
+            ConnectionStringInfo info = ConnectionStringHelper.GetConnectionDetails(formed);
+
+            Assert.Equal("db01", info.Server);
+            Assert.Equal(database, info.Database);
+            Assert.Equal("sa", info.Username);
+            Assert.Equal("secret", info.Password);
+        }
+
         [Fact]
         public void SqlServerStringIsTakenApart()
         {
