@@ -45,7 +45,7 @@ namespace BelveNex.SMC.GUI
                 return;
             }
 
-            AuthenticationUC authentication = new AuthenticationUC { Username = m_OperationManager.ActiveUser?.Name };
+            AuthenticationUC authentication = new AuthenticationUC { Username = m_OperationManager.ActiveUser?.Username };
             while (true)
             {
                 if (!ShowDialog(authentication, R.AuthenticationTitle))
