@@ -63,6 +63,7 @@ namespace BelveNex.SMC.GUI
             }
 
             FillTree();
+            mnuDefaults.IsEnabled = true;
         }
 
         private bool ShowDialog(UCBase dialog, string title)
@@ -136,6 +137,16 @@ namespace BelveNex.SMC.GUI
         private void mnuExit_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        private void mnuDefaults_Click(object sender, RoutedEventArgs e)
+        {
+            m_OperationManager.ShowPropertyListPanel(new AutomationObjectInfoConstruct { ID = "{F910794D-0969-409d-9096-BB9A5BF3D5FE}", Type = ConstructType.Default, Name = R.MainWindowDefaultsTitle });
+        }
+
+        private void mnuPreferences_Click(object sender, RoutedEventArgs e)
+        {
+            m_OperationManager.ShowPreferencesPanel();
         }
     }
 }

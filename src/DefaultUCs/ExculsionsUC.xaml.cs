@@ -97,6 +97,7 @@ namespace BelveNex.SMC.GUI.DefaultUCs
 					m_HelpTopic = HelpTopics.t_SMC_AgentGroups_State_Exclusions;
 					break;
 				case ConstructType.Trigger:
+				case ConstructType.Condition:
 					m_HelpTopic = HelpTopics.t_SMC_Triggers_State_Exclusions;
 					break;
 				case ConstructType.TriggerOrganization:
