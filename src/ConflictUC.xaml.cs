@@ -47,7 +47,7 @@ namespace BelveNex.SMC.GUI
         {
             ParentWindow.Background = Brushes.White;
             ParentWindow.Title = BelveNex.Resources.SMC.GUI.R.ConflictUCTitle;
-            ParentWindow.Closed += ParentWindow_Closed;
+            ParentWindow.Closing += ParentWindow_Closing;
             string conflictType = string.Empty;
             string objectType = string.Empty;
             string newName = ImportConflict.NewName;
@@ -235,10 +235,11 @@ namespace BelveNex.SMC.GUI
         }
 
         /// <summary>
-        /// Close means the window was shut without any button. It is turned into Cancel with
-        /// DialogResult false, so the caller treats it like Cancel.
+        /// Close means the window is being shut without any button. It is turned into Cancel
+        /// with DialogResult false, so the caller treats it like Cancel. This runs while the
+        /// window closes, when a dialog's DialogResult can still be set.
         /// </summary>
-        private void ParentWindow_Closed(object sender, EventArgs e)
+        private void ParentWindow_Closing(object sender, EventArgs e)
         {
             try
             {

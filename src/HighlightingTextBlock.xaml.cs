@@ -48,9 +48,9 @@ namespace BelveNex.SMC.GUI
 
         private void HighlightText(object itx, string text)
         {
-            // empty
-            if (string.IsNullOrEmpty(text))
-                return;
+            // empty: no match text takes the highlight away (the branch below)
+            if (text == null)
+                text = string.Empty;
 
             if (itx == null)
                 return;

@@ -118,7 +118,7 @@ namespace BelveNex.SMC.GUI
                         listGroupUsers.Items.Add(selectedItems[i]);
                         listGroupUsers.SelectedItems.Add(selectedItems[i]);
                     }
-                    listGroupUsers.Items.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
+                    listGroupUsers.Items.SortDescriptions.Add(new SortDescription("Username", ListSortDirection.Ascending));
                 }
                 else
                 {
@@ -134,7 +134,7 @@ namespace BelveNex.SMC.GUI
                         listAvailableUsers.Items.Add(selectedItems[i]);
                         listAvailableUsers.SelectedItems.Add(selectedItems[i]);
                     }
-                    listAvailableUsers.Items.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
+                    listAvailableUsers.Items.SortDescriptions.Add(new SortDescription("Username", ListSortDirection.Ascending));
                 }
             }
             catch (Exception ex)

@@ -72,7 +72,7 @@ namespace BelveNex.SMC.GUI
         #region Event Handlers.
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            Password = txtPassword.Text;
+            Password = txtPassword.Password;
             // The wait cursor is set app-wide and stays in effect after the dialog closes.
             SetWaitCursor();
             Close();

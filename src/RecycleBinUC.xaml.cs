@@ -203,11 +203,11 @@ namespace BelveNex.SMC.GUI
             {
                 bool showDetails = true;
 
-                string constructName = ((RecycleBinGUIConstruct)item).ConstructName.ToLower();
+                string constructName = ((RecycleBinGUIConstruct)item).ConstructName;
 
                 if (constructName != null)
                 {
-                    if (constructName.IndexOf(filter) < 0)
+                    if (constructName.ToLower().IndexOf(filter) < 0)
                         showDetails = false;
                 }
                 else

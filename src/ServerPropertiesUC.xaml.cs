@@ -128,6 +128,12 @@ namespace BelveNex.SMC.GUI
                                R.ServerPropertiesTooltipsTextFormatSSL, 
                                BelvenexDetailProperties.SSL));
             Properties.Add(new PropertyGUIConstruct(
+                               R.PropertiesIPBlockingTitle, 
+                               R.PropertiesGroupingServerProperties, 
+                               "IPBlocking",
+                               R.ServerPropertiesTooltipsTextFormatIPBlocking, 
+                               BelvenexDetailProperties.IPBlocking));
+            Properties.Add(new PropertyGUIConstruct(
                                R.PropertiesNotificationsTitle, 
                                R.PropertiesGroupingServerProperties, 
                                "Mail", 

@@ -139,6 +139,12 @@ namespace BelveNex.SMC.GUI
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesLoadManagementTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "LoadManagement", "DoubleChevy", string.Format(R.TaskAgentPropertiesTooltipsTextFormatLoadManagment, agentname), BelvenexDetailProperties.LoadManagement));
                 }
+                if (propeCon.TaskIsolationPropertiesSpecified)
+                    items.Add(new PropertyGUIConstruct(R.PropertiesTaskIsolationTitle, R.PropertiesGroupingAgentProperties, "TaskIsolation", BelvenexDetailProperties.TaskIsolation));
+                else
+                {
+                    items.Add(new PropertyGUIConstruct(R.PropertiesTaskIsolationTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "TaskIsolation", "DoubleChevy", BelvenexDetailProperties.TaskIsolation));
+                }
                 // This overload takes no tooltip.
                 items.Add(new PropertyGUIConstruct(R.PropertiesAgentExclusionTitle, R.PropertiesGroupingAgentProperties, "AgentExclusions", BelvenexDetailProperties.TaskAgentExclusions));
 
@@ -186,7 +192,7 @@ namespace BelveNex.SMC.GUI
         /// <summary>
         /// Opens the panel for a detail property, provided the user holds Modify permission on the
         /// current object. The check covers every entry, including Notes and LaunchEdit. Values
-        /// without a case do nothing. No entry built in BindData maps to TaskIsolation.
+        /// without a case do nothing.
         /// </summary>
         public override void ShowDetailProperty(BelvenexDetailProperties DetailProperty)
         {

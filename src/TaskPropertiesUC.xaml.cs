@@ -109,6 +109,13 @@ namespace BelveNex.SMC.GUI
                     m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesExecutionTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Execution", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatExecution, name), BelvenexDetailProperties.Execution));
                 }
 
+                if (propertyConstruct.IsolationPropertiesSpecified)
+                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.PropertiesGroupingTaskProperties, "Isolation", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
+                else
+                {
+                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Isolation", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
+                }
+
                 // Exclusions are always listed, with no inheritance check.
                 m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesTaskExclusionTitle, R.PropertiesGroupingTaskProperties, "TaskExclusions", string.Format(R.CommonPropertiesTooltipsTextFormatExclusions, name), BelvenexDetailProperties.TaskExclusions));
 

@@ -64,7 +64,7 @@ namespace BelveNex.SMC.GUI
             {
                 //open lastest belvenex version in default browser
                 string url = "http://redirect.vendor.example/bpa.aspx?gotarget=" + InfoManagerConstants.BPA_LINKTOWEBSITE_TARGET_UPDATES;
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 
                 // Hides only after the browser starts. On failure the panel stays open.
                 Hide();

@@ -1,10 +1,15 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BelveNex.Constructs.v11;
 using BelveNex.Resources.SMC.GUI;
+using BelveNex.SMC.GUI.Reports;
+using BelveNex.Triggers.Stock.UI;
+using BelveNex.Utilities.v11;
 
 namespace BelveNex.SMC.GUI
 {
@@ -15,10 +20,19 @@ namespace BelveNex.SMC.GUI
     public partial class Window1 : Window
     {
         private readonly OperationManager m_OperationManager = new OperationManager();
+        private readonly SearchOptionsViewModel m_SearchOptions = new SearchOptionsViewModel();
 
         public Window1()
         {
             InitializeComponent();
+            TriggerUISingleton.Instance.Initialize();
+            updateBanner.OperationManager = m_OperationManager;
+            searchOptions.DataContext = m_SearchOptions;
+            // SearchUC's Show all and Hide all expect a result list, empty before the first search.
+            searchResults.ResultList = new ObservableCollection<ObjectSearchResultViewModel>();
+            m_OperationManager.SearchResultsReceived += OperationManager_SearchResultsReceived;
+            m_OperationManager.RestoreConflictResolver = AskRestoreConflict;
+            m_OperationManager.DeleteRestoreActionFinished += OperationManager_DeleteRestoreActionFinished;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -63,7 +77,13 @@ namespace BelveNex.SMC.GUI
             }
 
             FillTree();
+            ShowBanners();
+            mnuServerProperties.IsEnabled = true;
             mnuDefaults.IsEnabled = true;
+            mnuNewTrigger.IsEnabled = true;
+            mnuDashboard.IsEnabled = true;
+            mnuReports.IsEnabled = true;
+            mnuRecycleBin.IsEnabled = true;
         }
 
         private bool ShowDialog(UCBase dialog, string title)
@@ -127,6 +147,30 @@ namespace BelveNex.SMC.GUI
                 OpenSelectedNode();
                 e.Handled = true;
             }
+            else if (e.Key == Key.Delete)
+            {
+                DeleteSelectedNode();
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Lets the user choose the kind of condition to add to the selected folder of conditions
+        /// (or to the conditions root), and shows the tree again with what was added.
+        /// </summary>
+        private void mnuNewTrigger_Click(object sender, RoutedEventArgs e)
+        {
+            TreeViewItem node = treeRepository.SelectedItem as TreeViewItem;
+            AutomationObjectInfoConstruct folder = node == null ? null : (AutomationObjectInfoConstruct)node.Tag;
+            string parentID = folder != null && folder.Type == ConstructType.Folder && m_OperationManager.GetItemTypeFromFolderID(folder.ID) == ConstructType.Trigger
+                ? folder.ID
+                : ConstructTypeString.Condition;
+
+            Triggers triggers = new Triggers(parentID) { OperationManager = m_OperationManager };
+            PresentationWindow window = new PresentationWindow(triggers) { Title = R.MainWindowNewTriggerTitle, Owner = this, Width = 480, Height = 480 };
+            triggers.TriggerBackNavigationRequested += window.Close;
+            window.ShowDialog();
+            FillTree();
         }
 
         private void mnuConnect_Click(object sender, RoutedEventArgs e)
@@ -134,9 +178,184 @@ namespace BelveNex.SMC.GUI
             Connect();
         }
 
+        /// <summary>
+        /// Opens the report the item's Tag names in a window of its own. The agent and user
+        /// reports' drill-down shows in it, with Back to their main table; closing it keeps the
+        /// report's layout in the user's preferences.
+        /// </summary>
+        private void mnuReport_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItem item = (MenuItem)sender;
+            ReportManager reports = new ReportManager { OperationManager = m_OperationManager };
+            UserControl view = reports.GetReport((ReportTypes)item.Tag);
+
+            Button back = new Button { Content = R.MainWindowReportBack, Visibility = Visibility.Collapsed, HorizontalAlignment = HorizontalAlignment.Left, Margin = new Thickness(4) };
+            back.Click += (s, a) =>
+            {
+                reports.ShowMainReport();
+                back.Visibility = Visibility.Collapsed;
+            };
+            reports.ShowDetailReportEvent += () =>
+            {
+                reports.ShowDetailReport();
+                back.Visibility = Visibility.Visible;
+            };
+            DockPanel content = new DockPanel();
+            DockPanel.SetDock(back, Dock.Top);
+            content.Children.Add(back);
+            content.Children.Add(view);
+
+            Window window = new Window { Title = (string)item.Header, Content = content, Owner = this, Width = 1000, Height = 640 };
+            window.Closed += (s, a) =>
+            {
+                reports.SaveCurrentViewLayout();
+                m_OperationManager.SaveDesktopUserPrefs();
+            };
+            window.Show();
+        }
+
         private void mnuExit_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        /// <summary>
+        /// After a log-in: the licence warning when the server's licence lacks a feature, and the
+        /// update offer when the user's preferences ask for version checks and the server offers
+        /// a newer console.
+        /// </summary>
+        private void ShowBanners()
+        {
+            if (Enum.GetValues(typeof(LicensedFeature)).Cast<LicensedFeature>().Any(feature => !m_OperationManager.EnableFeature(feature)))
+            {
+                licenseBanner.Show(WarningMode.Moderate, R.MainWindowLicenseWarningMessage, ButtonMode.YesNo);
+            }
+
+            string consoleVersion = typeof(Window1).Assembly.GetName().Version.ToString();
+            string newerVersion = m_OperationManager.GetNewerConsoleVersion(consoleVersion);
+            if (newerVersion != null)
+            {
+                updateBanner.OldVersion = consoleVersion;
+                updateBanner.NewVersion = newerVersion;
+                updateBanner.Show();
+            }
+        }
+
+        /// <summary>
+        /// Yes on the licence warning lists the conditions the licence leaves unavailable.
+        /// </summary>
+        private void licenseBanner_YesClicked()
+        {
+            LicensingDetailUC details = new LicensingDetailUC();
+            foreach (BelveNex.Triggers.Trigger trigger in TriggerUISingleton.Instance.GetLoadedTriggers())
+            {
+                if (!TriggerUISingleton.Instance.IsTriggerActive(trigger))
+                {
+                    details.triggersControl.Items.Add(new TriggerGUIConstruct(trigger));
+                }
+            }
+            ShowDialog(details, R.MainWindowLicensingDetailsTitle);
+        }
+
+        private void mnuAbout_Click(object sender, RoutedEventArgs e)
+        {
+            // The About box sets its own title and hides the title bar; a click on it closes it.
+            Connection connection = m_OperationManager.CurrentConnection;
+            AboutUC about = new AboutUC(connection == null ? null : string.Format(R.MainWindowAboutServerFormat, connection.HostName));
+            new PresentationWindow(about) { Owner = this, SizeToContent = SizeToContent.WidthAndHeight }.ShowDialog();
+        }
+
+        private void Help_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                HelpManager.OpenTopic(HelpTopics.TOC);
+            }
+            catch (Exception ex)
+            {
+                ExceptionManager.HandleException("Belvenex Management Console 2022", ex);
+            }
+        }
+
+        private void btnSearch_Click(object sender, RoutedEventArgs e)
+        {
+            m_OperationManager.RequestSearch(txtSearch.Text, m_SearchOptions);
+        }
+
+        private void txtSearch_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                m_OperationManager.RequestSearch(txtSearch.Text, m_SearchOptions);
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Shows the objects the search found, each with the fields that matched.
+        /// </summary>
+        private void OperationManager_SearchResultsReceived(object sender, EventArgs e)
+        {
+            searchResults.ResultList = new ObservableCollection<ObjectSearchResultViewModel>(((SearchResultsEventArgs)e).List.Select(result => new ObjectSearchResultViewModel
+            {
+                ObjectInfo = result.ObjectInfo,
+                FolderPath = result.FolderPath,
+                Matches = new ObservableCollection<SearchResultViewModel>(result.Matches.Select(match => new SearchResultViewModel
+                {
+                    MatchingPropertyName = match.PropertyName,
+                    MatchingPropertyValue = match.PropertyValue,
+                    MatchingSearchTerm = match.SearchTerm,
+                    MatchingCriteria = match.Criteria
+                }))
+            }));
+        }
+
+        /// <summary>
+        /// Opens a search result: selects it in the tree and opens its property list, as a
+        /// double-click on its node does (an object the tree does not show yet opens directly).
+        /// </summary>
+        private void searchResults_NavigationRequested(object sender, ObjectSearchResultViewModel requestedItem)
+        {
+            TreeViewItem node = FindNode(treeRepository.Items, requestedItem.ObjectInfo.ID);
+            if (node == null)
+            {
+                m_OperationManager.ShowPropertyListPanel(requestedItem.ObjectInfo);
+                return;
+            }
+
+            node.IsSelected = true;
+            node.BringIntoView();
+            OpenSelectedNode();
+        }
+
+        /// <summary>
+        /// The node of the object with this ID, its parents expanded; null when the tree has none.
+        /// </summary>
+        private static TreeViewItem FindNode(ItemCollection nodes, string id)
+        {
+            foreach (TreeViewItem node in nodes)
+            {
+                if (((AutomationObjectInfoConstruct)node.Tag).ID == id)
+                {
+                    return node;
+                }
+
+                TreeViewItem found = FindNode(node.Items, id);
+                if (found != null)
+                {
+                    node.IsExpanded = true;
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private void mnuServerProperties_Click(object sender, RoutedEventArgs e)
+        {
+            // The server's properties are one construct, whatever ID is asked for; its pages
+            // fetch it again by the ID of the info the list is opened with.
+            m_OperationManager.FetchConstruct(ConstructType.ServerProperties, null);
+            m_OperationManager.ShowPropertyListPanel(new AutomationObjectInfoConstruct { ID = m_OperationManager.CurrentConstruct.ID, Type = ConstructType.ServerProperties, Name = R.MainWindowServerPropertiesTitle });
         }
 
         private void mnuDefaults_Click(object sender, RoutedEventArgs e)
@@ -147,6 +366,180 @@ namespace BelveNex.SMC.GUI
         private void mnuPreferences_Click(object sender, RoutedEventArgs e)
         {
             m_OperationManager.ShowPreferencesPanel();
+        }
+
+        private void mnuDashboard_Click(object sender, RoutedEventArgs e)
+        {
+            new Dashboard.DashboardWindow(m_OperationManager) { Owner = this }.Show();
+        }
+
+        /// <summary>
+        /// The object of the selected node; null when none is selected.
+        /// </summary>
+        private AutomationObjectInfoConstruct SelectedNodeInfo()
+        {
+            TreeViewItem node = treeRepository.SelectedItem as TreeViewItem;
+            return node == null ? null : (AutomationObjectInfoConstruct)node.Tag;
+        }
+
+        /// <summary>
+        /// Shows the page in a dialog of its own, which its Back (Apply, Run or Cancel) closes.
+        /// </summary>
+        private void ShowPanel(PropertyUCBase panel, string title)
+        {
+            // The window's constructor binds the page, which needs its OperationManager first.
+            panel.OperationManager = m_OperationManager;
+            PresentationWindow window = new PresentationWindow(panel) { Title = title, Owner = this, Width = 480, Height = 480 };
+            panel.BackNavigationRequested += window.Close;
+            window.ShowDialog();
+        }
+
+        /// <summary>
+        /// Each action is offered for the node it works on: Run for a task or process, Add User
+        /// for the users folder or a folder under it, Upgrade and Uninstall for an agent.
+        /// </summary>
+        private void mnuActions_SubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            AutomationObjectInfoConstruct info = SelectedNodeInfo();
+            bool folder = info != null && (info.Type == ConstructType.Folder || info.Type == ConstructType.RootFolder);
+            mnuRun.IsEnabled = info != null && (info.Type == ConstructType.Task || info.Type == ConstructType.Process);
+            mnuAddUser.IsEnabled = folder && m_OperationManager.GetItemTypeFromFolderID(info.ID) == ConstructType.User;
+            mnuDeployAgent.IsEnabled = m_OperationManager.ActiveUser != null;
+            mnuUpgradeAgent.IsEnabled = info != null && (info.Type == ConstructType.Agent || info.Type == ConstructType.ProcessAgent);
+            mnuUninstallAgent.IsEnabled = mnuUpgradeAgent.IsEnabled;
+            mnuDelete.IsEnabled = IsRemovable(info);
+        }
+
+        private void mnuRun_Click(object sender, RoutedEventArgs e)
+        {
+            AutomationObjectInfoConstruct info = SelectedNodeInfo();
+            ShowPanel(new SelectAgentsUC(new List<string> { info.ID }, info.Type), R.MainWindowRunTitle);
+        }
+
+        /// <summary>
+        /// ModifyUsersUC adds the new user it is given as CurrentConstruct, in the selected folder.
+        /// </summary>
+        private void mnuAddUser_Click(object sender, RoutedEventArgs e)
+        {
+            AutomationObjectInfoConstruct folder = SelectedNodeInfo();
+            m_OperationManager.CurrentConstructInfo = new AutomationObjectInfoConstruct { Type = ConstructType.User, ParentID = folder.ID };
+            m_OperationManager.CurrentConstruct = new UserConstruct { ParentID = folder.ID, Enabled = true };
+            ShowPanel(new ModifyUsersUC(ActionType.AddNew), R.MainWindowAddUserTitle);
+            FillTree();
+        }
+
+        /// <summary>
+        /// Deploys the agent to each computer named, each confirmed unless the user applied a
+        /// confirmation to all.
+        /// </summary>
+        private void mnuDeployAgent_Click(object sender, RoutedEventArgs e)
+        {
+            string computers = Microsoft.VisualBasic.Interaction.InputBox(R.MainWindowDeployAgentPrompt, R.MainWindowDeployAgentTitle, string.Empty);
+            bool applyToAll = false;
+            foreach (string computer in computers.Split(',').Select(name => name.Trim()).Where(name => name.Length > 0))
+            {
+                if (!applyToAll)
+                {
+                    DeploymentConfirmationUC confirmation = new DeploymentConfirmationUC(computer, null, AgentInstall.Deploy);
+                    if (!ShowDialog(confirmation, R.MainWindowDeployAgentTitle))
+                    {
+                        continue;
+                    }
+                    applyToAll = confirmation.ApplyToAll;
+                }
+                m_OperationManager.DeployAgent(computer);
+            }
+            FillTree();
+        }
+
+        private void mnuUpgradeAgent_Click(object sender, RoutedEventArgs e)
+        {
+            AutomationObjectInfoConstruct agent = SelectedNodeInfo();
+            if (ShowDialog(new DeploymentConfirmationUC(agent.Name, null, AgentInstall.Upgrade), R.MainWindowUpgradeAgentTitle))
+            {
+                m_OperationManager.UpgradeAgent(agent.ID);
+                FillTree();
+            }
+        }
+
+        private void mnuUninstallAgent_Click(object sender, RoutedEventArgs e)
+        {
+            AutomationObjectInfoConstruct agent = SelectedNodeInfo();
+            if (ShowDialog(new DeploymentConfirmationUC(agent.Name, null, AgentInstall.Uninstall), R.MainWindowUninstallAgentTitle))
+            {
+                m_OperationManager.UninstallAgent(agent.ID);
+                FillTree();
+            }
+        }
+
+        private void mnuDelete_Click(object sender, RoutedEventArgs e)
+        {
+            DeleteSelectedNode();
+        }
+
+        /// <summary>
+        /// A workflow, task, condition or process, or a folder under one of their roots, goes to
+        /// the recycle bin; the roots and the other kinds do not.
+        /// </summary>
+        private bool IsRemovable(AutomationObjectInfoConstruct info)
+        {
+            ConstructType[] kinds = { ConstructType.Workflow, ConstructType.Task, ConstructType.Trigger, ConstructType.Condition, ConstructType.CustomCondition, ConstructType.Process };
+            return info != null && (kinds.Contains(info.Type) || (info.Type == ConstructType.Folder && kinds.Contains(m_OperationManager.GetItemTypeFromFolderID(info.ParentID))));
+        }
+
+        /// <summary>
+        /// Moves the selected object (a folder with everything in it) to the recycle bin once the
+        /// user confirms it, and, when workflows still use any of it, agrees to that as well.
+        /// </summary>
+        private void DeleteSelectedNode()
+        {
+            AutomationObjectInfoConstruct info = SelectedNodeInfo();
+            if (!IsRemovable(info))
+            {
+                return;
+            }
+
+            ConflictConfirmationUC confirmation = new ConflictConfirmationUC(string.Format(R.MainWindowDeleteConfirmation, info.Name));
+            if (!ShowDialog(confirmation, R.MainWindowDeleteTitle) || !confirmation.IsYes)
+            {
+                return;
+            }
+
+            List<AutomationConstruct> constructs = new List<AutomationConstruct> { info };
+            List<string> inUse = m_OperationManager.GetWorkflowsUsing(constructs).Select(use => string.Format(R.MainWindowDeleteInUseFormat, use.Item1.Name, use.Item2.Name)).ToList();
+            if (inUse.Count > 0 && !ShowDialog(new WarningListViewUC { ErrorMessageTitle = R.MainWindowDeleteInUseMessage, ErrorMessageList = inUse }, R.MainWindowDeleteTitle))
+            {
+                return;
+            }
+
+            m_OperationManager.RemoveConstructs(constructs);
+            FillTree();
+        }
+
+        private void mnuRecycleBin_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItem item = (MenuItem)sender;
+            new RecycleBinWindow(m_OperationManager, (ConstructType)item.Tag, (string)item.Header) { Owner = this }.Show();
+        }
+
+        /// <summary>
+        /// How to restore an item of the recycle bin that collides with a live object: the user's
+        /// choice in ConflictUC, and whether it stands for the remaining ones.
+        /// </summary>
+        private Tuple<ConflictResolutionType, bool> AskRestoreConflict(ImportConflict conflict)
+        {
+            ConflictUC dialog = new ConflictUC { ImportConflict = conflict };
+            ShowDialog(dialog, R.ConflictUCTitle);
+            return Tuple.Create(dialog.ResolutionType, dialog.ApplyToRemaining);
+        }
+
+        /// <summary>
+        /// A restore (from the recycle bin or a revision) changes the repository: the tree shows
+        /// it again. The reply comes from a worker thread.
+        /// </summary>
+        private void OperationManager_DeleteRestoreActionFinished(object sender, EventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(FillTree));
         }
     }
 }

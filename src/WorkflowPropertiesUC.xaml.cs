@@ -483,22 +483,22 @@ namespace BelveNex.SMC.GUI
                         break;
                     case BelvenexDetailProperties.ErrorCause:
                         if (m_ErrorsPanel == null)
-							m_ErrorsPanel = new ErrorCauseUC() { OperationManager = m_OperationManager };
+							m_ErrorsPanel = new ErrorCauseUC() { OperationManager = m_OperationManager, WorkflowID = m_WorkflowID };
                         m_OperationManager.ShowPropertyPanel(m_ErrorsPanel);
                         break;
                     case BelvenexDetailProperties.Distribution:
                         if (m_AgentgroupSubsetsPanel == null)
-							m_AgentgroupSubsetsPanel = new DistributionUC() { OperationManager = m_OperationManager };
+							m_AgentgroupSubsetsPanel = new DistributionUC() { OperationManager = m_OperationManager, WorkflowID = m_WorkflowID };
                         m_OperationManager.ShowPropertyPanel(m_AgentgroupSubsetsPanel);
                         break;
                     case BelvenexDetailProperties.OnWorkflowItemError:
                         if (m_WorkFlowItemErrorNotificationPanel == null)
-							m_WorkFlowItemErrorNotificationPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.ErrorNotificationUC() { OperationManager = m_OperationManager };
+							m_WorkFlowItemErrorNotificationPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.ErrorNotificationUC() { OperationManager = m_OperationManager, WorkflowID = m_WorkflowID };
                         m_OperationManager.ShowPropertyPanel(m_WorkFlowItemErrorNotificationPanel);
                         break;
                     case BelvenexDetailProperties.WorkflowItemTimeout:
                         if (m_WorkflowItemTimeoutPanel == null)
-							m_WorkflowItemTimeoutPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.TimeoutUC() { OperationManager = m_OperationManager };
+							m_WorkflowItemTimeoutPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.TimeoutUC() { OperationManager = m_OperationManager, WorkflowID = m_WorkflowID };
                         m_OperationManager.ShowPropertyPanel(m_WorkflowItemTimeoutPanel);
                         break;
                     // No panel is opened for these values, and BindData adds no entry that carries

@@ -120,7 +120,7 @@ namespace BelveNex.SMC.GUI.AgentGroupUCs
 			// so the cast holds.
 			group.Enabled = (Boolean)chkGloballyEnabled.IsChecked;
 
-			construct2.Name = this.txtName.Text;
+			construct2.Name = this.txtName.Text.Trim();
 		}
 
 		public override bool ValidateData()

@@ -27,6 +27,11 @@ namespace BelveNex.SMC.GUI.Constructs
             get { return Snapshot.ConstructName; }
         }
 
+        public ConstructType ConstructType
+        {
+            get { return Snapshot.ConstructType; }
+        }
+
         /// <summary>
         /// The repository folder path, such as "Tasks\Reports\".
         /// </summary>

@@ -55,6 +55,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public ConnectedAgentCountUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
 
             m_DashboardItemType = DashboardItemType.Connected_Agents;
             SetTitle();

@@ -320,7 +320,8 @@ namespace BelveNex.SMC.GUI.Dashboard
                 // already coerced, so they return unchanged.
                 control.ExpandingControlWidth = m_EditModeSnapShot.DashboardViewItems[index].Width;
                 control.ExpandingControlHeight = m_EditModeSnapShot.DashboardViewItems[index].Height;
-                control.ApplySettings(m_EditModeSnapShot.DashboardViewItems[index].Settings);
+                // A copy, so the widget's later changes leave the snapshot as it was.
+                control.ApplySettings(DashboardItemSettings.Duplicate(m_EditModeSnapShot.DashboardViewItems[index].Settings));
 
                 ViewCanvas.Children.Add(control);
                 Canvas.SetTop(control, m_EditModeSnapShot.DashboardViewItems[index].Top);

@@ -29,6 +29,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public HandleCountUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
             m_DashboardItemType = global::BelveNex.SMC.GUI.DashboardItemType.Server_Handles;
             SetTitle();
 

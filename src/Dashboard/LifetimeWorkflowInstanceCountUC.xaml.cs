@@ -31,6 +31,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public LifetimeWorkflowInstanceCountUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
 
             m_DashboardItemType = DashboardItemType.Lifetime_Workflows;
             this.SetTitle();

@@ -41,6 +41,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public PeakWorkflowInstanceCountUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
             this.m_DashboardItemType = DashboardItemType.Peak_Workflows;
             SetTitle();
 

@@ -32,6 +32,8 @@ namespace BelveNex.SMC.GUI.Dashboard {
     private bool m_IsAutoScale = true;
     public PrivateMemoryUC() {
       InitializeComponent();
+      // WPF groups radios by name across the whole window, so each widget names its own group.
+      rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
 
       m_DashboardItemType = DashboardItemType.Server_Private_Memory;
 
@@ -87,15 +89,15 @@ namespace BelveNex.SMC.GUI.Dashboard {
     #region overrides
 
     /// <summary>
-    /// Shows the reported memory value divided by 1024, in megabytes.
+    /// Shows the reported memory value, in bytes, in megabytes.
     /// </summary>
     /// <param name="ReportMetric"></param>
     public override void BindData(object ReportMetric) {
       if (ReportMetric == null)
         return;
 
-      // A reported value of 204800 shows as 200.
-      double DataVal = Convert.ToDouble(ReportMetric) / 1024; // to megabytes
+      // A reported value of 209715200 shows as 200.
+      double DataVal = Convert.ToDouble(ReportMetric) / 1024 / 1024; // to megabytes
 
       #region autoscale
 

@@ -39,6 +39,8 @@ namespace BelveNex.SMC.GUI.Dashboard
     public QueuedWorkflowInstanceCountUC()
     {
       InitializeComponent();
+      // WPF groups radios by name across the whole window, so each widget names its own group.
+      rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
 
       this.m_DashboardItemType = DashboardItemType.Queued_Workflows;
       this.SetTitle();

@@ -60,9 +60,9 @@ namespace BelveNex.SMC.GUI.Dashboard
         {
             if (ReportMetric == null) return;
             ExecutionEventItemGUIConstruct eventItem = ReportMetric as ExecutionEventItemGUIConstruct;
-            // Null and non-ExecutionEvent items are ignored; an add triggers the prune and refresh
-            // handler.
-            if (eventItem != null && eventItem.Type == ConstructType.ExecutionEvent)
+            // Null and non-task items are ignored, as the canvas sends only task events; an add
+            // triggers the prune and refresh handler.
+            if (eventItem != null && eventItem.Type == ConstructType.Task)
             {
                 m_ExecutionEventsCollection.Add(eventItem);
             }
@@ -138,7 +138,7 @@ namespace BelveNex.SMC.GUI.Dashboard
             else if (rdoFailure.IsChecked.HasValue && rdoFailure.IsChecked.Value)
             {
                 Settings.ListViewableItems = ListViewableItems.OnlyFailure;
-                widgetTitle.Text = BelveNex.Resources.SMC.GUI.R.DashboardListsRecentTasksTitle + " " + BelveNex.Resources.SMC.GUI.R.DashboardListsSuccessOnly;
+                widgetTitle.Text = BelveNex.Resources.SMC.GUI.R.DashboardListsRecentTasksTitle + " " + BelveNex.Resources.SMC.GUI.R.DashboardListsFailureOnly;
             }
             else
             {
@@ -203,9 +203,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             }
             txtCurrentPage.Text = m_PageNumber.ToString();
             // Ceiling division with a floor of one page: 12 items at size 5 give 3 pages, and 0
-            // items give 1.
-            int total = totalItems / m_ListViewItemsSize;
-            if (((totalItems % m_ListViewItemsSize) > 0) || total == 0)
+            // items (or a page size of 0) give 1.
+            int total = m_ListViewItemsSize != 0 ? totalItems / m_ListViewItemsSize : 0;
+            if ((m_ListViewItemsSize != 0 && (totalItems % m_ListViewItemsSize) > 0) || total == 0)
             {
                 total += 1;
             }

@@ -41,6 +41,8 @@ namespace BelveNex.SMC.GUI.Dashboard
             : base()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoAll.GroupName = rdoSuccess.GroupName = rdoFailure.GroupName = Guid.NewGuid().ToString();
 
             m_DashboardItemType = DashboardItemType.Recent_Workflows;
             SetTitle();
@@ -88,9 +90,9 @@ namespace BelveNex.SMC.GUI.Dashboard
                 return;
             
             ExecutionEventItemGUIConstruct item = ReportMetric as ExecutionEventItemGUIConstruct;
-            // Only Execution_Manager_Event items are kept. Adding one triggers pruning and a
-            // refresh through CollectionChanged.
-            if (item != null && item.Type == ConstructType.Execution_Manager_Event)
+            // Only workflow items are kept, as the canvas sends only workflow events. Adding one
+            // triggers pruning and a refresh through CollectionChanged.
+            if (item != null && item.Type == ConstructType.Workflow)
             {
                 m_ExecutionEventsCollection.Add(item);
             }

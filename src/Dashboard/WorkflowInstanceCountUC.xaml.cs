@@ -32,6 +32,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public WorkflowInstanceCountUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
             m_DashboardItemType = DashboardItemType.Running_Workflows;
             SetTitle();
 

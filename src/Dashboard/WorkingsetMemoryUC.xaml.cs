@@ -47,6 +47,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         public WorkingsetMemoryUC()
         {
             InitializeComponent();
+            // WPF groups radios by name across the whole window, so each widget names its own group.
+            rdoCircularGauge.GroupName = rdoSemiCircularGauge.GroupName = rdoLinear.GroupName = rdoDigital.GroupName = rdoTimeline.GroupName = Guid.NewGuid().ToString();
 
             this.m_DashboardItemType = DashboardItemType.Server_Workingset_Memory;
             this.SetTitle();
@@ -109,9 +111,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             if (ReportMetric == null)
                 return;
 
-            // For example, 204800 becomes 200, which is over 100, so auto-scale picks a maximum of
-            // 500.
-            double result = Convert.ToDouble(ReportMetric) / 1024;
+            // The value is in bytes and shown in megabytes. For example, 209715200 becomes 200,
+            // which is over 100, so auto-scale picks a maximum of 500.
+            double result = Convert.ToDouble(ReportMetric) / 1024 / 1024;
 
             if (this.m_IsAutoScale)
             {

@@ -148,6 +148,13 @@ namespace BelveNex.SMC.GUI.ProcessUCs
                 else
                     lblAgentRunOnValue.Text = execution.AgentID;
             }
+            else
+            {
+                // Cleared so a previous process's run details do not remain.
+                lblLastRunOnValue.Text = string.Empty;
+                lblResultValue.Text = string.Empty;
+                lblAgentRunOnValue.Text = string.Empty;
+            }
 
             // Bind the dependent links.
             workflowCollection.Clear();
@@ -185,7 +192,7 @@ namespace BelveNex.SMC.GUI.ProcessUCs
             aProcess.CompletionState = (CompletionState)cboCompletionState.SelectedIndex;
             aProcess.Enabled = chkGloballyEnabled.IsChecked.Value;
 
-            anInfo.Name = txtName.Text;
+            anInfo.Name = txtName.Text.Trim();
 
             // Unbind the lock state.
             if (chkLockedBy.IsEnabled)

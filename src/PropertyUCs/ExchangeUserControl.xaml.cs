@@ -143,7 +143,7 @@ namespace BelveNex.SMC.GUI.PropertyUCs
 					EmailServerConstruct parameters = new EmailServerConstruct();
 
 					parameters.EmailAddress = EmailServer?.EmailAddress.Trim();
-					parameters.UserName = EmailServer?.UserName.Trim();
+					parameters.UserName = EmailServer?.UserName?.Trim();
 					parameters.Password = EmailServer?.Password;
 					parameters.DomainName = string.Empty;
 
@@ -350,6 +350,15 @@ namespace BelveNex.SMC.GUI.PropertyUCs
 				&& AuthenticationTypes.All(x => x != EmailServer.AuthenticationType))
 			{
 				EmailServer.AuthenticationType = AuthenticationTypes.First();
+			}
+		}
+
+		// A PasswordBox cannot be bound, so what is typed is copied to the mail server here.
+		void TxtExchangePassword_PasswordChanged(Object sender, RoutedEventArgs e)
+		{
+			if (EmailServer != null)
+			{
+				EmailServer.Password = TxtExchangePassword.Password;
 			}
 		}
 

@@ -29,31 +29,6 @@ namespace BelveNex.SMC.GUI.Reports
         /// </summary>
         protected readonly Dictionary<string, ChartViewExecutionsConstruct> m_ExecutionDictionary = new Dictionary<string,ChartViewExecutionsConstruct>();
 
-        /// <summary>
-        /// Span of one run instance, keyed by InstanceID in m_DurationDictionary.
-        /// </summary>
-        protected class ExecutionDuration
-        {
-            public ExecutionDuration(string instanceID, string constructID)
-            {
-                // The first event's Start replaces both sentinels, giving a Duration of 0 until
-                // later events widen the span.
-                StartTime = DateTime.MaxValue;
-                EndTime = DateTime.MinValue;
-
-                InstanceID = instanceID;
-                ConstructID = constructID;
-            }
-            public string InstanceID { get; private set; }
-            public string ConstructID { get; private set; }
-            public DateTime StartTime { get; set; }
-            public DateTime EndTime { get; set; }
-            /// <summary>
-            /// In seconds; StartTime 10:00:00 and EndTime 10:01:30.5 give 90.5. It is negative
-            /// while both sentinels are still in place.
-            /// </summary>
-            public double Duration { get { return (EndTime - StartTime).TotalSeconds; } }
-        }
         protected readonly Dictionary<string, ExecutionDuration> m_DurationDictionary = new Dictionary<string, ExecutionDuration>();
 
         #endregion
@@ -261,6 +236,49 @@ namespace BelveNex.SMC.GUI.Reports
 
         internal void BindData(IOrderedEnumerable<TabularExecutionEventsConstruct> itemsList)
         {
+            LoadChart(ChartExecutions.Add(itemsList, m_ExecutionDictionary, m_DurationDictionary));
+        }
+        internal abstract void LoadingChanged(bool IsStarting);
+        internal abstract void LoadChart(IEnumerable<ChartViewExecutionsConstruct> chartItems);
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Span of one run instance, keyed by InstanceID in ChartBase's m_DurationDictionary.
+    /// </summary>
+    public class ExecutionDuration
+    {
+        public ExecutionDuration(string instanceID, string constructID)
+        {
+            // The first event's Start replaces both sentinels, giving a Duration of 0 until
+            // later events widen the span.
+            StartTime = DateTime.MaxValue;
+            EndTime = DateTime.MinValue;
+
+            InstanceID = instanceID;
+            ConstructID = constructID;
+        }
+        public string InstanceID { get; private set; }
+        public string ConstructID { get; private set; }
+        public DateTime StartTime { get; set; }
+        public DateTime EndTime { get; set; }
+        /// <summary>
+        /// In seconds; StartTime 10:00:00 and EndTime 10:01:30.5 give 90.5. It is negative
+        /// while both sentinels are still in place.
+        /// </summary>
+        public double Duration { get { return (EndTime - StartTime).TotalSeconds; } }
+    }
+
+    /// <summary>
+    /// ChartBase's aggregation, kept apart from the control so it runs without one: adds the
+    /// execution rows to ChartBase's totals per construct (m_ExecutionDictionary) and run spans
+    /// per instance (m_DurationDictionary), and returns the totals sorted by Name.
+    /// </summary>
+    internal static class ChartExecutions
+    {
+        internal static IEnumerable<ChartViewExecutionsConstruct> Add(IEnumerable<TabularExecutionEventsConstruct> itemsList, Dictionary<string, ChartViewExecutionsConstruct> m_ExecutionDictionary, Dictionary<string, ExecutionDuration> m_DurationDictionary)
+        {
             // InfoManagerConstants.MASTER_SWITCH chooses how durations are measured: from the
             // spread of event start times per instance here, or from each row's own Duration
             // below.
@@ -418,11 +436,7 @@ namespace BelveNex.SMC.GUI.Reports
             }
 
             // Entries reach LoadChart sorted by Name using the default string comparer.
-            LoadChart(m_ExecutionDictionary.Values.OrderBy(cec => cec.Name));
+            return m_ExecutionDictionary.Values.OrderBy(cec => cec.Name);
         }
-        internal abstract void LoadingChanged(bool IsStarting);
-        internal abstract void LoadChart(IEnumerable<ChartViewExecutionsConstruct> chartItems);
-
-        #endregion
     }
 }

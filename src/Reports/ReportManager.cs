@@ -512,11 +512,17 @@ namespace BelveNex.SMC.GUI.Reports
         /// </summary>
         private void RequestWorkflowTriggers()
         {
-            OperationManager.ReportsWorkflowConstructsReceived += new EventHandler(OperationManager_ReportsWorkflowConstructsReceived);
             var workflowInfoTableView = CurrentView as WorkflowTriggersViewUC;
             // Only leaf workflow IDs under the selected node are requested; selecting a folder
             // covers all the workflows beneath it.
             var workflowIdList = GetItemIds(workflowInfoTableView.RepositoryTreeView.Tag as TreeViewItem, new List<string>());
+            // No workflow means no reply to end the load, so it ends here.
+            if (workflowIdList.Count == 0)
+            {
+                workflowInfoTableView.LoadingChanged(false);
+                return;
+            }
+            OperationManager.ReportsWorkflowConstructsReceived += new EventHandler(OperationManager_ReportsWorkflowConstructsReceived);
             m_WorkFlowRequestCounter = workflowIdList.Count;
             OperationManager.ReportsWorkflowTriggersRequestMessage(workflowIdList);
         }
@@ -1681,17 +1687,6 @@ namespace BelveNex.SMC.GUI.Reports
         private void OperationManager_ReportsWorkflowConstructsReceived(object sender, EventArgs e)
         {
             var workFlowConstruct = ((WorkflowQueryEventArgs)e).WorkFlowConstruct;
-            // Remove OperationManager receiver when all requests are completed
-            m_WorkFlowRequestCounter--;
-            if (m_WorkFlowRequestCounter < 1)
-            {
-                OperationManager.ReportsWorkflowConstructsReceived -= OperationManager_ReportsWorkflowConstructsReceived;
-                CurrentView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
-                {
-                    var workflowInfoView = CurrentView as WorkflowTriggersViewUC;
-                    workflowInfoView.LoadingChanged(false);
-                }));
-            }
             var tableContent = new List<TabularWorkflowTriggerConstruct>();
 
             // Locks the path map and then the condition names, in that order, while both are read
@@ -1726,6 +1721,18 @@ namespace BelveNex.SMC.GUI.Reports
             var workflowInfoTableView = CurrentView as WorkflowTriggersViewUC;
             workflowInfoTableView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => workflowInfoTableView.BindData(tableContent)));
 
+            // Remove OperationManager receiver when all requests are completed; the load ends
+            // after the last reply's rows are bound, so "No items" shows only over none.
+            m_WorkFlowRequestCounter--;
+            if (m_WorkFlowRequestCounter < 1)
+            {
+                OperationManager.ReportsWorkflowConstructsReceived -= OperationManager_ReportsWorkflowConstructsReceived;
+                CurrentView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
+                {
+                    var workflowInfoView = CurrentView as WorkflowTriggersViewUC;
+                    workflowInfoView.LoadingChanged(false);
+                }));
+            }
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace BelveNex.SMC.GUI.Reports
                     {
                         if (oic.AutomationObjectType == ConstructType.Folder)
                         {
-                            repositoryObjectSelection.Text = string.Format(R.CommonRepositoryDropDownTextFormatFolderContent, ConstructType.Task, oic.Name);
+                            repositoryObjectSelection.Text = string.Format(R.CommonRepositoryDropDownTextFormatFolderContent, ConstructType.Workflow, oic.Name);
                         }
                         else
                         {
@@ -472,7 +472,7 @@ namespace BelveNex.SMC.GUI.Reports
                 try
                 {
                     StringBuilder sb = new StringBuilder();
-                    sb.Append(string.Format("{0},{1},{2},{3},{4},{5}{6}", R.ConstructTypeTask, R.ConstructRunResultTypeSuccess, R.ConstructRunResultTypeFailure, R.ConstructRunResultTypeStopped, R.ConstructRunResultTypeAborted, R.ConstructRunResultTimedOut,Environment.NewLine));
+                    sb.Append(string.Format("{0},{1},{2},{3},{4},{5}{6}", R.ConstructTypeWorkflow, R.ConstructRunResultTypeSuccess, R.ConstructRunResultTypeFailure, R.ConstructRunResultTypeStopped, R.ConstructRunResultTypeAborted, R.ConstructRunResultTimedOut,Environment.NewLine));
      
                     foreach(var item in ChartData)
                     {

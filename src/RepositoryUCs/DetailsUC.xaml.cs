@@ -89,7 +89,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
             ac.Enabled = chkGloballyEnabled.IsChecked.Value;
 
             //Need to update the construct info for immediate name update
-            acInfo.Name = txtName.Text;
+            acInfo.Name = txtName.Text.Trim();
         }
 
         public override bool ValidateData()

@@ -217,6 +217,9 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                 if (removedExclusionPeriods.Count > 0)
                 {
                     m_OperationManager.ModifyItemExclusions(removedExclusionPeriods, ActionType.Add);
+                    // Kept with the loaded list, so moving the exclusion back in this visit finds
+                    // its marker to delete.
+                    m_exclusionList.AddRange(removedExclusionPeriods);
                 }
             }
             else if (listRemovedExclusions.SelectedItems.Count > 0)

@@ -496,7 +496,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
       ListViewItem item = (ListViewItem)Helpers.GetParentDependencyObjectFromVisualTree((DependencyObject)sender, typeof(ListViewItem));
       // Only Allow on the full control row allows every right. Allowing single rows never checks
       // full control.
-      if (item.Content == listPermissions.Items[0])
+      if (item.Content == permissionsCollection[0])
       {
         SetAllPermissions(true);
       }

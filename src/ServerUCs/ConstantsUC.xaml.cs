@@ -30,6 +30,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (m_ConstantsEditPanel == null)
             {
                 m_ConstantsEditPanel = new ConstantsEditUC { OperationManager = m_OperationManager };
+                // The edit page saves the server's constants; this list is read again after it.
+                m_ConstantsEditPanel.UpdateClicked += BindData;
             }
 
             m_ConstantsEditPanel.DataContext = constantViewModel;

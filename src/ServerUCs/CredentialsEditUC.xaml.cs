@@ -92,17 +92,18 @@ namespace BelveNex.SMC.GUI.ServerUCs
             else
             {
                 // modified credential --> hydrate the object with full details
+
+                // DataContext stays empty until the hydrated record arrives. Until then the bound
+                // fields show nothing, and OperationManager_CredentialsReceived2 sets a new view
+                // model. It is cleared before the request, so a reply that arrives during the
+                // call is not wiped.
+                DataContext = null;
                 
                 m_OperationManager.CredentialsReceived += OperationManager_CredentialsReceived2;                  
                 // The handler is attached before the Select request is sent, so a reply raised
                 // during the call is not missed. The full record arrives later in
                 // OperationManager_CredentialsReceived2.
                 m_OperationManager.ModifyCredentials(credentialVM.CredentialConstruct, ActionType.Select);
-
-                // DataContext stays empty until the hydrated record arrives. Until then the bound
-                // fields show nothing, and OperationManager_CredentialsReceived2 sets a new view
-                // model.
-                DataContext = null;
 
                 isNew = false;
 

@@ -112,6 +112,9 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (m_CredentialsEditPanel == null)
             {
                 m_CredentialsEditPanel = new CredentialsEditUC { OperationManager = m_OperationManager };
+                // The edit page goes back (raising CancelClicked) once the server has the
+                // credential, so the list is asked for again.
+                m_CredentialsEditPanel.CancelClicked += BindData;
             }
 
             m_CredentialsEditPanel.DataContext = credentialViewModel;

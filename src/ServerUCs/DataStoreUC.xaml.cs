@@ -209,16 +209,17 @@ namespace BelveNex.SMC.GUI.ServerUCs
 					ConnectionStringInfo previousConnectionStringInfo = ConnectionStringHelper.GetConnectionDetails(m_PreviousConnectionString);
 
 					//check server and database name to see if we're pointing to a different database on the same server
-					if (!newConnectionStringInfo.Server.Equals(previousConnectionStringInfo.Server) ||
-						!newConnectionStringInfo.Database.Equals(previousConnectionStringInfo.Database))
+					// (either may be null: XML and embedded strings, Oracle strings name no database)
+					if (!string.Equals(newConnectionStringInfo.Server, previousConnectionStringInfo.Server) ||
+						!string.Equals(newConnectionStringInfo.Database, previousConnectionStringInfo.Database))
 					{
 						// A false return keeps the page from being applied.
 						if (!m_OperationManager.ChangeDataStore(connectionString, dataStoreType, m_PreviousConnectionString, m_PreviousDataStoreType))
 							return false;
 					}
 				}
-				
-				if (!m_OperationManager.ChangeDataStore(connectionString, dataStoreType, m_PreviousConnectionString, m_PreviousDataStoreType))
+				// Any other change of type moves the data store once.
+				else if (!m_OperationManager.ChangeDataStore(connectionString, dataStoreType, m_PreviousConnectionString, m_PreviousDataStoreType))
 					return false;
 			}
 			else if (connectionString != m_PreviousConnectionString)
@@ -226,8 +227,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
 				ConnectionStringInfo newConnectionStringInfo = ConnectionStringHelper.GetConnectionDetails(connectionString);
 				ConnectionStringInfo previousConnectionStringInfo = ConnectionStringHelper.GetConnectionDetails(m_PreviousConnectionString);
 
-				if (!newConnectionStringInfo.Server.Equals(previousConnectionStringInfo.Server) ||
-					!newConnectionStringInfo.Database.Equals(previousConnectionStringInfo.Database))
+				if (!string.Equals(newConnectionStringInfo.Server, previousConnectionStringInfo.Server) ||
+					!string.Equals(newConnectionStringInfo.Database, previousConnectionStringInfo.Database))
 				{
 					if (!m_OperationManager.ChangeDataStore(connectionString, dataStoreType, m_PreviousConnectionString, m_PreviousDataStoreType))
 						return false;

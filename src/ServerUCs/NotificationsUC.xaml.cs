@@ -94,9 +94,6 @@ namespace BelveNex.SMC.GUI.ServerUCs
 			txtSMTPServer.Text = parentConstruct.ConfigurationConstruct.EmailServer.Server;
 			// When implemented server error, do not save this.
 			parentConstruct.ConfigurationConstruct.EmailServer.Server = string.Empty;
-			// The port is shown as text. ValidateData must accept it as a ushort before UnbindData
-			// parses it back.
-			txtSMTPPort.Text = parentConstruct.ConfigurationConstruct.EmailServer.Port.ToString();
 			txtSMTPUsername.Text = parentConstruct.ConfigurationConstruct.EmailServer.UserName;
 			txtSMTPPassword.Password = parentConstruct.ConfigurationConstruct.EmailServer.Password;
 
@@ -158,6 +155,11 @@ namespace BelveNex.SMC.GUI.ServerUCs
 					cboSMTPSecurity.SelectedIndex = 0;
 					break;
 			}
+
+			// The port is shown as text. ValidateData must accept it as a ushort before UnbindData
+			// parses it back. It is filled in after the security choice, whose SelectionChanged
+			// handler puts the protocol's usual port in the box.
+			txtSMTPPort.Text = parentConstruct.ConfigurationConstruct.EmailServer.Port.ToString();
 		}
 
 		#endregion

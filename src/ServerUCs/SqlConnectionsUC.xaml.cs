@@ -121,6 +121,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (m_SqlConnectionsEditPanel == null)
             {
                 m_SqlConnectionsEditPanel = new SqlConnectionsEditUC() { OperationManager = m_OperationManager };
+                // The edit page saves the server's SQL connections; this list is read again after it.
+                m_SqlConnectionsEditPanel.UpdateClicked += BindData;
             }
 
             m_SqlConnectionsEditPanel.DataContext = constantViewModel;

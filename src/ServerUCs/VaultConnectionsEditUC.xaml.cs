@@ -63,8 +63,9 @@ namespace BelveNex.SMC.GUI.ServerUCs
             this.m_SelectableGroups = new List<UserGroupConstruct>();
             this.m_SelectedUsers = new List<UserConstruct>();
             this.m_SelectedGroups = new List<UserGroupConstruct>();
-            // Only one VaultType value is offered, although the enum may hold more.
-            this.cmbVaultType.ItemsSource = Enum.GetValues(typeof(VaultType)).Cast<VaultType>().Where(x => x == VaultType.Cyberark);
+            // Only one VaultType value is offered, although the enum may hold more. Its aliases
+            // are the same value, listed once.
+            this.cmbVaultType.ItemsSource = Enum.GetValues(typeof(VaultType)).Cast<VaultType>().Where(x => x == VaultType.Cyberark).Distinct();
            
         }
 
@@ -93,14 +94,15 @@ namespace BelveNex.SMC.GUI.ServerUCs
             }
             else
             {
+                // The fetched copy becomes the new DataContext in
+                // OperationManager_VaultConnectionsReceived2. It is cleared before the fetch, so a
+                // reply that arrives during the call is not wiped. The certificate and allowed-user
+                // code below still reads the local vaultConstruct taken before this line.
+                this.DataContext = null;
                 // Subscribe before sending the fetch so the reply is not missed; the handler
                 // unsubscribes itself, so it runs once per BindData.
                 this.m_OperationManager.VaultConnectionsReceived += OperationManager_VaultConnectionsReceived2;
                 this.m_OperationManager.ModifyVaultConnections(vaultConstruct.VaultConnectionConstruct, ActionType.AMFetch);
-                // The fetched copy becomes the new DataContext in
-                // OperationManager_VaultConnectionsReceived2. The certificate and allowed-user
-                // code below still reads the local vaultConstruct taken before this line.
-                this.DataContext = null;
 
                 this.isNew = false;
                 this.txtTitle.Text = R.PropertyUCsEditVaultConnectionUCModifyTitle;

@@ -128,6 +128,9 @@ namespace BelveNex.SMC.GUI.ServerUCs
 				{
 					OperationManager = m_OperationManager
 				};
+				// The edit page goes back (raising CancelClicked) once the server has the
+				// connection, so the list is asked for again.
+				m_VaultConnectionsEditPanel.CancelClicked += BindData;
 			}
 
 			m_VaultConnectionsEditPanel.DataContext = vaultConnectionsViewModel;
@@ -258,10 +261,26 @@ namespace BelveNex.SMC.GUI.ServerUCs
 		}
 
 		/// <summary>
-		/// Default receiver when checked.
+		/// Default receiver when checked: the connection's new state is sent at once.
 		/// </summary>
 		private void CheckBox_Click (object sender, RoutedEventArgs e)
 		{
+			// Without permission the click has already toggled the box, so it is flipped back.
+			if (!m_OperationManager.ValidateSystemOperation (AC.SystemPermissionType.ModifyServerCredentials))
+			{
+				((CheckBox) sender).IsChecked = !((CheckBox) sender).IsChecked;
+				MessageBox.Show (R.R.VaultConnectionsRestrictedEditMessage, R.R.MainWindowCodeRestrictedAccessTitle, MessageBoxButton.OK, MessageBoxImage.Stop);
+				return;
+			}
+
+			// The check box binding is OneWay, so the new state is copied to the view model and
+			// the construct that is sent.
+			ListViewItem item = (ListViewItem) Utilities.Helpers.GetParentDependencyObjectFromVisualTree ((DependencyObject) sender, typeof (ListViewItem));
+			VaultConnectionsViewModel vaultConnectionsViewModel = (VaultConnectionsViewModel) item.Content;
+			listVaultConnections.SelectedItem = vaultConnectionsViewModel;
+			vaultConnectionsViewModel.IsEnabled = ((CheckBox) sender).IsChecked.Value;
+			vaultConnectionsViewModel.VaultConnectionConstruct.Enabled = vaultConnectionsViewModel.IsEnabled;
+			CommitChanges (vaultConnectionsViewModel.VaultConnectionConstruct, AC.ActionType.AMModify);
 		}
 
 		/// <summary>

@@ -183,6 +183,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 			{
 				// Created once and reused; later calls only swap the DataContext.
 				m_ConstantsEditPanel = new ConstantsEditUC { OperationManager = m_OperationManager };
+				// The edit page saves the agent's constants; this list is read again after it.
+				m_ConstantsEditPanel.UpdateClicked += BindData;
 			}
 
 			m_ConstantsEditPanel.DataContext = constantViewModel;

@@ -159,6 +159,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
             {
                 m_SqlConnectionsEditPanel = new SqlConnectionsEditUC();
                 m_SqlConnectionsEditPanel.OperationManager = m_OperationManager;
+                // The edit page saves the agent's SQL connections; this list is read again after it.
+                m_SqlConnectionsEditPanel.UpdateClicked += BindData;
             }
             m_SqlConnectionsEditPanel.DataContext = constantViewModel;
             m_OperationManager.ShowPropertyPanel(m_SqlConnectionsEditPanel);

@@ -185,7 +185,7 @@ namespace BelveNex.SMC.GUI.TaskUCs
             automationConstruct.Name = txtName.Text.Trim();
             automationConstruct.CompletionState = (CompletionState)cboCompletionState.SelectedIndex;
             automationConstruct.Enabled = chkGloballyEnabled.IsChecked.Value;
-            trigger.Name = txtName.Text;
+            trigger.Name = txtName.Text.Trim();
 
             // Only an enabled box changes the lock. Checked sets it to the active user, even over
             // another owner's lock, and unchecked clears it.

@@ -206,6 +206,7 @@ namespace BelveNex.SMC.GUI.TriggerConfigUCs
             {
                 return;
             }
+            m_UpdateClickDelayStartTime = System.DateTime.Now;
 
             try
             {

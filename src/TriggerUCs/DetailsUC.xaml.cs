@@ -211,7 +211,7 @@ namespace BelveNex.SMC.GUI.TriggerUCs
             automationConstruct.Name = txtName.Text.Trim();
             automationConstruct.CompletionState = (CompletionState)cboCompletionState.SelectedIndex;
             automationConstruct.Enabled = chkGloballyEnabled.IsChecked.Value;
-            trigger.Name = txtName.Text;
+            trigger.Name = txtName.Text.Trim();
 
             // A disabled box means another user holds the lock, which must stay as it is. When the
             // box is enabled and checked, the lock is set to the active user even if someone else

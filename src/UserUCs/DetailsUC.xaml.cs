@@ -129,7 +129,7 @@ namespace BelveNex.SMC.GUI.UserUCs
             // IsChecked was set from a bool in BindData, so the cast sees a value rather than
             // null.
             ConstructInstance.Enabled = (bool)this.chkGloballyEnabled.IsChecked;
-            ConstructInfoInstance.Name = this.txtName.Text;
+            ConstructInfoInstance.Name = this.txtName.Text.Trim();
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
             theWorkflow.Name = this.txtName.Text.Trim();
             theWorkflow.CompletionState = (CompletionState)this.cboCompletionState.SelectedIndex;
             theWorkflow.Enabled = chkGloballyEnabled.IsChecked.Value;
-            auto1.Name = txtName.Text; //update name in main tree
+            auto1.Name = txtName.Text.Trim(); //update name in main tree
             // LockedBy is written only when the box is enabled; checked makes the active user the
             // holder, unchecked stores an empty string, which BindData reads as unlocked.
             if (chkLockedBy.IsEnabled)

@@ -77,7 +77,7 @@ namespace BelveNex.ServerStandIn
 
                 if (!SameID(ownerID, DefaultsID))
                 {
-                    Inherit(result, Copy(defaults));
+                    Inherit(result, InheritedFrom(type, ownerID, workflowID, Copy(defaults)));
                     if (result is AgentPropertiesConstruct)
                     {
                         AddServerConstants((AgentPropertiesConstruct)result);
@@ -101,6 +101,16 @@ namespace BelveNex.ServerStandIn
                 throw new ArgumentException("Properties must name the object they belong to in ParentID.");
             }
 
+            // A constant the console adds comes without an ID: the server gives it one.
+            AgentPropertiesConstruct agent = properties as AgentPropertiesConstruct;
+            if (agent != null)
+            {
+                foreach (ConstantConstruct constant in agent.Constants.Concat(agent.SqlConnectionConstants).Where(c => string.IsNullOrEmpty(c.ID)))
+                {
+                    constant.ID = NewID();
+                }
+            }
+
             m_Properties.RemoveAll(p => p.GetType() == properties.GetType() && SameID(p.ParentID, properties.ParentID));
             m_Properties.Add(properties);
         }
@@ -112,7 +122,9 @@ namespace BelveNex.ServerStandIn
         }
 
         /// <summary>
-        /// Copies each group the construct does not specify from the defaults.
+        /// Copies each group the construct does not specify from the defaults (or another parent):
+        /// its InheritancePath names the parent when the parent specifies the group, or else where
+        /// the parent has it from.
         /// </summary>
         private static void Inherit(AutomationConstruct properties, AutomationConstruct defaults)
         {
@@ -125,7 +137,7 @@ namespace BelveNex.ServerStandIn
 
                 foreach (PropertyInfo setting in group.Skip(1))
                 {
-                    object value = setting.Name.EndsWith("PropertiesInheritancePath") ? DefaultsID : setting.GetValue(defaults);
+                    object value = setting.Name.EndsWith("PropertiesInheritancePath") && (bool)group[0].GetValue(defaults) ? defaults.ParentID : setting.GetValue(defaults);
                     setting.SetValue(properties, value);
                 }
             }

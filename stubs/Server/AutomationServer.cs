@@ -63,6 +63,7 @@ namespace BelveNex.ServerStandIn
 
             m_Objects.AddRange(m_Seed.Folders);
             m_Objects.AddRange(m_Seed.Workflows);
+            m_Objects.AddRange(m_Seed.WorkflowItems);
             m_Objects.AddRange(m_Seed.Tasks);
             m_Objects.AddRange(m_Seed.Conditions);
             m_Objects.AddRange(m_Seed.Processes);
@@ -75,6 +76,7 @@ namespace BelveNex.ServerStandIn
             m_Properties.AddRange(m_Seed.WorkflowProperties);
             m_Properties.AddRange(m_Seed.WorkflowItemProperties);
             m_Properties.AddRange(m_Seed.AgentProperties);
+            TakeFirstRevisions();
         }
 
         public string HostName { get; private set; }
@@ -107,12 +109,19 @@ namespace BelveNex.ServerStandIn
             lock (m_Lock)
             {
                 UserConstruct user = m_Objects.OfType<UserConstruct>().FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
-                if (user == null || !user.Enabled || user.CipherPassword == null)
+                // A user the directory validates cannot log in: there is no directory here.
+                if (user == null || !user.Enabled || user.CipherPassword == null || user.ShouldValidateByAD())
                 {
                     return null;
                 }
 
-                return password == StringManager.DecryptWithMostAdvanced(user.CipherPassword) ? Copy(user) : null;
+                if (password != StringManager.DecryptWithMostAdvanced(user.CipherPassword))
+                {
+                    return null;
+                }
+
+                m_SessionUserID = user.ID;
+                return Copy(user);
             }
         }
 
@@ -205,6 +214,7 @@ namespace BelveNex.ServerStandIn
                 ObjectConstruct copy = construct.Clone();
                 if (copy is ServerPropertiesConstruct)
                 {
+                    AssignConstantIDs((ServerPropertiesConstruct)copy);
                     m_Seed.ServerProperties = (ServerPropertiesConstruct)copy;
                     return;
                 }
@@ -212,6 +222,7 @@ namespace BelveNex.ServerStandIn
                 if (IsPropertiesClass(copy.GetType()))
                 {
                     SaveProperties((AutomationConstruct)copy);
+                    TakeSnapshot(copy.ParentID);
                     return;
                 }
 
@@ -237,6 +248,7 @@ namespace BelveNex.ServerStandIn
                 {
                     m_Objects.Add(saved);
                 }
+                TakeSnapshot(saved.ID);
             }
         }
 

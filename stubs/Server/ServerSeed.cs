@@ -20,6 +20,11 @@ namespace BelveNex.ServerStandIn
         /// </summary>
         public List<AutomationConstruct> Folders { get; set; } = new List<AutomationConstruct>();
         public List<WorkFlowConstruct> Workflows { get; set; } = new List<WorkFlowConstruct>();
+
+        /// <summary>
+        /// The items of the workflows, each under its workflow.
+        /// </summary>
+        public List<WorkflowItemConstruct> WorkflowItems { get; set; } = new List<WorkflowItemConstruct>();
         public List<TaskConstruct> Tasks { get; set; } = new List<TaskConstruct>();
         public List<TriggerConstruct> Conditions { get; set; } = new List<TriggerConstruct>();
         public List<ProcessConstruct> Processes { get; set; } = new List<ProcessConstruct>();
@@ -38,6 +43,12 @@ namespace BelveNex.ServerStandIn
         public List<AgentPropertiesConstruct> AgentProperties { get; set; } = new List<AgentPropertiesConstruct>();
 
         public List<ItemPermissionsConstruct> ItemPermissions { get; set; } = new List<ItemPermissionsConstruct>();
+
+        /// <summary>
+        /// Exclusion periods, each of the object its ConstructID names (the defaults object for
+        /// the global ones).
+        /// </summary>
+        public List<ExclusionPeriod> Exclusions { get; set; } = new List<ExclusionPeriod>();
         public List<SystemPermissionsConstruct> SystemPermissions { get; set; } = new List<SystemPermissionsConstruct>();
 
         /// <summary>
@@ -47,5 +58,10 @@ namespace BelveNex.ServerStandIn
 
         public List<ExecutionEventConstruct> ExecutionEvents { get; set; } = new List<ExecutionEventConstruct>();
         public List<GeneralEventConstruct> GeneralEvents { get; set; } = new List<GeneralEventConstruct>();
+
+        /// <summary>
+        /// The newest version of the management console the server offers its users.
+        /// </summary>
+        public string NewestConsoleVersion { get; set; }
     }
 }

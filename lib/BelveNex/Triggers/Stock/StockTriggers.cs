@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Media;
 using BelveNex.Constructs.v11;
 
 namespace BelveNex.Triggers.Stock.UI
@@ -44,14 +43,9 @@ namespace BelveNex.Triggers.Stock.UI
             };
         }
 
-        /// <summary>
-        /// The pictures are blank placeholders (no artwork ships with the library).
-        /// </summary>
         private static Trigger Make(TriggerType type, string name, string description)
         {
-            DrawingGroup picture = new DrawingGroup();
-            picture.Freeze();
-            return new Trigger(type, name, description, picture);
+            return new Trigger(type, name, description);
         }
     }
 }

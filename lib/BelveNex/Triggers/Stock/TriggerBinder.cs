@@ -1,14 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Xml.Serialization;
 using BelveNex.Constructs.v11;
+using BelveNex.Triggers.Stock.UI.Editors;
 
 namespace BelveNex.Triggers.Stock.UI
 {
     /// <summary>
-    /// The settings of a trigger by name: the simple-typed (text, number, flag, enum, date)
-    /// read/write properties that the trigger construct declares itself, apart from its type and
-    /// its Empty flag.
+    /// The settings of a trigger by name: the TriggerConstruct members TriggerSettings names for
+    /// its type. Simple settings are text, numbers, flags, enums and dates; list settings are
+    /// copies of the construct's lists, whose items are of the type ItemTypes gives.
     /// </summary>
     public class TriggerBinder : IBinder
     {
@@ -16,6 +19,15 @@ namespace BelveNex.Triggers.Stock.UI
         {
             Types = new Dictionary<string, Type>(types);
             Values = new Dictionary<string, object>(values);
+            ItemTypes = new Dictionary<string, Type>();
+            foreach (string name in Types.Keys)
+            {
+                Type itemType = GetItemType(name);
+                if (itemType != null)
+                {
+                    ItemTypes[name] = itemType;
+                }
+            }
         }
 
         /// <summary>
@@ -26,16 +38,22 @@ namespace BelveNex.Triggers.Stock.UI
         public Dictionary<string, object> Values { get; private set; }
 
         /// <summary>
-        /// Reads the settings of the trigger construct.
+        /// The item type of each list setting.
+        /// </summary>
+        public Dictionary<string, Type> ItemTypes { get; private set; }
+
+        /// <summary>
+        /// Reads the settings of the trigger construct's type.
         /// </summary>
         public static TriggerBinder From(TriggerConstruct trigger)
         {
             Dictionary<string, Type> types = new Dictionary<string, Type>();
             Dictionary<string, object> values = new Dictionary<string, object>();
-            foreach (PropertyInfo property in GetSettings(trigger.GetType()))
+            foreach (string name in TriggerSettings.For(trigger.TriggerType))
             {
-                types[property.Name] = property.PropertyType;
-                values[property.Name] = property.GetValue(trigger, null);
+                PropertyInfo property = typeof(TriggerConstruct).GetProperty(name);
+                types[name] = property.PropertyType;
+                values[name] = CopyList(property.GetValue(trigger, null));
             }
 
             return new TriggerBinder(types, values);
@@ -43,38 +61,66 @@ namespace BelveNex.Triggers.Stock.UI
 
         public void Save(TriggerConstruct trigger)
         {
-            foreach (PropertyInfo property in GetSettings(trigger.GetType()))
+            foreach (string name in TriggerSettings.For(trigger.TriggerType))
             {
                 object value;
-                if (Values.TryGetValue(property.Name, out value))
+                if (Values.TryGetValue(name, out value))
                 {
-                    property.SetValue(trigger, value, null);
+                    typeof(TriggerConstruct).GetProperty(name).SetValue(trigger, CopyList(value), null);
                 }
             }
         }
 
-        private static IEnumerable<PropertyInfo> GetSettings(Type triggerType)
+        /// <summary>
+        /// A schedule of the Holidays type launches on the holidays of its HolidayCountry: their
+        /// dates, from the server's holiday list, become its Day list. A category the list does
+        /// not have leaves Day as it is.
+        /// </summary>
+        public void TakeHolidayDates(string holidayContent)
         {
-            foreach (PropertyInfo property in triggerType.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            object scheduleType;
+            object category;
+            if (Values.TryGetValue("ScheduleType", out scheduleType) && scheduleType is ScheduleType && (ScheduleType)scheduleType == ScheduleType.Holidays
+                && Values.TryGetValue("HolidayCountry", out category) && HolidayCalendar.GetCategories(holidayContent).Contains(category as string))
             {
-                if (!typeof(TriggerConstruct).IsAssignableFrom(property.DeclaringType)
-                    || !property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
-                    || property.Name == "Empty" || property.Name == "TriggerType")
-                {
-                    continue;
-                }
-
-                if (IsSimple(Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType))
-                {
-                    yield return property;
-                }
+                Values["Day"] = new ArrayList(HolidayCalendar.GetDates(holidayContent, (string)category));
             }
         }
 
-        private static bool IsSimple(Type type)
+        private static Type GetItemType(string name)
         {
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
-                || type == typeof(DateTime) || type == typeof(TimeSpan);
+            PropertyInfo property = typeof(TriggerConstruct).GetProperty(name);
+            if (property == null || !typeof(IList).IsAssignableFrom(property.PropertyType))
+            {
+                return null;
+            }
+
+            if (property.PropertyType.IsGenericType)
+            {
+                return property.PropertyType.GetGenericArguments()[0];
+            }
+
+            XmlArrayItemAttribute item = property.GetCustomAttribute<XmlArrayItemAttribute>();
+            return item != null ? item.Type : typeof(object);
+        }
+
+        /// <summary>
+        /// A new list of the same type with the same items; anything else as it is.
+        /// </summary>
+        private static object CopyList(object value)
+        {
+            IList list = value as IList;
+            if (list == null)
+            {
+                return value;
+            }
+
+            IList copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (object item in list)
+            {
+                copy.Add(item);
+            }
+            return copy;
         }
     }
 }

@@ -15,11 +15,10 @@ namespace BelveNex.Triggers.Stock.UI
     {
         private static readonly Lazy<TriggerUISingleton> s_Instance = new Lazy<TriggerUISingleton>(() => new TriggerUISingleton());
 
-        private readonly List<Trigger> m_Triggers;
+        private readonly List<Trigger> m_Triggers = new List<Trigger>();
 
         private TriggerUISingleton()
         {
-            m_Triggers = StockTriggers.Create();
         }
 
         public static TriggerUISingleton Instance
@@ -27,6 +26,24 @@ namespace BelveNex.Triggers.Stock.UI
             get { return s_Instance.Value; }
         }
 
+        /// <summary>
+        /// Loads the triggers the library ships with; until then none is loaded. Loading again
+        /// changes nothing.
+        /// </summary>
+        public void Initialize()
+        {
+            lock (m_Triggers)
+            {
+                if (m_Triggers.Count == 0)
+                {
+                    m_Triggers.AddRange(StockTriggers.Create());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The triggers loaded by Initialize.
+        /// </summary>
         public IList<Trigger> GetLoadedTriggers()
         {
             return m_Triggers.AsReadOnly();
@@ -82,7 +99,7 @@ namespace BelveNex.Triggers.Stock.UI
         }
 
         /// <summary>
-        /// A binder holding the construct's current settings.
+        /// A binder holding the settings of the construct's type, as the construct has them.
         /// </summary>
         public IBinder CreateAndInitializeBinder(TriggerConstruct trigger)
         {

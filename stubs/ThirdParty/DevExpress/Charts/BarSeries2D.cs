@@ -1,6 +1,8 @@
 // Stand-in for DevExpress.Xpf.Charts' 2D bar series: each names the members of its data rows that
 // give a bar's argument and value; its diagram draws the bars. Side-by-side series stand next to
 // each other per argument; full-stacked series share one bar per argument, split by their shares.
+// A series' Model takes one of Bar2DModel's predefined kinds, which the diagram draws each its own
+// way; LabelPosition places a side-by-side bar's label.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +30,14 @@ namespace DevExpress.Xpf.Charts
         public static readonly DependencyProperty LabelsVisibilityProperty =
             DependencyProperty.Register("LabelsVisibility", typeof(bool), typeof(BarSeries2D),
                 new PropertyMetadata(false, OnSeriesPropertyChanged));
+
+        public static readonly DependencyProperty LabelPositionProperty =
+            DependencyProperty.Register("LabelPosition", typeof(Bar2DLabelPosition), typeof(BarSeries2D),
+                new PropertyMetadata(Bar2DLabelPosition.Outside, OnSeriesPropertyChanged));
+
+        public static readonly DependencyProperty ModelProperty =
+            DependencyProperty.Register("Model", typeof(Bar2DKind), typeof(BarSeries2D),
+                new PropertyMetadata(null, OnSeriesPropertyChanged));
 
         public static readonly DependencyProperty DataSourceProperty =
             DependencyProperty.Register("DataSource", typeof(IEnumerable), typeof(BarSeries2D),
@@ -58,6 +68,21 @@ namespace DevExpress.Xpf.Charts
         {
             get { return (bool)GetValue(LabelsVisibilityProperty); }
             set { SetValue(LabelsVisibilityProperty, value); }
+        }
+
+        public Bar2DLabelPosition LabelPosition
+        {
+            get { return (Bar2DLabelPosition)GetValue(LabelPositionProperty); }
+            set { SetValue(LabelPositionProperty, value); }
+        }
+
+        /// <summary>
+        /// How the bars look; none draws them as the Simple kind does.
+        /// </summary>
+        public Bar2DKind Model
+        {
+            get { return (Bar2DKind)GetValue(ModelProperty); }
+            set { SetValue(ModelProperty, value); }
         }
 
         /// <summary>

@@ -179,10 +179,10 @@ namespace DevExpress.Xpf.Charts
                     if (TryGetValue(points[series], argument, out value))
                     {
                         Rect bar = BarRect(start + place * barLength, barLength, Math.Max(0, minimum), value);
-                        drawingContext.DrawRectangle(SeriesBrush(Series.IndexOf(series)), null, bar);
+                        DrawBar(drawingContext, series, bar);
                         if (series.LabelsVisibility)
                         {
-                            DrawBarLabel(drawingContext, FormatValue(value, false), bar, value >= 0);
+                            DrawBarLabel(drawingContext, FormatValue(value, false), bar, value >= 0, series.LabelPosition);
                         }
                     }
                     place++;
@@ -201,7 +201,7 @@ namespace DevExpress.Xpf.Charts
                         }
                         double share = value / total;
                         Rect bar = BarRect(start + place * barLength, barLength, from, from + share);
-                        drawingContext.DrawRectangle(SeriesBrush(Series.IndexOf(series)), null, bar);
+                        DrawBar(drawingContext, series, bar);
                         if (series.LabelsVisibility)
                         {
                             FormattedText text = CreateText(FormatValue(share, true), Brushes.White);
@@ -283,20 +283,67 @@ namespace DevExpress.Xpf.Charts
         }
 
         /// <summary>
-        /// Puts a value just past the end of its bar.
+        /// Fills a bar as the series' model says: Bordered outlines it, Flat pales it, Gradient
+        /// shades it from white, Glass puts a sheen on its first half, Simple just fills it.
         /// </summary>
-        private void DrawBarLabel(DrawingContext drawingContext, string label, Rect bar, bool positive)
+        private void DrawBar(DrawingContext drawingContext, BarSeries2D series, Rect bar)
         {
-            FormattedText text = CreateText(label, Brushes.Black);
+            Brush brush = SeriesBrush(Series.IndexOf(series));
+            Color color = ((SolidColorBrush)brush).Color;
+            switch (series.Model == null ? null : series.Model.ToString())
+            {
+                case "Bordered":
+                    drawingContext.DrawRectangle(brush, new Pen(Brushes.Black, 1), bar);
+                    break;
+                case "Flat":
+                    drawingContext.DrawRectangle(new SolidColorBrush(Color.FromArgb(0x99, color.R, color.G, color.B)), null, bar);
+                    break;
+                case "Gradient":
+                    drawingContext.DrawRectangle(new LinearGradientBrush(Colors.White, color, Rotated ? 0 : 90), null, bar);
+                    break;
+                case "Glass":
+                    drawingContext.DrawRectangle(brush, null, bar);
+                    drawingContext.DrawRectangle(new SolidColorBrush(Color.FromArgb(0x60, 0xFF, 0xFF, 0xFF)), null,
+                        Rotated ? new Rect(bar.X, bar.Y, bar.Width, bar.Height / 2) : new Rect(bar.X, bar.Y, bar.Width / 2, bar.Height));
+                    break;
+                default:
+                    drawingContext.DrawRectangle(brush, null, bar);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Puts a value just past the end of its bar (Outside), just within it (Inside) or in its
+        /// middle (Center).
+        /// </summary>
+        private void DrawBarLabel(DrawingContext drawingContext, string label, Rect bar, bool positive, Bar2DLabelPosition position)
+        {
+            FormattedText text = CreateText(label, position == Bar2DLabelPosition.Outside ? Brushes.Black : Brushes.White);
             Point origin;
             if (!Rotated)
             {
-                double top = positive ? bar.Top - text.Height - 1 : bar.Bottom + 1;
+                double top = bar.Top + (bar.Height - text.Height) / 2;
+                if (position == Bar2DLabelPosition.Outside)
+                {
+                    top = positive ? bar.Top - text.Height - 1 : bar.Bottom + 1;
+                }
+                else if (position == Bar2DLabelPosition.Inside)
+                {
+                    top = positive ? bar.Top + 1 : bar.Bottom - text.Height - 1;
+                }
                 origin = new Point(bar.Left + (bar.Width - text.Width) / 2, top);
             }
             else
             {
-                double left = positive ? bar.Right + 2 : bar.Left - text.Width - 2;
+                double left = bar.Left + (bar.Width - text.Width) / 2;
+                if (position == Bar2DLabelPosition.Outside)
+                {
+                    left = positive ? bar.Right + 2 : bar.Left - text.Width - 2;
+                }
+                else if (position == Bar2DLabelPosition.Inside)
+                {
+                    left = positive ? bar.Right - text.Width - 2 : bar.Left + 2;
+                }
                 origin = new Point(left, bar.Top + (bar.Height - text.Height) / 2);
             }
             drawingContext.DrawText(text, origin);

@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using BelveNex.Triggers.Stock.UI;
@@ -10,13 +12,15 @@ namespace BelveNex.Triggers.Stock.UI.Editors
 {
     /// <summary>
     /// Edits a trigger's settings: one row a setting, with a check box for a flag, a list for an
-    /// enum and a text box for text, numbers and dates.
+    /// enum, a text box for text, numbers and dates, the items joined by commas for a list of
+    /// text, and a grid for a list of items (SNMP credentials, window controls, mail filters).
     /// </summary>
     public class TriggerEditor : UserControl
     {
         private readonly Grid m_Grid = new Grid();
         private readonly Dictionary<string, FrameworkElement> m_Fields = new Dictionary<string, FrameworkElement>();
         private Dictionary<string, Type> m_Types = new Dictionary<string, Type>();
+        private Dictionary<string, Type> m_ItemTypes = new Dictionary<string, Type>();
 
         public TriggerEditor()
         {
@@ -26,7 +30,7 @@ namespace BelveNex.Triggers.Stock.UI.Editors
         }
 
         /// <summary>
-        /// Shows the binder's settings, in name order.
+        /// Shows the binder's settings, in the order of the trigger type's settings.
         /// </summary>
         public void Load(TriggerBinder binder)
         {
@@ -34,16 +38,18 @@ namespace BelveNex.Triggers.Stock.UI.Editors
             m_Grid.RowDefinitions.Clear();
             m_Fields.Clear();
             m_Types = new Dictionary<string, Type>(binder.Types);
+            m_ItemTypes = new Dictionary<string, Type>(binder.ItemTypes);
 
-            foreach (string name in m_Types.Keys.OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
+            foreach (string name in m_Types.Keys)
             {
                 object value;
                 binder.Values.TryGetValue(name, out value);
 
-                FrameworkElement field = CreateField(EditType(m_Types[name]), value);
+                FrameworkElement field = CreateField(name, EditType(m_Types[name]), value);
                 field.Margin = new Thickness(0, 2, 0, 2);
 
-                TextBlock label = new TextBlock { Text = name, Margin = new Thickness(0, 2, 10, 2), VerticalAlignment = VerticalAlignment.Center };
+                // "NextLaunchDate" is labelled "Next Launch Date".
+                TextBlock label = new TextBlock { Text = Regex.Replace(name, "(?<=[a-z])(?=[A-Z])", " "), Margin = new Thickness(0, 2, 10, 2), VerticalAlignment = VerticalAlignment.Center };
 
                 int row = m_Grid.RowDefinitions.Count;
                 m_Grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -60,7 +66,7 @@ namespace BelveNex.Triggers.Stock.UI.Editors
         /// A binder holding the settings as edited. Throws FormatException or OverflowException
         /// naming the setting whose text does not fit its type.
         /// </summary>
-        public TriggerBinder CreateBinder()
+        public virtual TriggerBinder CreateBinder()
         {
             Dictionary<string, object> values = new Dictionary<string, object>();
             foreach (KeyValuePair<string, FrameworkElement> field in m_Fields)
@@ -71,12 +77,16 @@ namespace BelveNex.Triggers.Stock.UI.Editors
             return new TriggerBinder(m_Types, values);
         }
 
-        private static Type EditType(Type type)
+        /// <summary>
+        /// The field that edits the setting, or null when the type has no such setting.
+        /// </summary>
+        protected FrameworkElement GetField(string name)
         {
-            return Nullable.GetUnderlyingType(type) ?? type;
+            FrameworkElement field;
+            return m_Fields.TryGetValue(name, out field) ? field : null;
         }
 
-        private static FrameworkElement CreateField(Type type, object value)
+        protected virtual FrameworkElement CreateField(string name, Type type, object value)
         {
             if (type == typeof(bool))
             {
@@ -88,10 +98,27 @@ namespace BelveNex.Triggers.Stock.UI.Editors
                 return new ComboBox { ItemsSource = Enum.GetValues(type).Cast<object>().Distinct().ToList(), SelectedItem = value };
             }
 
+            Type itemType;
+            if (m_ItemTypes.TryGetValue(name, out itemType))
+            {
+                if (itemType == typeof(string))
+                {
+                    return new TextBox { Text = string.Join(", ", ((IList)value ?? new ArrayList()).Cast<object>()) };
+                }
+
+                // The grid edits a list of the item type, so it can add rows.
+                IList rows = (IList)Activator.CreateInstance(typeof(System.Collections.ObjectModel.ObservableCollection<>).MakeGenericType(itemType));
+                foreach (object item in (IList)value ?? new ArrayList())
+                {
+                    rows.Add(item);
+                }
+                return new DataGrid { ItemsSource = rows, AutoGenerateColumns = true, CanUserAddRows = true, CanUserDeleteRows = true, MinHeight = 80 };
+            }
+
             return new TextBox { Text = Convert.ToString(value, CultureInfo.InvariantCulture) };
         }
 
-        private static object ReadField(string name, Type propertyType, FrameworkElement field)
+        private object ReadField(string name, Type propertyType, FrameworkElement field)
         {
             Type type = EditType(propertyType);
 
@@ -104,10 +131,31 @@ namespace BelveNex.Triggers.Stock.UI.Editors
             ComboBox comboBox = field as ComboBox;
             if (comboBox != null)
             {
+                if (!type.IsEnum)
+                {
+                    return comboBox.Text;
+                }
                 return comboBox.SelectedItem ?? Enum.ToObject(type, 0);
             }
 
+            DataGrid grid = field as DataGrid;
+            if (grid != null)
+            {
+                grid.CommitEdit(DataGridEditingUnit.Row, true);
+                IList list = (IList)Activator.CreateInstance(propertyType);
+                foreach (object item in (IList)grid.ItemsSource)
+                {
+                    list.Add(item);
+                }
+                return list;
+            }
+
             string text = ((TextBox)field).Text;
+            if (m_ItemTypes.ContainsKey(name))
+            {
+                return new ArrayList(text.Split(',').Select(t => t.Trim()).Where(t => t.Length > 0).ToList());
+            }
+
             if (type == typeof(string))
             {
                 return text;
@@ -140,6 +188,11 @@ namespace BelveNex.Triggers.Stock.UI.Editors
             {
                 throw new OverflowException(string.Format("'{0}' is out of range for {1}.", text, name));
             }
+        }
+
+        private static Type EditType(Type type)
+        {
+            return Nullable.GetUnderlyingType(type) ?? type;
         }
     }
 }
