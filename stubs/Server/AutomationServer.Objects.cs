@@ -79,6 +79,7 @@ namespace BelveNex.ServerStandIn
                 TaskConstruct task = (TaskConstruct)Find(taskID);
                 task.AML = aml;
                 task.ModifiedOn = DateTime.UtcNow;
+                TakeSnapshot(taskID);
             }
         }
 
