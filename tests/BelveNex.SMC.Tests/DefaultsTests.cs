@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BelveNex.Constructs.v11;
 using BelveNex.SMC.GUI;
 using Xunit;
@@ -50,6 +52,26 @@ namespace BelveNex.SMC.Tests
             TaskPropertiesConstruct task = (TaskPropertiesConstruct)m_Manager.CurrentConstruct;
             Assert.False(task.PriorityPropertiesSpecified);
             Assert.Equal(9, task.MaxTaskInstances);
+        }
+
+        [Fact]
+        public void ADefaultExclusionIsAddedModifiedAndDeleted()
+        {
+            Assert.True(m_Manager.Connect("localhost"));
+            Assert.True(m_Manager.Login("Administrator", "admin", false));
+            int seeded = m_Manager.GetItemExclusions(string.Empty, string.Empty, ConstructType.Process).Count;
+
+            // As the defaults' exclusions page sends them: under the defaults object, by type.
+            ExclusionPeriod exclusion = new ExclusionPeriod { ConstructID = DefaultsID, SourceType = ConstructType.Process, ScheduleType = ScheduleType.Daily, StartTime = "08:00", EndTime = "17:00" };
+            m_Manager.ModifyItemExclusions(new List<ExclusionPeriod> { exclusion }, ActionType.Create);
+            Assert.Equal("08:00", m_Manager.GetItemExclusions(string.Empty, string.Empty, ConstructType.Process).Single(e => e.ID == exclusion.ID).StartTime);
+
+            exclusion.StartTime = "09:30";
+            m_Manager.ModifyItemExclusions(new List<ExclusionPeriod> { exclusion }, ActionType.Modify);
+            Assert.Equal("09:30", m_Manager.GetItemExclusions(string.Empty, string.Empty, ConstructType.Process).Single(e => e.ID == exclusion.ID).StartTime);
+
+            m_Manager.ModifyItemExclusions(new List<ExclusionPeriod> { exclusion }, ActionType.Delete);
+            Assert.Equal(seeded, m_Manager.GetItemExclusions(string.Empty, string.Empty, ConstructType.Process).Count);
         }
 
         [Fact]
