@@ -40,7 +40,7 @@ namespace BelveNex.SMC.GUI
         #endregion
 
         /// <summary>
-        /// Besides filling in the texts, this sets up the parent window and hooks its Closed event
+        /// Besides filling in the texts, this sets up the parent window and hooks its Closing event
         /// so that closing with no choice counts as Cancel.
         /// </summary>
         public override void BindData()

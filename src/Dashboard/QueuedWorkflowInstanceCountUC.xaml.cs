@@ -277,7 +277,7 @@ namespace BelveNex.SMC.GUI.Dashboard
     /// <summary>
     /// Reads the settings panel controls into Settings and the theme, and shows exactly one view.
     /// The views share one grid cell, so the others are hidden, not collapsed. If no style button
-    /// is checked, as during construction, the circular gauge is used.
+    /// is checked, the circular gauge is used.
     /// </summary>
     private void ApplyNewSettings()
     {

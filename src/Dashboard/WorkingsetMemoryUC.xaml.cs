@@ -330,8 +330,7 @@ namespace BelveNex.SMC.GUI.Dashboard
             }
             else
             {
-                // Neither radio button being checked falls through to circular. This is the case
-                // in the constructor.
+                // Neither radio button being checked falls through to circular.
                 if (this.rdoSemiCircularGauge.IsChecked.HasValue && this.rdoSemiCircularGauge.IsChecked.Value)
                 {
                     this.Settings.CounterControlType = Constructs.CounterControlType.SemiCircularGauge;
