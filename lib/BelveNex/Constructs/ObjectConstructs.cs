@@ -11,7 +11,7 @@ namespace BelveNex.Constructs.v11
         public string ID { get; set; }
         public string Name { get; set; }
         public ConstructType Type { get; set; }
-        public string ParentID { get; set; }
+        public string ParentID { get; set; } = string.Empty;
 
         /// <summary>
         /// What a request carrying this construct asks the server to do with it.

@@ -166,7 +166,7 @@ namespace BelveNex.Constructs.v11
         public SocksType SocksType { get; set; }
         public string ProxyHost { get; set; }
         public int ProxyPort { get; set; }
-        public string ProxyUserID { get; set; }
+        public string ProxyUserID { get; set; } = string.Empty;
         public string ProxyPassword { get; set; }
 
         public bool StagingPropertiesSpecified { get; set; }
@@ -286,7 +286,7 @@ namespace BelveNex.Constructs.v11
         public string Passphrase { get; set; }
         public bool DisableChunkingandPipelining { get; set; }
 
-        public string EmailAddress { get; set; }
+        public string EmailAddress { get; set; } = string.Empty;
         public string DomainName { get; set; }
         public string Url { get; set; }
         public string Protocol { get; set; }
