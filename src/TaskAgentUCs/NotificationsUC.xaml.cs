@@ -84,7 +84,6 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 
                 txtSMTPServer.Text = agent.ConfigurationConstruct.EmailServer.Server;
                 agent.ConfigurationConstruct.EmailServer.Server = string.Empty;
-                txtSMTPPort.Text = agent.ConfigurationConstruct.EmailServer.Port.ToString();
                 txtSMTPUsername.Text = agent.ConfigurationConstruct.EmailServer.UserName;
                 txtSMTPPassword.Password = agent.ConfigurationConstruct.EmailServer.Password;
 
@@ -143,6 +142,10 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
                         cboSMTPSecurity.SelectedIndex = 0;
                         break;
                 }
+
+                // Filled after the security, whose SelectionChanged puts the protocol's usual port in
+                // the box.
+                txtSMTPPort.Text = agent.ConfigurationConstruct.EmailServer.Port.ToString();
             }
 
             //
@@ -456,8 +459,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
         }
 
         /// <summary>
-        /// Index 2 gets 465 and every other index gets 25. Any port typed or loaded earlier is
-        /// replaced whenever the selection changes.
+        /// Index 2 gets 465 and every other index gets 25. Any port typed earlier is replaced
+        /// whenever the selection changes; BindData fills the stored port after the selection.
         /// </summary>
         private void cboSMTPSecurity_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

@@ -68,8 +68,9 @@ namespace BelveNex.ServerStandIn
 
         /// <summary>
         /// Runs the tasks or processes on the agents and on the members of the agent groups, for
-        /// the user: each item on each agent gives one execution event. A connected agent runs
-        /// it; any other fails.
+        /// the user: each item on each agent of its kind (a task on task agents, a process on
+        /// process agents) gives one execution event; agents of the other kind are left out. A
+        /// connected agent runs it; any other fails.
         /// </summary>
         public void RunOnAgents(List<string> itemIDs, List<string> agentIDs, List<string> agentGroupIDs, string userID)
         {
@@ -80,7 +81,8 @@ namespace BelveNex.ServerStandIn
                 DateTime now = DateTime.UtcNow;
                 foreach (AutomationConstruct item in itemIDs.Select(Find).Where(item => item != null))
                 {
-                    foreach (string agentID in targets)
+                    AgentType kind = item is ProcessConstruct ? AgentType.Process : AgentType.Task;
+                    foreach (string agentID in targets.Where(id => Find(id) is AgentConstruct agent && agent.AgentType == kind))
                     {
                         bool connected = m_Seed.Connections.Any(c => c.Type == ConnectionType.AgentClient && SameID(c.AgentID, agentID));
                         m_Seed.ExecutionEvents.Add(new ExecutionEventConstruct

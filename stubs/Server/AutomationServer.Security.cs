@@ -8,14 +8,25 @@ namespace BelveNex.ServerStandIn
     public partial class AutomationServer
     {
         /// <summary>
-        /// Whether the user may do the operation on the object. The rights that count are those
-        /// granted to the user or to a group the user is in, on the object itself or, where it
-        /// has none for them, on the nearest folder above it that has.
+        /// The built-in Administrator: he needs no membership, and every operation is allowed him.
+        /// </summary>
+        private const string AdministratorID = "{6AD627E8-373B-4104-81B7-9670A9D2F430}";
+
+        /// <summary>
+        /// Whether the user may do the operation on the object. The built-in Administrator may do
+        /// every one; for others the rights that count are those granted to the user or to a group
+        /// the user is in, on the object itself or, where it has none for them, on the nearest
+        /// folder above it that has.
         /// </summary>
         public bool IsItemOperationAllowed(string userID, string constructID, ItemPermissionType operation)
         {
             lock (m_Lock)
             {
+                if (SameID(userID, AdministratorID))
+                {
+                    return true;
+                }
+
                 HashSet<string> principals = Principals(userID);
                 string id = constructID;
                 while (!string.IsNullOrEmpty(id))
@@ -35,12 +46,18 @@ namespace BelveNex.ServerStandIn
         }
 
         /// <summary>
-        /// Whether the user, or a group the user is in, holds the server-wide right.
+        /// Whether the user is the built-in Administrator or he, or a group he is in, holds the
+        /// server-wide right.
         /// </summary>
         public bool IsSystemOperationAllowed(string userID, SystemPermissionType operation)
         {
             lock (m_Lock)
             {
+                if (SameID(userID, AdministratorID))
+                {
+                    return true;
+                }
+
                 HashSet<string> principals = Principals(userID);
                 return m_Seed.SystemPermissions.Any(p => principals.Contains(p.GroupID) && Grants(p, operation));
             }

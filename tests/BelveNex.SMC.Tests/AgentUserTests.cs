@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using BelveNex.Constructs.v11;
 using BelveNex.SMC.GUI;
+using BelveNex.SMC.GUI.Constructs;
 using Xunit;
 
 namespace BelveNex.SMC.Tests
@@ -19,11 +20,15 @@ namespace BelveNex.SMC.Tests
         private const string DefaultsID = "{F910794D-0969-409d-9096-BB9A5BF3D5FE}";
         private const string Build01ID = "{5F607182-0005-4E9F-8A3B-4C5D6E7F8A01}";
         private const string Web01ID = "{5F607182-0005-4E9F-8A3B-4C5D6E7F8A02}";
+        private const string Proc01ID = "{5F607182-0005-4E9F-8A3B-4C5D6E7F8A03}";
         private const string ServersGroupID = "{60718293-0006-4FA0-9B4C-5D6E7F8A9B01}";
+        private const string AdministratorsGroupID = "{8293A4B5-0008-41C2-9D6E-7F8A9B0C1D01}";
         private const string OperatorsGroupID = "{8293A4B5-0008-41C2-9D6E-7F8A9B0C1D02}";
+        private const string JohnSmithID = "{718293A4-0007-40B1-8C5D-6E7F8A9B0C01}";
         private const string MaryLeeID = "{718293A4-0007-40B1-8C5D-6E7F8A9B0C02}";
         private const string UsersRootID = "{CF0A8EFD-08A7-47b1-9A2A-335B743D284A}";
         private const string BackupTaskID = "{2C3D4E5F-0002-4B6C-9D0E-1F2A3B4C5D01}";
+        private const string RotateLogsProcessID = "{4E5F6071-0004-4D8E-9F2A-3B4C5D6E7F01}";
         private const string NightlyWorkflowID = "{1B2C3D4E-0001-4A5B-8C9D-0E1F2A3B4C01}";
 
         private readonly string m_PrefsFolder = Path.Combine(Path.GetTempPath(), "smc-tests-" + Guid.NewGuid().ToString("N"));
@@ -79,6 +84,7 @@ namespace BelveNex.SMC.Tests
             m_Manager.CurrentConstructInfo = Info(Build01ID);
             AgentPropertiesConstruct agent = FetchAgentProperties(null);
             Assert.False(agent.ProxyPropertiesSpecified);
+            Assert.Equal(string.Empty, agent.ProxyUserID);
 
             // Override, then Apply: the agent's first own properties get an ID and name the agent.
             agent.ProxyPropertiesSpecified = true;
@@ -175,6 +181,17 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void AUserSavedOnTheEditPageKeepsTheNameTheDetailsPageGaveHim()
+        {
+            m_Manager.CurrentConstructInfo = Info(JohnSmithID);
+            m_Manager.FetchConstruct(m_Manager.CurrentConstructInfo);
+            m_Manager.SaveModifiedUsersInfo(ActionType.Modify, (UserConstruct)m_Manager.CurrentConstruct);
+
+            Assert.Equal("John Smith", m_Manager.Users.Single(u => u.ID == JohnSmithID).Name);
+            Assert.Equal("John Smith", Info(JohnSmithID).Name);
+        }
+
+        [Fact]
         public void AUserCannotBeAddedUnderANameTakenAlready()
         {
             Assert.Throws<ArgumentException>(() => AddUser("JSMITH", "Other#1"));
@@ -195,6 +212,32 @@ namespace BelveNex.SMC.Tests
             Assert.Contains(MaryLeeID, m_Manager.FetchUserGroups().Single(g => g.ID == OperatorsGroupID).UserIDs);
             List<AutomationObjectInfoConstruct> groups = (List<AutomationObjectInfoConstruct>)m_Manager.GetUserReport(MaryLeeID)[2];
             Assert.Contains(groups, g => g.ID == OperatorsGroupID);
+        }
+
+        [Fact]
+        public void TheAdministratorsGroupSavedWithoutTheBuiltInAdministratorLeavesHimEveryRight()
+        {
+            // ModifyUserGroupsUC never lists him, so Apply with no change saves the group without him.
+            m_Manager.CurrentConstructInfo = Info(AdministratorsGroupID);
+            Assert.True(m_Manager.SyncUserGroup());
+            ((UserGroupConstruct)m_Manager.CurrentConstruct).UserIDs.Clear();
+            Apply();
+
+            Assert.True(m_Manager.ValidateItemOperation(BackupTaskID, ItemPermissionType.Modify));
+            Assert.True(m_Manager.ValidateSystemOperation(SystemPermissionType.AdministrateSecurity));
+        }
+
+        [Fact]
+        public void AProcessRunsOnProcessAgentsOnlyAndTheSeedConnectsOne()
+        {
+            Assert.Contains(m_Manager.ConnectedAgents, c => c.AgentID == Proc01ID);
+            m_Manager.FetchNewExecutionEvents();
+
+            // The Servers group's task agents are left out: PROC01 alone runs it.
+            m_Manager.RunProcessesOnAgents(new List<string> { RotateLogsProcessID }, new List<string> { Proc01ID }, new List<string> { ServersGroupID });
+            ExecutionEventItemGUIConstruct run = Assert.Single(m_Manager.FetchNewExecutionEvents());
+            Assert.Equal(ConstructType.Process, run.Type);
+            Assert.Equal(WorkFlowItemExecutionStatus.Success, run.Status);
         }
 
         [Fact]

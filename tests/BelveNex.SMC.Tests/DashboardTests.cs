@@ -107,8 +107,8 @@ namespace BelveNex.SMC.Tests
                     Assert.InRange(sample.PrivateMemory, process.PrivateMemorySize64 / 2, process.PrivateMemorySize64 * 2);
                     Assert.InRange(sample.HandleCount, 1, process.HandleCount * 2);
                     Assert.InRange(sample.ProcessorPercentage, 0, 100);
-                    // The seed: one agent connected, one workflow run, finished.
-                    Assert.Equal(1, sample.ConnectedAgentsCount);
+                    // The seed: two agents connected, one workflow run, finished.
+                    Assert.Equal(2, sample.ConnectedAgentsCount);
                     Assert.Equal(1, sample.LifetimeWorkflowInstanceCount);
                     Assert.Equal(1, sample.PeakWorkflowInstanceCount);
                     Assert.Equal(0, sample.WorkflowInstanceCount);
