@@ -52,8 +52,11 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 					if (Exclusion.Day != string.Empty)
 					{
 						cboDoNotTrigger.SelectedIndex = 1;
-						DateTime ExDate = StringManager.ConvertStringToDateTime(Exclusion.Day);
-						dateExcludeDay.SelectedDate = ExDate;
+						// A day that is no date is an expression: its box is ticked and it is shown.
+						DateTime? ExDate = Utility.GetExclusionDay(Exclusion.Day);
+						chkExcludeDayExpression.IsChecked = !ExDate.HasValue;
+						if (ExDate.HasValue) dateExcludeDay.SelectedDate = ExDate;
+						else txtExcludeDay.Text = Exclusion.Day;
 					}
 					else
 					{
@@ -190,23 +193,29 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			}
 
 			// An empty StartTime means the start of the day and an empty EndTime means 23:59:59.
-			// These are the same defaults that UnbindData leaves unsaved.
-			if (!string.IsNullOrEmpty(Exclusion.StartTime))
+			// These are the same defaults that UnbindData leaves unsaved. A time that is no time is
+			// an expression: its box is ticked and it is shown, and the editor keeps the default.
+			TimeSpan time;
+			if (TimeSpan.TryParse(Exclusion.StartTime, out time))
 			{
-				timeFrom.Value = DateTime.Today + TimeSpan.Parse(Exclusion.StartTime);
+				timeFrom.Value = DateTime.Today + time;
 			}
 			else
 			{
 				timeFrom.Value = DateTime.Today;
+				chkFromExpression.IsChecked = !string.IsNullOrEmpty(Exclusion.StartTime);
+				if (chkFromExpression.IsChecked.Value) txtFromExpression.Text = Exclusion.StartTime;
 			}
 
-			if (!string.IsNullOrEmpty(Exclusion.EndTime))
+			if (TimeSpan.TryParse(Exclusion.EndTime, out time))
 			{
-				timeTo.Value = DateTime.Today + TimeSpan.Parse(Exclusion.EndTime);
+				timeTo.Value = DateTime.Today + time;
 			}
 			else
 			{
 				timeTo.Value = DateTime.Today + new TimeSpan(23, 59, 59);
+				chkToExpression.IsChecked = !string.IsNullOrEmpty(Exclusion.EndTime);
+				if (chkToExpression.IsChecked.Value) txtToExpression.Text = Exclusion.EndTime;
 			}
 			
 		
@@ -228,10 +237,11 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			{
 				//Only set start and end times if they are different from the default
 				if (timeFrom.Value.Value.TimeOfDay != new TimeSpan(0, 0, 0)
-					|| timeTo.Value.Value.TimeOfDay != new TimeSpan(23, 59, 59))
+					|| timeTo.Value.Value.TimeOfDay != new TimeSpan(23, 59, 59)
+					|| chkFromExpression.IsChecked.Value || chkToExpression.IsChecked.Value)
 				{
-					Exclusion.StartTime = StringManager.ConvertTimeToString(timeFrom.Value.Value);
-					Exclusion.EndTime = StringManager.ConvertTimeToString(timeTo.Value.Value);
+					Exclusion.StartTime = GetTimeString(chkFromExpression, txtFromExpression, timeFrom.Value.Value);
+					Exclusion.EndTime = GetTimeString(chkToExpression, txtToExpression, timeTo.Value.Value);
 				}
 			}
 
@@ -241,6 +251,12 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			{
 				case 1:
 					Exclusion.ScheduleType = ScheduleType.Specific;
+					// A ticked "Use expression" saves the expression as typed.
+					if (chkExcludeDayExpression.IsChecked.Value)
+					{
+						Exclusion.Day = txtExcludeDay.Text.Trim();
+						break;
+					}
                     // This relies on ValidateData having confirmed that a date is selected.
                     DateTime dt = dateExcludeDay.SelectedDate.Value;
                     string dtString = StringManager.ConvertDateTimeToString(dt);
@@ -372,8 +388,8 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 					// above, both times are always written here, even for a full day.
 					Exclusion.ScheduleType = ScheduleType.Specific;
 
-					Exclusion.StartTime = StringManager.ConvertTimeToString(timeFrom.Value.Value);
-					Exclusion.EndTime = StringManager.ConvertTimeToString(timeTo.Value.Value);
+					Exclusion.StartTime = GetTimeString(chkFromExpression, txtFromExpression, timeFrom.Value.Value);
+					Exclusion.EndTime = GetTimeString(chkToExpression, txtToExpression, timeTo.Value.Value);
 					break;
 
 				case 5:
@@ -395,7 +411,8 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			switch (cboDoNotTrigger.SelectedIndex)
 			{
 				case 1:
-					if (dateExcludeDay.SelectedDate == null)
+					// A ticked "Use expression" needs the expression, otherwise a date.
+					if (chkExcludeDayExpression.IsChecked.Value ? txtExcludeDay.Text.Trim().Length == 0 : dateExcludeDay.SelectedDate == null)
 					{
 					    MessageBox.Show(
 					        R.TriggersScheduleWatcherExcludeDetailValidationNoDates, R.TriggersScheduleWatcherExcludeDetailTitle,
@@ -455,8 +472,8 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			}
 
 			// From must not be later than To, and equal times pass. A range that crosses midnight,
-			// such as 22:00 to 02:00, is rejected.
-			if (pnlTimeRange.IsEnabled)
+			// such as 22:00 to 02:00, is rejected. An expression is not compared.
+			if (pnlTimeRange.IsEnabled && !chkFromExpression.IsChecked.Value && !chkToExpression.IsChecked.Value)
 			{
 				if (timeFrom.Value.Value.TimeOfDay > timeTo.Value.Value.TimeOfDay)
 				{
@@ -468,6 +485,15 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 			}
 
 			return true;
+		}
+
+		/// <summary>
+		/// A From or To time as it is saved: the expression when its box is ticked, otherwise the
+		/// editor's time.
+		/// </summary>
+		private static string GetTimeString(CheckBox chkExpression, TextBox txtExpression, DateTime time)
+		{
+			return chkExpression.IsChecked.Value ? txtExpression.Text.Trim() : StringManager.ConvertTimeToString(time);
 		}
 
 		private void PopulateHolidayCountries()

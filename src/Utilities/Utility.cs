@@ -99,9 +99,13 @@ namespace BelveNex.SMC.GUI.Utilities
             switch (exclusion.ScheduleType)
             {
                 case ScheduleType.Specific:
-                    // A Specific period with no day is a time range on every day.
+                    // A Specific period with no day is a time range on every day; a day that is
+                    // no date is an expression, shown as it is.
                     if (!string.IsNullOrEmpty(exclusion.Day))
-                        text = string.Format("On {0}", StringManager.ConvertStringToDateTime(exclusion.Day).ToString("d", CultureInfo.CurrentCulture));
+                    {
+                        DateTime? day = GetExclusionDay(exclusion.Day);
+                        text = string.Format("On {0}", day.HasValue ? day.Value.ToString("d", CultureInfo.CurrentCulture) : exclusion.Day);
+                    }
                     else
                         text = "Every day";
                     break;
@@ -129,6 +133,22 @@ namespace BelveNex.SMC.GUI.Utilities
             }
 
             return text;
+        }
+
+        /// <summary>
+        /// The date of an exclusion's Day, or null when the Day is an expression (text that is no
+        /// date as StringManager writes one).
+        /// </summary>
+        public static DateTime? GetExclusionDay(string day)
+        {
+            try
+            {
+                return StringManager.ConvertStringToDateTime(day);
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
 
         private static string GetMonthlyDay(ExclusionPeriod exclusion)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using BelveNex.Constructs.v11;
 using BelveNex.SMC.GUI;
+using BelveNex.SMC.GUI.Utilities;
 using Xunit;
 
 namespace BelveNex.SMC.Tests
@@ -96,6 +97,17 @@ namespace BelveNex.SMC.Tests
             Assert.Equal(GlobalTaskExclusionID, Assert.Single(m_Manager.GetItemExclusions(null, BackupTaskID, ConstructType.Task)).ID);
             Assert.Empty(m_Manager.GetItemExclusions(null, CleanTaskID, ConstructType.Workflow));
             Assert.Equal(GlobalTaskExclusionID, Assert.Single(m_Manager.GetItemExclusions(string.Empty, string.Empty, ConstructType.Task)).ID);
+        }
+
+        [Fact]
+        public void AnExclusionOnExpressionsIsKeptAndListedAsTyped()
+        {
+            ExclusionPeriod period = new ExclusionPeriod { ConstructID = CleanTaskID, SourceType = ConstructType.Task, ScheduleType = ScheduleType.Specific,
+                Day = "%DateSerial(2024,12,24)%", StartTime = "%TimeSerial(12,0,0)%", EndTime = "%TimeSerial(18,0,0)%" };
+            m_Manager.ModifyItemExclusions(new List<ExclusionPeriod> { period }, ActionType.Add);
+
+            ExclusionPeriod listed = m_Manager.GetItemExclusions(null, CleanTaskID, ConstructType.Task).Single(e => e.ID == period.ID);
+            Assert.Equal("On %DateSerial(2024,12,24)% from %TimeSerial(12,0,0)% to %TimeSerial(18,0,0)%", Utility.GenerateDescriptionExcludeScheduleText(listed));
         }
 
         [Fact]
@@ -242,6 +254,22 @@ namespace BelveNex.SMC.Tests
             Assert.Equal(ImportConflictType.RecycleBinID, asked.ConflictType);
             Assert.Equal(2, m_Manager.TreeContents.Count(c => c.Name == "Clean temp folder" && c.ParentID == TasksRootID));
             Assert.Empty(RecycleBin(ConstructType.Task));
+        }
+
+        [Fact]
+        public void AfterCancelOnAConflictNoFurtherEntryOfTheRestoreIsRestored()
+        {
+            string revision = Revisions(CleanTaskID).Single().ID;
+            m_Manager.RemoveConstructs(new List<AutomationConstruct> { Info(CleanTaskID), Info(BackupTaskID) });
+            // Its revision brings the clean-up task back, so its entry collides; the backup's does not.
+            AwaitFinished(() => m_Manager.RestoreSnapshot(Snapshot(revision)));
+            List<SnapshotInfoConstruct> entries = RecycleBin(ConstructType.Task).OrderBy(e => e.ConstructID != CleanTaskID).ToList();
+
+            m_Manager.RestoreConflictResolver = conflict => Tuple.Create(ConflictResolutionType.Cancel, false);
+            entries.ForEach(entry => AwaitFinished(() => m_Manager.RestoreSnapshot(entry)));
+
+            Assert.Equal(2, RecycleBin(ConstructType.Task).Count);
+            Assert.DoesNotContain(m_Manager.TreeContents, c => c.ID == BackupTaskID);
         }
 
         [Fact]

@@ -113,6 +113,17 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void AWorkflowAndATaskThatInheritReadAPriorityAndASpeedTheirPagesOffer()
+        {
+            // The workflow's Priority page offers Always, Total and PerWorkflow; the task's
+            // Execution page's slider runs from 0 to 10.
+            m_Manager.FetchConstructProperties(ConstructType.Workflow, DefaultsID, WorkflowID, string.Empty, string.Empty, null);
+            CountLimitationType concurrency = ((WorkflowPropertiesConstruct)m_Manager.CurrentConstruct).ConcurrencyType;
+            Assert.Contains(concurrency, new[] { CountLimitationType.Always, CountLimitationType.Total, CountLimitationType.PerWorkflow });
+            Assert.InRange(FetchTask(CleanTaskID, null).TaskExecutionSpeed, 0, 10);
+        }
+
+        [Fact]
         public void AWorkflowItemInheritsTheTimeoutSavedUnderItsWorkflow()
         {
             // The workflow's own list opens the item pages with the workflow as both IDs.
