@@ -278,6 +278,17 @@ namespace BelveNex.SMC.GUI.PropertyUCs
             RaiseDiscovery(false);
 		}
 
+		/// <summary>
+		/// The mail server tells its bindings nothing when its fields are set in code, so the
+		/// control is bound to it again to show them.
+		/// </summary>
+		public void RefreshBindings()
+		{
+			EmailServerConstruct emailServer = EmailServer;
+			EmailServer = null;
+			EmailServer = emailServer;
+		}
+
 		#endregion -- Public Accessors --
 
         #region -- Events --
@@ -313,6 +324,7 @@ namespace BelveNex.SMC.GUI.PropertyUCs
                     EmailServer.Server = split[1];
                 }
                 EmailServer.DomainName = result.DomainName;
+                RefreshBindings();
 
 				return;
 			}

@@ -30,8 +30,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (m_ConstantsEditPanel == null)
             {
                 m_ConstantsEditPanel = new ConstantsEditUC { OperationManager = m_OperationManager };
-                // The edit page saves the server's constants; this list is read again after it.
+                // The edit page saves the server's constants, or its Cancel leaves its edits in
+                // this list's view models; the list is read again after either.
                 m_ConstantsEditPanel.UpdateClicked += BindData;
+                m_ConstantsEditPanel.CancelClicked += BindData;
             }
 
             m_ConstantsEditPanel.DataContext = constantViewModel;

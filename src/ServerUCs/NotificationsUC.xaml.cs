@@ -367,6 +367,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 			if (parentConstruct.ConfigurationConstruct.EmailServer.EmailProtocol == SendEmailProtocol.SMTP)
 			{
 				parentConstruct.ConfigurationConstruct.EmailServer.EmailProtocol = SendEmailProtocol.Exchange;
+				exchangeUserControl.RefreshBindings();
 			}
 		}
 

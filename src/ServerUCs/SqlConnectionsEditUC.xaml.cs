@@ -88,7 +88,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
 		#region Overrides from PropertyDetailUCBase
 
 		/// <summary>
-		/// In data-link mode, ClearTextValue keeps the value produced by the build dialog. Flags
+		/// In data-link mode, ClearTextValue keeps the value produced by the build dialog; in
+		/// manual mode it keeps its value while the box still shows the mask. Flags
 		/// are set before SyncConstantConstruct, since the synced ConstantConstruct is what gets
 		/// stored.
 		/// </summary>
@@ -99,7 +100,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 
 			currentConstruct.IsHidden = rdoDataLink.IsChecked.Value;
 
-			if (rdoManual.IsChecked.Value)
+			if (rdoManual.IsChecked.Value && txtValue.Text != MASKED_STRING)
 			{
 				currentConstruct.ClearTextValue = txtValue.Text;
 			}
@@ -188,6 +189,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
 			ConstantViewModel vm = this.DataContext as ConstantViewModel;
 			vm.IsEncrypted = false;
 			vm.IsHidden = true;
+			// The page shows the same, as UnbindData reads the mode back from it.
+			rdoDataLink.IsChecked = true;
+			chkPlainText.IsChecked = true;
+			txtValue.Clear();
 
 			connectionString = vm.ClearTextValue;
             try

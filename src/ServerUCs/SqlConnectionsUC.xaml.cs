@@ -121,8 +121,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (m_SqlConnectionsEditPanel == null)
             {
                 m_SqlConnectionsEditPanel = new SqlConnectionsEditUC() { OperationManager = m_OperationManager };
-                // The edit page saves the server's SQL connections; this list is read again after it.
+                // The edit page saves the server's SQL connections, or its Cancel leaves its edits
+                // in this list's view models; the list is read again after either.
                 m_SqlConnectionsEditPanel.UpdateClicked += BindData;
+                m_SqlConnectionsEditPanel.CancelClicked += BindData;
             }
 
             m_SqlConnectionsEditPanel.DataContext = constantViewModel;

@@ -338,14 +338,14 @@ namespace BelveNex.ServerStandIn
         #region Data store
 
         /// <summary>
-        /// Whether the server reaches the store the connection string names: the XML store always;
-        /// the embedded database when its file or its folder exists; a database server when its
-        /// host answers on the database's port (the one the string gives, else 1433 for SQL
-        /// Server and OLE DB, 1521 for Oracle).
+        /// Whether the server reaches the store the connection string names: the XML store and the
+        /// embedded database always (the server makes them itself); a file when it or its folder
+        /// exists; a database server when its host answers on the database's port (the one the
+        /// string gives, else 1433 for SQL Server and OLE DB, 1521 for Oracle).
         /// </summary>
         public bool TestDataStore(DataStoreType type, string connectionString)
         {
-            if (type == DataStoreType.Xml)
+            if (type == DataStoreType.Xml || type == DataStoreType.VistaDB)
             {
                 return true;
             }
@@ -366,7 +366,7 @@ namespace BelveNex.ServerStandIn
                 return false;
             }
 
-            if (type == DataStoreType.VistaDB || Path.IsPathFullyQualified(source))
+            if (Path.IsPathFullyQualified(source))
             {
                 return File.Exists(source) || Directory.Exists(Path.GetDirectoryName(source));
             }

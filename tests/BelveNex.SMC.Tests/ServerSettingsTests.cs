@@ -225,6 +225,17 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void ChoosingTheEmbeddedDatabaseSwitchesTheStore()
+        {
+            // What DataStoreUC's ValidateData sends for the embedded database: the server makes
+            // it, as it makes its XML store.
+            LogIn();
+            string connectionString = string.Format("Data Source={0}\\BPA Local Database.vdb3", InfoManager.ServerDatabaseFolder);
+            Assert.True(m_Manager.ChangeDataStore(connectionString, DataStoreType.VistaDB, string.Empty, DataStoreType.Xml));
+            Assert.Equal(DataStoreType.VistaDB, FetchServer().DataStore);
+        }
+
+        [Fact]
         public void ClearingALogTableEmptiesThatTableOnly()
         {
             // The seed has one workflow run, one step of it and one run outside any workflow.

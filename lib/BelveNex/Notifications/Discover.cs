@@ -26,8 +26,8 @@ namespace BelveNex.Notifications.Exchange
         /// <summary>
         /// Asks the autodiscover service of the mailbox's domain (https://domain/ and then
         /// https://autodiscover.domain/, autodiscover/autodiscover.xml) for the mailbox's
-        /// settings, logging in with the construct's user name, password and domain name (no
-        /// domain when DomainName is empty). On success it fills Url with the EWS address,
+        /// settings, logging in with the construct's user name (the address when it has none),
+        /// password and domain name (no domain when DomainName is empty). On success it fills Url with the EWS address,
         /// Protocol with its transport, Version with the EWS version to request, and keeps the
         /// DomainName that worked. When no service answers with an EWS address, Url is left
         /// empty.
@@ -65,9 +65,10 @@ namespace BelveNex.Notifications.Exchange
         private static HttpClient CreateClient(EmailServerConstruct emailServer)
         {
             HttpClientHandler handler = new HttpClientHandler();
+            string userName = string.IsNullOrEmpty(emailServer.UserName) ? emailServer.EmailAddress : emailServer.UserName;
             handler.Credentials = string.IsNullOrEmpty(emailServer.DomainName)
-                ? new NetworkCredential(emailServer.UserName, emailServer.Password)
-                : new NetworkCredential(emailServer.UserName, emailServer.Password, emailServer.DomainName);
+                ? new NetworkCredential(userName, emailServer.Password)
+                : new NetworkCredential(userName, emailServer.Password, emailServer.DomainName);
             if (emailServer.IgnoreServerCertificate)
             {
                 handler.ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator;
