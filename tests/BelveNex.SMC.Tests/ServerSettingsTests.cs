@@ -4,9 +4,15 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using BelveNex.Constructs.v11;
+using BelveNex.Notifications.Exchange;
 using BelveNex.SMC.GUI;
 using BelveNex.SMC.GUI.Utilities;
 using BelveNex.Utilities.v11;
@@ -233,6 +239,72 @@ namespace BelveNex.SMC.Tests
             string connectionString = string.Format("Data Source={0}\\BPA Local Database.vdb3", InfoManager.ServerDatabaseFolder);
             Assert.True(m_Manager.ChangeDataStore(connectionString, DataStoreType.VistaDB, string.Empty, DataStoreType.Xml));
             Assert.Equal(DataStoreType.VistaDB, FetchServer().DataStore);
+        }
+
+        /// <summary>
+        /// An autodiscover service on this machine: it asks for Basic credentials, keeps the user
+        /// name it is given and answers with its EWS address.
+        /// </summary>
+        private static string ServeAutodiscover(TcpListener listener, X509Certificate2 certificate, List<string> logins)
+        {
+            const string answer = "<Autodiscover xmlns=\"http://schemas.microsoft.com/exchange/autodiscover/responseschema/2006\">" +
+                "<Response xmlns=\"http://schemas.microsoft.com/exchange/autodiscover/outlook/responseschema/2006a\"><Account><Action>settings</Action>" +
+                "<Protocol><Type>EXCH</Type><EwsUrl>https://mail.example.com/EWS/Exchange.asmx</EwsUrl></Protocol></Account></Response></Autodiscover>";
+            while (true)
+            {
+                using (SslStream stream = new SslStream(listener.AcceptTcpClient().GetStream()))
+                {
+                    stream.AuthenticateAsServer(certificate);
+                    string request = string.Empty;
+                    byte[] buffer = new byte[4096];
+                    int read;
+                    while (!request.Contains("</Autodiscover>") && (read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        request += Encoding.UTF8.GetString(buffer, 0, read);
+                    }
+                    string authorization = request.Split("\r\n").FirstOrDefault(h => h.StartsWith("Authorization: Basic "));
+                    string reply = "HTTP/1.1 401 Unauthorized\r\nWWW-Authenticate: Basic realm=\"mail\"\r\nConnection: close\r\nContent-Length: 0\r\n\r\n";
+                    if (authorization != null)
+                    {
+                        logins.Add(Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(21))));
+                        reply = "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nConnection: close\r\nContent-Length: " + Encoding.UTF8.GetByteCount(answer) + "\r\n\r\n" + answer;
+                    }
+                    stream.Write(Encoding.UTF8.GetBytes(reply));
+                    if (authorization != null)
+                    {
+                        return request;
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void ExchangeDiscoveryLogsInWithTheAddressWhenNoUserIsSetAndFindsTheServer()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string address = "jane@localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            List<string> logins = new List<string>();
+            using (RSA key = RSA.Create(2048))
+            using (X509Certificate2 certificate = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)))
+            {
+                Task<string> service = Task.Run(() => ServeAutodiscover(listener, certificate, logins));
+                // What ExchangeUserControl's AutoDiscover hands the worker: no Exchange field sets the user name.
+                EmailServerConstruct discovery = new EmailServerConstruct { EmailAddress = address, Password = "pw", DomainName = string.Empty, IgnoreServerCertificate = true };
+                try
+                {
+                    Discover.AutoDiscoverEWSUrl(discovery);
+                }
+                finally
+                {
+                    listener.Stop();
+                }
+
+                Assert.Contains("<EMailAddress>" + address + "</EMailAddress>", service.Result);
+                Assert.Equal(new[] { address + ":pw" }, logins);
+                Assert.Equal("https://mail.example.com/EWS/Exchange.asmx", discovery.Url);
+                Assert.Equal("https", discovery.Protocol);
+            }
         }
 
         [Fact]
