@@ -27,10 +27,10 @@ namespace BelveNex.Notifications.Exchange
         /// Asks the autodiscover service of the mailbox's domain (https://domain/ and then
         /// https://autodiscover.domain/, autodiscover/autodiscover.xml) for the mailbox's
         /// settings, logging in with the construct's user name (the address when it has none),
-        /// password and domain name (no domain when DomainName is empty). On success it fills Url with the EWS address,
-        /// Protocol with its transport, Version with the EWS version to request, and keeps the
-        /// DomainName that worked. When no service answers with an EWS address, Url is left
-        /// empty.
+        /// password and domain name (no domain when DomainName is empty). On success it fills Url
+        /// with the EWS address, Protocol with its transport, Version with the EWS version to
+        /// request, and keeps the DomainName that worked. When no service answers with an EWS
+        /// address, Url is left empty.
         /// </summary>
         public static void AutoDiscoverEWSUrl(EmailServerConstruct emailServer)
         {
