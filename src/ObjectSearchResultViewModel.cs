@@ -10,6 +10,14 @@ namespace BelveNex.SMC.GUI
         public ObservableCollection<SearchResultViewModel> Matches { get; set; }
         public AutomationObjectInfoConstruct ObjectInfo { get; set; }
 
+        /// <summary>
+        /// The object's type as the console names it.
+        /// </summary>
+        public string TypeName
+        {
+            get { return BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(ObjectInfo.Type); }
+        }
+
         private bool m_ShowDetails = false;
         /// <summary>
         /// Raises a change notification on every set, even when the value is unchanged, so bound

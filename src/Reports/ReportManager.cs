@@ -1590,7 +1590,7 @@ namespace BelveNex.SMC.GUI.Reports
                             }
                             else
                             {
-                                triggerType = m_RepositoryContent[i].AutomationObjectType.ToString();
+                                triggerType = BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(m_RepositoryContent[i].AutomationObjectType);
                             }
                             break;
                         }
@@ -1705,7 +1705,7 @@ namespace BelveNex.SMC.GUI.Reports
                             // The workflow ID must have an entry in m_RepositoryItemsPath; the
                             // indexer throws KeyNotFoundException otherwise.
                             TabularWorkflowTriggerConstruct tabularWorkflowTriggerConstruct = new TabularWorkflowTriggerConstruct(workFlowConstruct.ID,
-                                workFlowConstruct.Name, m_RepositoryItemsPath[workFlowConstruct.ID], trigger.ConstructID, m_ConditionsName[trigger.ConstructID], trigger.TriggerType.ToString());
+                                workFlowConstruct.Name, m_RepositoryItemsPath[workFlowConstruct.ID], trigger.ConstructID, m_ConditionsName[trigger.ConstructID], BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(trigger.TriggerType));
                             tableContent.Add(tabularWorkflowTriggerConstruct);
                         }
                     }

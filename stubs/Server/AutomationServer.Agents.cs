@@ -54,6 +54,7 @@ namespace BelveNex.ServerStandIn
                     saved.CreatedBy = byUserID;
                     saved.CreatedOn = saved.ModifiedOn;
                     m_Objects.Add(saved);
+                    RecordAuditEvent(saved, "saved");
                     return;
                 }
 
@@ -63,6 +64,7 @@ namespace BelveNex.ServerStandIn
                     throw new ArgumentException("There is no user " + saved.ID + ".");
                 }
                 m_Objects[index] = saved;
+                RecordAuditEvent(saved, "saved");
             }
         }
 

@@ -80,6 +80,7 @@ namespace BelveNex.ServerStandIn
                 task.AML = aml;
                 task.ModifiedOn = DateTime.UtcNow;
                 TakeSnapshot(taskID);
+                RecordAuditEvent(task, "saved");
             }
         }
 

@@ -2,7 +2,8 @@
 // reports build their trees from, the execution and audit events a where clause selects (read as
 // the console's ReportManager writes it, by System.Data's DataTable.Select: #date# literals,
 // AND/OR, quoted strings), and the schedule forecast. Executions recorded by runs are in the same
-// ExecutionEvents list, so the reports show them too.
+// ExecutionEvents list, so the reports show them too; so are the audit events recorded for
+// log-ins and changes. The seed's events are placed relative to when the server loads.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -26,14 +27,15 @@ namespace BelveNex.ServerStandIn
         };
 
         /// <summary>
-        /// Every repository object but the ReportRootIDs, conditions reported as
+        /// Every repository object but the ReportRootIDs and the workflows' items (the reports
+        /// need none: runs are recorded against the task or process), conditions reported as
         /// ConstructType.Condition (the type the reports list them by).
         /// </summary>
         public List<AutomationObjectInfoConstruct> GetReportRepositoryContents()
         {
             lock (m_Lock)
             {
-                List<AutomationObjectInfoConstruct> contents = m_Objects.Where(o => !ReportRootIDs.Any(id => SameID(id, o.ID))).Select(ToInfo).ToList();
+                List<AutomationObjectInfoConstruct> contents = m_Objects.Where(o => !(o is WorkflowItemConstruct) && !ReportRootIDs.Any(id => SameID(id, o.ID))).Select(ToInfo).ToList();
                 contents.Where(info => info.Type == ConstructType.Trigger).ToList().ForEach(info => info.Type = ConstructType.Condition);
                 return contents;
             }
@@ -77,6 +79,54 @@ namespace BelveNex.ServerStandIn
                     .Select(Copy)
                     .ToList();
             }
+        }
+
+        /// <summary>
+        /// Moves the seed's events to when the server loads, their spacing kept: the latest a few
+        /// minutes before, so the reports' recent periods and the dashboard's show them.
+        /// </summary>
+        private void PlaceSeedEvents()
+        {
+            List<DateTime> times = m_Seed.ExecutionEvents.SelectMany(e => new[] { e.StartDateTime, e.EndDateTime }).Concat(m_Seed.GeneralEvents.Select(e => e.EventDateTime)).ToList();
+            if (times.Count == 0)
+            {
+                return;
+            }
+
+            TimeSpan shift = DateTime.UtcNow.AddMinutes(-5) - times.Max();
+            foreach (ExecutionEventConstruct run in m_Seed.ExecutionEvents)
+            {
+                run.StartDateTime += shift;
+                run.EndDateTime += shift;
+            }
+            m_Seed.GeneralEvents.ForEach(e => e.EventDateTime += shift);
+        }
+
+        /// <summary>
+        /// Records an audit event of the session's user on the object: "Nightly backup saved.".
+        /// </summary>
+        private void RecordAuditEvent(ObjectConstruct construct, string action)
+        {
+            RecordAuditEvent(construct.ID, construct.Type, m_SessionUserID, string.Format("{0} {1}.", construct.Name, action), StatusType.Success);
+        }
+
+        /// <summary>
+        /// Records an audit event, as the server does for each log-in and each change the console
+        /// asks of it; a failure is a warning.
+        /// </summary>
+        private void RecordAuditEvent(string constructID, ConstructType type, string userID, string text, StatusType status)
+        {
+            m_Seed.GeneralEvents.Add(new GeneralEventConstruct
+            {
+                ID = NewID(),
+                Type = type,
+                PrimaryConstructID = constructID,
+                UserID = userID,
+                EventDateTime = DateTime.UtcNow,
+                EventText = text,
+                EventType = status == StatusType.Success ? EventType.Information : EventType.Warning,
+                StatusType = status
+            });
         }
 
         /// <summary>

@@ -36,7 +36,8 @@ namespace BelveNex.ServerStandIn
         private readonly List<StoredSnapshot> m_RecycleBin = new List<StoredSnapshot>();
 
         /// <summary>
-        /// The user logged in on this connection: revisions and removals are recorded as theirs.
+        /// The user logged in on this connection: revisions, removals and audit events are
+        /// recorded as theirs.
         /// </summary>
         private string m_SessionUserID;
 
@@ -108,6 +109,7 @@ namespace BelveNex.ServerStandIn
 
                 Properties(package).ForEach(SaveProperties);
                 TakeSnapshot(revision.Info.ConstructID);
+                RecordAuditEvent(Find(revision.Info.ConstructID), "restored to version " + revision.Info.Version);
                 return true;
             }
         }
@@ -480,6 +482,7 @@ namespace BelveNex.ServerStandIn
                 properties.ForEach(SaveProperties);
                 m_RecycleBin.Remove(entry);
                 TakeSnapshot(construct.ID);
+                RecordAuditEvent(construct, "restored from the recycle bin");
             }
         }
 
@@ -491,6 +494,10 @@ namespace BelveNex.ServerStandIn
         {
             lock (m_Lock)
             {
+                foreach (StoredSnapshot entry in m_RecycleBin.Where(s => snapshotIDs.Any(id => SameID(id, s.Info.ID))).ToList())
+                {
+                    RecordAuditEvent(Objects(Unpack(entry.Xml))[0], "deleted for good");
+                }
                 m_RecycleBin.RemoveAll(s => snapshotIDs.Any(id => SameID(id, s.Info.ID)));
                 m_Revisions.RemoveAll(r => Find(r.Info.ConstructID) == null && !m_RecycleBin.Any(s => SameID(s.Info.ConstructID, r.Info.ConstructID)));
             }
@@ -517,6 +524,7 @@ namespace BelveNex.ServerStandIn
             entry.Items = m_Objects.Where(o => SameID(o.ParentID, construct.ID)).ToList();
             m_RecycleBin.Add(entry);
             m_Objects.Remove(construct);
+            RecordAuditEvent(construct, "moved to the recycle bin");
             m_Objects.RemoveAll(entry.Items.Contains);
             m_Properties.RemoveAll(p => SameID(p.ParentID, construct.ID));
         }

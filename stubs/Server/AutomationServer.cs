@@ -53,6 +53,7 @@ namespace BelveNex.ServerStandIn
         {
             HostName = hostName;
             m_Seed = JsonSerializer.Deserialize<ServerSeed>(seedJson, SeedOptions);
+            PlaceSeedEvents();
 
             // The seed gives passwords in clear text; the server keeps them encrypted.
             foreach (UserConstruct user in m_Seed.Users)
@@ -110,17 +111,15 @@ namespace BelveNex.ServerStandIn
             {
                 UserConstruct user = m_Objects.OfType<UserConstruct>().FirstOrDefault(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
                 // A user the directory validates cannot log in: there is no directory here.
-                if (user == null || !user.Enabled || user.CipherPassword == null || user.ShouldValidateByAD())
+                if (user == null || !user.Enabled || user.CipherPassword == null || user.ShouldValidateByAD()
+                    || password != StringManager.DecryptWithMostAdvanced(user.CipherPassword))
                 {
-                    return null;
-                }
-
-                if (password != StringManager.DecryptWithMostAdvanced(user.CipherPassword))
-                {
+                    RecordAuditEvent(user == null ? null : user.ID, ConstructType.Global, user == null ? null : user.ID, "User " + username + " failed to log in.", StatusType.Failure);
                     return null;
                 }
 
                 m_SessionUserID = user.ID;
+                RecordAuditEvent(user.ID, ConstructType.Global, user.ID, "User " + username + " logged in.", StatusType.Success);
                 return Copy(user);
             }
         }
@@ -205,7 +204,7 @@ namespace BelveNex.ServerStandIn
         /// <summary>
         /// Stores a copy of the construct: the server's properties, an object's properties (under
         /// the object its ParentID names) or a repository object (replacing the one with its ID,
-        /// or added when there is none).
+        /// or added when there is none), recorded as an audit event of the session's user.
         /// </summary>
         public void Save(ObjectConstruct construct)
         {
@@ -216,6 +215,7 @@ namespace BelveNex.ServerStandIn
                 {
                     AssignConstantIDs((ServerPropertiesConstruct)copy);
                     m_Seed.ServerProperties = (ServerPropertiesConstruct)copy;
+                    RecordAuditEvent(copy, "saved");
                     return;
                 }
 
@@ -223,6 +223,7 @@ namespace BelveNex.ServerStandIn
                 {
                     SaveProperties((AutomationConstruct)copy);
                     TakeSnapshot(copy.ParentID);
+                    RecordAuditEvent(GetConstruct(copy.Type, copy.ParentID) ?? copy, "saved");
                     return;
                 }
 
@@ -236,6 +237,7 @@ namespace BelveNex.ServerStandIn
                 if (SameID(saved.ID, DefaultsID))
                 {
                     m_Seed.Defaults = saved;
+                    RecordAuditEvent(saved, "saved");
                     return;
                 }
 
@@ -249,6 +251,7 @@ namespace BelveNex.ServerStandIn
                     m_Objects.Add(saved);
                 }
                 TakeSnapshot(saved.ID);
+                RecordAuditEvent(saved, "saved");
             }
         }
 

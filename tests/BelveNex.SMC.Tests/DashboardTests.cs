@@ -127,7 +127,7 @@ namespace BelveNex.SMC.Tests
             Assert.Equal(new[] { "Back up database", "Nightly backup", "Clean temp folder" }, events.Select(e => e.Name));
             Assert.Equal(new[] { ConstructType.Task, ConstructType.Workflow, ConstructType.Task }, events.Select(e => e.Type));
             Assert.Equal(new[] { false, false, true }, events.Select(e => e.ShowAsFailure));
-            Assert.Equal(new DateTime(2024, 2, 3, 12, 30, 2, DateTimeKind.Utc).ToLocalTime(), events[2].EventTime);
+            Assert.InRange(events[2].EventTime, DateTime.Now.AddMinutes(-10), DateTime.Now);
             Assert.Equal("Access is denied.", events[2].Message);
             Assert.Empty(m_Manager.FetchNewExecutionEvents());
 

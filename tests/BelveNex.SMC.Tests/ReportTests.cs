@@ -21,6 +21,9 @@ namespace BelveNex.SMC.Tests
     public class ReportTests : IDisposable
     {
         private const string RepositoryRootID = "{B1114A8C-6429-49ca-85AA-B09711BBCAB6}";
+        private const string WorkflowRootID = "{589D12C2-1282-4466-B7E3-FE547509AF31}";
+        private const string AdministratorID = "{6AD627E8-373B-4104-81B7-9670A9D2F430}";
+        private const string CleanTaskID = "{2C3D4E5F-0002-4B6C-9D0E-1F2A3B4C5D02}";
         private const string MaintenanceFolderID = "{0A1F3C52-7E44-4B1D-9E2A-5C6D7E8F9A02}";
         private const string WorkflowID = "{1B2C3D4E-0001-4A5B-8C9D-0E1F2A3B4C01}";
         private const string ConditionID = "{3D4E5F60-0003-4C7D-8E1F-2A3B4C5D6E01}";
@@ -44,9 +47,13 @@ namespace BelveNex.SMC.Tests
             }
         }
 
-        private static DateTime Utc(int month, int day)
+        /// <summary>
+        /// The seed's events lie where the stand-in placed them when it loaded: the latest a few
+        /// minutes ago, the workflow's run a day and a half before it, the audit events two days.
+        /// </summary>
+        private static DateTime DaysAgo(double days)
         {
-            return new DateTime(2024, month, day, 0, 0, 0, DateTimeKind.Utc);
+            return DateTime.UtcNow.AddDays(-days);
         }
 
         /// <summary>
@@ -104,7 +111,7 @@ namespace BelveNex.SMC.Tests
         [Fact]
         public void ExecutionEventsOfADateRangeComeInPagesOfTheSizeAskedThenOneFinished()
         {
-            string where = Clause("GetExecutionsRequestWhereClause", new List<string>(), Utc(2, 2), Utc(2, 3));
+            string where = Clause("GetExecutionsRequestWhereClause", new List<string>(), DaysAgo(2), DaysAgo(1));
 
             List<List<ExecutionEventConstruct>> pages = RequestExecutions(where, 1);
 
@@ -115,8 +122,8 @@ namespace BelveNex.SMC.Tests
         [Fact]
         public void AChartsClauseKeepsItsObjectsOnlyAndNoRowsStillFinishOnce()
         {
-            string chosen = Clause("GetExecutionsRequestWhereClause", new List<string> { BackupTaskID, WorkflowID }, Utc(1, 1), Utc(3, 1));
-            string quoted = Clause("GetExecutionsRequestWhereClause", new List<string> { "it's" }, Utc(1, 1), Utc(3, 1));
+            string chosen = Clause("GetExecutionsRequestWhereClause", new List<string> { BackupTaskID, WorkflowID }, DaysAgo(30), DateTime.UtcNow);
+            string quoted = Clause("GetExecutionsRequestWhereClause", new List<string> { "it's" }, DaysAgo(30), DateTime.UtcNow);
 
             Assert.Equal(new[] { WorkflowID, BackupTaskID }, RequestExecutions(chosen, 50).Single().Select(e => e.ConstructID));
             Assert.Empty(RequestExecutions(quoted, 50));
@@ -125,7 +132,7 @@ namespace BelveNex.SMC.Tests
         [Fact]
         public void AStopEndsTheRequestWithOneFinishedAndLeavesTheNextWhole()
         {
-            string where = Clause("GetExecutionsRequestWhereClause", new List<string>(), Utc(1, 1), Utc(3, 1));
+            string where = Clause("GetExecutionsRequestWhereClause", new List<string>(), DaysAgo(30), DateTime.UtcNow);
 
             List<List<ExecutionEventConstruct>> stopped = RequestExecutions(where, 1, page => m_Manager.StopReportRecordsFetch());
 
@@ -136,7 +143,7 @@ namespace BelveNex.SMC.Tests
         [Fact]
         public void AuditEventsOfADateRangeComeInPagesThenOneFinished()
         {
-            string where = Clause("GetAuditsRequestWhereClause", Utc(2, 1), Utc(2, 2));
+            string where = Clause("GetAuditsRequestWhereClause", DaysAgo(3), DaysAgo(1));
 
             List<List<GeneralEventConstruct>> pages = Collect<GeneralEventConstruct>("ReportsGeneralEventConstructsReceived", "ReportsGeneralEventConstructsFinished",
                 () => m_Manager.ReportsGetLogEventsRequestMessage(where, 50));
@@ -145,10 +152,47 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void TheAuditReportShowsTheLogInsAndChangesOfTheSession()
+        {
+            List<AutomationConstruct> cleanTask = new List<AutomationConstruct> { new AutomationObjectInfoConstruct { ID = CleanTaskID } };
+            Assert.False(m_Manager.Login("Administrator", "wrong", false));
+            m_Manager.FetchConstruct(ConstructType.Task, CleanTaskID);
+            m_Manager.SendCurrentConstructsChanges();
+            m_Manager.RemoveConstructs(cleanTask);
+            m_Manager.RestoreSnapshot(RecycledTask());
+            m_Manager.RemoveConstructs(cleanTask);
+            m_Manager.DeleteSnapshots(new List<string> { RecycledTask().ID });
+
+            string where = Clause("GetAuditsRequestWhereClause", DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+            List<GeneralEventConstruct> events = Collect<GeneralEventConstruct>("ReportsGeneralEventConstructsReceived", "ReportsGeneralEventConstructsFinished",
+                () => m_Manager.ReportsGetLogEventsRequestMessage(where, 50)).SelectMany(p => p).ToList();
+
+            Assert.Equal(new[] { "Clean temp folder deleted for good.", "Clean temp folder moved to the recycle bin.", "Clean temp folder moved to the recycle bin.", "Clean temp folder restored from the recycle bin.",
+                "Clean temp folder saved.", "User Administrator failed to log in.", "User Administrator logged in." }, events.Select(e => e.EventText).OrderBy(t => t));
+            Assert.Equal(StatusType.Failure, events.Single(e => e.EventText.Contains("failed")).StatusType);
+            Assert.All(events, e => Assert.Equal(AdministratorID, e.UserID));
+            Assert.Equal(5, events.Count(e => e.PrimaryConstructID == CleanTaskID));
+        }
+
+        /// <summary>
+        /// The one task in the recycle bin.
+        /// </summary>
+        private SnapshotInfoConstruct RecycledTask()
+        {
+            SnapshotInfoConstruct entry = null;
+            EventHandler handler = (sender, e) => entry = ((SnapshotInfosEventArgs)e).List.Single();
+            m_Manager.SnapshotsInfoReceived += handler;
+            m_Manager.RequestRecycleBinContent(ConstructType.Task);
+            Assert.True(SpinWait.SpinUntil(() => entry != null, 5000));
+            m_Manager.SnapshotsInfoReceived -= handler;
+            return entry;
+        }
+
+        [Fact]
         public void TheForecastAnswersWithTheObjectsRunsInThePeriod()
         {
             List<List<ExecutionEventConstruct>> pages = Collect<ExecutionEventConstruct>("ReportsExecutionEventConstructsReceived", "ReportsExecutionEventConstructsFinished",
-                () => m_Manager.ReportsGetScheduleForecastEventsRequestMessage(new List<string> { WorkflowID }, Utc(2, 1), Utc(3, 1)));
+                () => m_Manager.ReportsGetScheduleForecastEventsRequestMessage(new List<string> { WorkflowID }, DaysAgo(30), DateTime.UtcNow));
 
             Assert.Equal(WorkflowID, pages.Single().Single().ConstructID);
         }
@@ -174,6 +218,31 @@ namespace BelveNex.SMC.Tests
             WorkFlowTriggerConstruct trigger = replies[0].Triggers.Single();
             Assert.Equal(ConditionID, trigger.ConstructID);
             Assert.Equal(TriggerType.Schedule, trigger.TriggerType);
+        }
+
+        /// <summary>
+        /// The report trees, the distribution page's among them, make their roots without a
+        /// ParentID and put each node under the one its ParentID names: a ParentID that starts as
+        /// null throws there. The workflow tree offers its workflows, never their items.
+        /// </summary>
+        [Fact]
+        public void TheReportTreesPlaceEachNodeByItsParentAndTheWorkflowTreeOffersWorkflowsOnly()
+        {
+            ReportManager reports = new ReportManager { OperationManager = m_Manager };
+            reports.GetNewRepositoryTreeData();
+            List<AutomationObjectInfoConstruct> nodes = new List<AutomationObjectInfoConstruct> { new AutomationObjectInfoConstruct { ID = WorkflowRootID, AutomationObjectType = ConstructType.Folder } };
+            nodes.AddRange(Field<List<AutomationObjectInfoConstruct>>(reports, "m_RepositoryContent"));
+            Dictionary<string, AutomationObjectInfoConstruct> byID = nodes.ToDictionary(n => n.ID);
+
+            Assert.Contains(WorkflowID, nodes.Where(n => byID.ContainsKey(n.ParentID)).Select(n => n.ID));
+            List<string> offered = nodes.Where(n => n.AutomationObjectType != ConstructType.Folder
+                && reports.IsInDescendantLookUp(Field<Dictionary<string, string>>(reports, "m_AncestoryDictionary"), WorkflowRootID, n.ID)).Select(n => n.ID).ToList();
+            Assert.Equal(new[] { WorkflowID }, offered);
+        }
+
+        private static T Field<T>(ReportManager reports, string name)
+        {
+            return (T)typeof(ReportManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(reports);
         }
 
         [Fact]
@@ -213,7 +282,7 @@ namespace BelveNex.SMC.Tests
             Dictionary<string, ChartViewExecutionsConstruct> totals = new Dictionary<string, ChartViewExecutionsConstruct>();
             Dictionary<string, ExecutionDuration> durations = new Dictionary<string, ExecutionDuration>();
             Func<string, ConstructRunResultType, int, TabularExecutionEventsConstruct> run = (id, result, seconds) => new TabularExecutionEventsConstruct(
-                new ExecutionEventConstruct { ID = Guid.NewGuid().ToString(), ConstructID = id, ResultCode = result, StartDateTime = Utc(2, 2), EndDateTime = Utc(2, 2).AddSeconds(seconds) },
+                new ExecutionEventConstruct { ID = Guid.NewGuid().ToString(), ConstructID = id, ResultCode = result, StartDateTime = DaysAgo(1), EndDateTime = DaysAgo(1).AddSeconds(seconds) },
                 id == "a" ? "Alpha" : "Beta", "Task", @"Tasks\", "BUILD01", "Administrator");
 
             ChartExecutions.Add(new[] { run("a", ConstructRunResultType.Success, 10), run("b", ConstructRunResultType.TimedOut, 1) }, totals, durations).ToList();

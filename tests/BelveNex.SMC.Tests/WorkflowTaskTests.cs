@@ -173,7 +173,7 @@ namespace BelveNex.SMC.Tests
         public void GetWorkflowAndProcessReportsGiveTheLastRunTheItemsAndTheAgents()
         {
             ArrayList workflow = m_Manager.GetWorkflowReport(WorkflowID);
-            Assert.Equal(new DateTime(2024, 2, 2, 2, 4, 10, DateTimeKind.Utc), ((ExecutionEventConstruct)workflow[2]).EndDateTime.ToUniversalTime());
+            Assert.Equal("{D7E8F90A-000D-46B7-8C1D-2E3F4A5B6C01}", ((ExecutionEventConstruct)workflow[2]).ID);
             Assert.Equal(new[] { "Back up database", "Rotate logs" }, Names(workflow[3]).OrderBy(n => n));
             Assert.Contains(m_Manager.TreeContents, c => c.ID == BackupItemID && c.Type == ConstructType.WorkflowItem && c.ParentID == WorkflowID);
 

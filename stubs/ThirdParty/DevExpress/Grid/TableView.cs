@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -42,6 +43,7 @@ namespace DevExpress.Xpf.Grid
             VirtualizingPanel.SetIsVirtualizingWhenGrouping(dataGrid, true);
             dataGrid.GroupStyle.Add(CreateGroupStyle());
             dataGrid.Sorting += DataGrid_Sorting;
+            dataGrid.BeginningEdit += DataGrid_BeginningEdit;
             dataGrid.ColumnDisplayIndexChanged += (sender, e) => ReadColumnLayout();
 
             groupPanel.Margin = new Thickness(2);
@@ -325,6 +327,17 @@ namespace DevExpress.Xpf.Grid
                 }
             }
             column.SortOrder = column.SortDirection == ListSortDirection.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
+        }
+
+        /// <summary>
+        /// A cell whose row has no public setter for its field is read-only, as in the grid: its
+        /// edit box could not bind to the field two-way.
+        /// </summary>
+        private void DataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            GridColumn column = shownColumns.FirstOrDefault(p => p.Value == e.Column).Key;
+            PropertyInfo field = column == null || column.FieldName == null || e.Row.Item == null ? null : e.Row.Item.GetType().GetProperty(column.FieldName);
+            e.Cancel = field != null && field.GetSetMethod() == null;
         }
 
         private void UpdateGroupPanel()
