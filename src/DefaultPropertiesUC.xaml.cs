@@ -412,7 +412,7 @@ namespace BelveNex.SMC.GUI
                 case BelvenexDetailProperties.Distribution:
                     if (this.m_AgentgroupDistributionPanel == null)
                     {
-                        this.m_AgentgroupDistributionPanel = new DistributionUC() { WorkflowID = construct.ID };
+                        this.m_AgentgroupDistributionPanel = new DistributionUC();
                         this.m_AgentgroupDistributionPanel.HideInheritanceLinks();
                         this.m_AgentgroupDistributionPanel.OperationManager = m_OperationManager;
                     }
@@ -421,7 +421,7 @@ namespace BelveNex.SMC.GUI
                 case BelvenexDetailProperties.ErrorCause:
                     if (this.m_ErrorsPanel == null)
                     {
-                        this.m_ErrorsPanel = new ErrorCauseUC() { WorkflowID = construct.ID };
+                        this.m_ErrorsPanel = new ErrorCauseUC();
                         this.m_ErrorsPanel.HideInheritanceLinks();
                         this.m_ErrorsPanel.OperationManager = m_OperationManager;
                     }
@@ -430,7 +430,7 @@ namespace BelveNex.SMC.GUI
                 case BelvenexDetailProperties.OnWorkflowItemError:
                     if (this.m_WorkFlowItemErrorNotificationPanel == null)
                     {
-                        this.m_WorkFlowItemErrorNotificationPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.ErrorNotificationUC() { WorkflowID = construct.ID };
+                        this.m_WorkFlowItemErrorNotificationPanel = new BelveNex.SMC.GUI.WorkFlowItemUCs.ErrorNotificationUC();
                         this.m_WorkFlowItemErrorNotificationPanel.HideInheritanceLinks();
                         this.m_WorkFlowItemErrorNotificationPanel.OperationManager = m_OperationManager;
                     }
@@ -439,7 +439,7 @@ namespace BelveNex.SMC.GUI
                 case BelvenexDetailProperties.WorkflowItemTimeout:
                     if (this.m_WorkflowItemTimeoutPanel == null)
                     {
-                        this.m_WorkflowItemTimeoutPanel = new WorkFlowItemUCs.TimeoutUC() { WorkflowID = construct.ID };
+                        this.m_WorkflowItemTimeoutPanel = new WorkFlowItemUCs.TimeoutUC();
                         this.m_WorkflowItemTimeoutPanel.HideInheritanceLinks();
                         this.m_WorkflowItemTimeoutPanel.OperationManager = m_OperationManager;
                     }

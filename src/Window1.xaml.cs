@@ -24,6 +24,17 @@ namespace BelveNex.SMC.GUI
 
         public Window1()
         {
+            // With Allow only one instance set, a second start brings the running console's main
+            // window to the top and ends: this one closes before it is shown.
+            int running = m_OperationManager.DesktopUserPrefs.AllowOnlyOneInstance ? m_OperationManager.FindWindowHandleByTitle(R.MainWindowTitle) : 0;
+            if (running != 0)
+            {
+                m_OperationManager.BringToTop(new IntPtr(running));
+                Close();
+                Application.Current.Shutdown();
+                return;
+            }
+
             InitializeComponent();
             TriggerUISingleton.Instance.Initialize();
             updateBanner.OperationManager = m_OperationManager;
@@ -33,6 +44,7 @@ namespace BelveNex.SMC.GUI
             m_OperationManager.SearchResultsReceived += OperationManager_SearchResultsReceived;
             m_OperationManager.RestoreConflictResolver = AskRestoreConflict;
             m_OperationManager.DeleteRestoreActionFinished += OperationManager_DeleteRestoreActionFinished;
+            m_OperationManager.SignalResponseReceived += OperationManager_SignalResponseReceived;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -42,7 +54,8 @@ namespace BelveNex.SMC.GUI
 
         /// <summary>
         /// Asks for the server, then for the user until the server accepts the log-in, and shows
-        /// the repository; cancelling either dialog leaves the window as it was.
+        /// the repository. Cancelling the server dialog leaves the window as it was; once a server
+        /// is reached the old session is gone, so the window shows none until the log-in succeeds.
         /// </summary>
         private void Connect()
         {
@@ -53,13 +66,19 @@ namespace BelveNex.SMC.GUI
                 return;
             }
 
+            // Connect forgets the active user: the log-in name is read first.
+            string username = m_OperationManager.ActiveUser?.Username;
             if (!m_OperationManager.Connect(connection.SelectedConnection))
             {
                 MessageBox.Show(this, string.Format(R.ConnectFailedMessage, connection.SelectedConnection), R.ConnectTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            AuthenticationUC authentication = new AuthenticationUC { Username = m_OperationManager.ActiveUser?.Username };
+            treeRepository.Items.Clear();
+            searchResults.ResultList = new ObservableCollection<ObjectSearchResultViewModel>();
+            EnableSessionMenus(false);
+
+            AuthenticationUC authentication = new AuthenticationUC { Username = username };
             while (true)
             {
                 if (!ShowDialog(authentication, R.AuthenticationTitle))
@@ -78,12 +97,17 @@ namespace BelveNex.SMC.GUI
 
             FillTree();
             ShowBanners();
-            mnuServerProperties.IsEnabled = true;
-            mnuDefaults.IsEnabled = true;
-            mnuNewTrigger.IsEnabled = true;
-            mnuDashboard.IsEnabled = true;
-            mnuReports.IsEnabled = true;
-            mnuRecycleBin.IsEnabled = true;
+            EnableSessionMenus(true);
+        }
+
+        private void EnableSessionMenus(bool enabled)
+        {
+            mnuServerProperties.IsEnabled = enabled;
+            mnuDefaults.IsEnabled = enabled;
+            mnuNewTrigger.IsEnabled = enabled;
+            mnuDashboard.IsEnabled = enabled;
+            mnuReports.IsEnabled = enabled;
+            mnuRecycleBin.IsEnabled = enabled;
         }
 
         private bool ShowDialog(UCBase dialog, string title)
@@ -130,12 +154,35 @@ namespace BelveNex.SMC.GUI
             }
         }
 
+        /// <summary>
+        /// A double-click or Enter in the tree does what the Behaviour preferences say: Edit on a
+        /// task or condition does what its Edit entry does, Run on a task or process does what
+        /// Actions > Run on Agents does; anything else opens the property list.
+        /// </summary>
+        private void DoubleClickSelectedNode()
+        {
+            AutomationObjectInfoConstruct info = SelectedNodeInfo();
+            DoubleClickAction action = m_OperationManager.DesktopUserPrefs.DoubleClick;
+            if (info != null && action == DoubleClickAction.Edit && (info.Type == ConstructType.Task || info.Type == ConstructType.Trigger || info.Type == ConstructType.Condition || info.Type == ConstructType.CustomCondition))
+            {
+                m_OperationManager.EditConstruct(info);
+            }
+            else if (info != null && action == DoubleClickAction.Run && (info.Type == ConstructType.Task || info.Type == ConstructType.Process))
+            {
+                RunOnAgents(info);
+            }
+            else
+            {
+                OpenSelectedNode();
+            }
+        }
+
         private void treeRepository_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double-click on the scroll bar or on empty space opens nothing.
             if (e.OriginalSource is DependencyObject source && ItemsControl.ContainerFromElement(treeRepository, source) != null)
             {
-                OpenSelectedNode();
+                DoubleClickSelectedNode();
                 e.Handled = true;
             }
         }
@@ -144,7 +191,7 @@ namespace BelveNex.SMC.GUI
         {
             if (e.Key == Key.Enter)
             {
-                OpenSelectedNode();
+                DoubleClickSelectedNode();
                 e.Handled = true;
             }
             else if (e.Key == Key.Delete)
@@ -311,8 +358,8 @@ namespace BelveNex.SMC.GUI
         }
 
         /// <summary>
-        /// Opens a search result: selects it in the tree and opens its property list, as a
-        /// double-click on its node does (an object the tree does not show yet opens directly).
+        /// Opens a search result: selects it in the tree and opens its property list (an object
+        /// the tree does not show yet opens directly).
         /// </summary>
         private void searchResults_NavigationRequested(object sender, ObjectSearchResultViewModel requestedItem)
         {
@@ -412,7 +459,11 @@ namespace BelveNex.SMC.GUI
 
         private void mnuRun_Click(object sender, RoutedEventArgs e)
         {
-            AutomationObjectInfoConstruct info = SelectedNodeInfo();
+            RunOnAgents(SelectedNodeInfo());
+        }
+
+        private void RunOnAgents(AutomationObjectInfoConstruct info)
+        {
             ShowPanel(new SelectAgentsUC(new List<string> { info.ID }, info.Type), R.MainWindowRunTitle);
         }
 
@@ -489,7 +540,8 @@ namespace BelveNex.SMC.GUI
 
         /// <summary>
         /// Moves the selected object (a folder with everything in it) to the recycle bin once the
-        /// user confirms it, and, when workflows still use any of it, agrees to that as well.
+        /// user confirms it (when the Behaviour preferences ask for that), and, when workflows
+        /// still use any of it, agrees to that as well.
         /// </summary>
         private void DeleteSelectedNode()
         {
@@ -499,10 +551,13 @@ namespace BelveNex.SMC.GUI
                 return;
             }
 
-            ConflictConfirmationUC confirmation = new ConflictConfirmationUC(string.Format(R.MainWindowDeleteConfirmation, info.Name));
-            if (!ShowDialog(confirmation, R.MainWindowDeleteTitle) || !confirmation.IsYes)
+            if (m_OperationManager.DesktopUserPrefs.ConfirmDelete)
             {
-                return;
+                ConflictConfirmationUC confirmation = new ConflictConfirmationUC(string.Format(R.MainWindowDeleteConfirmation, info.Name));
+                if (!ShowDialog(confirmation, R.MainWindowDeleteTitle) || !confirmation.IsYes)
+                {
+                    return;
+                }
             }
 
             List<AutomationConstruct> constructs = new List<AutomationConstruct> { info };
@@ -531,6 +586,24 @@ namespace BelveNex.SMC.GUI
             ConflictUC dialog = new ConflictUC { ImportConflict = conflict };
             ShowDialog(dialog, R.ConflictUCTitle);
             return Tuple.Create(dialog.ResolutionType, dialog.ApplyToRemaining);
+        }
+
+        /// <summary>
+        /// After an Apply the nodes show their objects' names again: a Details page renames the
+        /// object it edits.
+        /// </summary>
+        private void OperationManager_SignalResponseReceived(object sender, EventArgs e)
+        {
+            ShowNames(treeRepository.Items);
+        }
+
+        private static void ShowNames(ItemCollection nodes)
+        {
+            foreach (TreeViewItem node in nodes)
+            {
+                node.Header = ((AutomationObjectInfoConstruct)node.Tag).Name;
+                ShowNames(node.Items);
+            }
         }
 
         /// <summary>

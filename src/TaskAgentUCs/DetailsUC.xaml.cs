@@ -176,7 +176,7 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 			currentConstruct.Name = txtName.Text.Trim();
 			currentConstruct.Enabled = chkGloballyEnabled.IsChecked.Value;
 
-			// Need to also change the construct info name so the tree view will update because the tree view performs a binding on the object info.
+			// Need to also change the construct info name so the tree view will update: the main window shows the object info's name again after an Apply.
 			currentConstructInfo.Name = txtName.Text.Trim();
 		}
 

@@ -86,6 +86,37 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void AListWindowsObjectComesBackWithItsEditsWhateverWasOpenedBetween()
+        {
+            LogIn("Administrator", "admin");
+            AutomationObjectInfoConstruct taskA = m_Manager.TreeContents.Single(c => c.ID == BackupTaskID);
+            AutomationObjectInfoConstruct taskB = m_Manager.TreeContents.Single(c => c.ID == CleanTaskID);
+            m_Manager.FetchConstruct(taskA);
+            string fetchedNotes = ((TaskConstruct)m_Manager.CurrentConstruct).Notes;
+            ((TaskConstruct)m_Manager.CurrentConstruct).Notes = "Edited";
+            var windowA = m_Manager.KeepCurrentConstruct();
+
+            // Task B opens in a window of its own; then the user turns back to A's window.
+            m_Manager.FetchConstruct(taskB);
+            string notesB = ((TaskConstruct)m_Manager.CurrentConstruct).Notes;
+            m_Manager.RestoreCurrentConstruct(windowA);
+
+            Assert.Same(taskA, m_Manager.CurrentConstructInfo);
+            Assert.Equal("Edited", ((TaskConstruct)m_Manager.CurrentConstruct).Notes);
+            m_Manager.RejectChangesToCurrentConstruct();
+            Assert.Equal(fetchedNotes, ((TaskConstruct)m_Manager.CurrentConstruct).Notes);
+
+            // A's Apply saves A, and B stays as it was.
+            ((TaskConstruct)m_Manager.CurrentConstruct).Notes = "Applied to A";
+            m_Manager.AcceptChangesToCurrentConstruct();
+            m_Manager.SendCurrentConstructsChanges();
+            m_Manager.FetchConstruct(taskA);
+            Assert.Equal("Applied to A", ((TaskConstruct)m_Manager.CurrentConstruct).Notes);
+            m_Manager.FetchConstruct(taskB);
+            Assert.Equal(notesB, ((TaskConstruct)m_Manager.CurrentConstruct).Notes);
+        }
+
+        [Fact]
         public void ATaskWithoutPropertiesOfItsOwnReadsTheDefaultsUntilItSavesItsOwn()
         {
             LogIn("Administrator", "admin");

@@ -135,6 +135,22 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
+        public void AWeeklyCheckIsMadeAgainOnlyOnceTheWeekHasPassed()
+        {
+            LogIn(m_Manager);
+            m_Manager.DesktopUserPrefs.AutomaticallyCheckProductVersion = true;
+            m_Manager.DesktopUserPrefs.ProductCheckFrequency = ScheduleType.Weekly;
+            Assert.Equal("22.2.0.12", m_Manager.GetNewerConsoleVersion("22.1.0.64"));
+
+            // The preferences keep when the check was made: the next start within the week makes none.
+            OperationManager restarted = LogIn(new OperationManager(m_PrefsFolder));
+            Assert.Null(restarted.GetNewerConsoleVersion("22.1.0.64"));
+
+            restarted.DesktopUserPrefs.LastProductCheck = DateTime.UtcNow.AddDays(-8);
+            Assert.Equal("22.2.0.12", restarted.GetNewerConsoleVersion("22.1.0.64"));
+        }
+
+        [Fact]
         public void DoNotAskAgainIsSavedAndStopsTheOfferAtTheNextStart()
         {
             // UpdateUC's "Do not ask again" box does this.

@@ -25,6 +25,11 @@ namespace BelveNex.Constructs.v11
 
         public bool AutomaticallyCheckProductVersion { get; set; }
         public ScheduleType ProductCheckFrequency { get; set; }
+
+        /// <summary>
+        /// When the console last asked the server for a newer version (UTC).
+        /// </summary>
+        public DateTime LastProductCheck { get; set; }
     }
 
     /// <summary>
