@@ -25,12 +25,11 @@ namespace BelveNex.SMC.GUI
         public Window1()
         {
             // With Allow only one instance set, a second start brings the running console's main
-            // window to the top and ends: this one closes before it is shown.
+            // window to the top and ends: the shutdown closes this one before it is drawn.
             int running = m_OperationManager.DesktopUserPrefs.AllowOnlyOneInstance ? m_OperationManager.FindWindowHandleByTitle(R.MainWindowTitle) : 0;
             if (running != 0)
             {
                 m_OperationManager.BringToTop(new IntPtr(running));
-                Close();
                 Application.Current.Shutdown();
                 return;
             }
