@@ -142,7 +142,8 @@ namespace BelveNex.SMC.GUI.Dashboard
             {
                 DashboardThemesColor = DashboardThemesColor.White,
                 DashboardThemesType = DashboardThemesType.Circular,
-                CounterControlType = CounterControlType.Timeline
+                CounterControlType = CounterControlType.Timeline,
+                LinearGaugeOrientation = "Horizontal"
             };
             view.DashboardViewItems.Add(item);
             
@@ -151,7 +152,8 @@ namespace BelveNex.SMC.GUI.Dashboard
             {
                 DashboardThemesColor = DashboardThemesColor.White,
                 DashboardThemesType = DashboardThemesType.Circular,
-                CounterControlType = CounterControlType.Timeline
+                CounterControlType = CounterControlType.Timeline,
+                LinearGaugeOrientation = "Horizontal"
             };
             view.DashboardViewItems.Add(item);
 
@@ -164,7 +166,8 @@ namespace BelveNex.SMC.GUI.Dashboard
             {
                 DashboardThemesColor = DashboardThemesColor.White,
                 DashboardThemesType = DashboardThemesType.Circular,
-                CounterControlType = CounterControlType.Timeline
+                CounterControlType = CounterControlType.Timeline,
+                LinearGaugeOrientation = "Horizontal"
             };
             view.DashboardViewItems.Add(item);
 

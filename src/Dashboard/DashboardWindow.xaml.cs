@@ -10,7 +10,7 @@ namespace BelveNex.SMC.GUI.Dashboard
 {
     /// <summary>
     /// Shows the user's dashboard views, one DashboardCanvasUC each, fed once a second with the
-    /// server's metrics and new execution events. Edit, Done and Revert edit the shown view's
+    /// server's metrics and the execution events of the last month. Edit, Done and Revert edit the shown view's
     /// layout; the views are saved when an edit is done with changes and when the window closes.
     /// </summary>
     public partial class DashboardWindow : Window
@@ -23,6 +23,13 @@ namespace BelveNex.SMC.GUI.Dashboard
         /// The tab whose canvas is being edited, or null.
         /// </summary>
         private TabItem m_EditedTab;
+
+        /// <summary>
+        /// The execution events this window has fetched that ended within the widest scope of a
+        /// recent list, a month, oldest first.
+        /// </summary>
+        private readonly List<ExecutionEventItemGUIConstruct> m_Runs = new List<ExecutionEventItemGUIConstruct>();
+        private DateTime m_RunsEnd;
 
         public DashboardWindow(OperationManager operationManager)
         {
@@ -102,8 +109,18 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void Timer_Tick(object sender, EventArgs e)
         {
+            List<ExecutionEventItemGUIConstruct> runs = m_OperationManager.FetchNewExecutionEvents(m_RunsEnd);
+            if (runs.Count > 0)
+            {
+                m_RunsEnd = runs[runs.Count - 1].EventTime;
+            }
+            m_Runs.AddRange(runs);
+            m_Runs.RemoveAll(run => run.EventTime < DateTime.Now.AddMonths(-1));
+
+            // Every run goes to the recent lists at every tick, and a list adds those it does not
+            // hold: a list added or rebuilt, or given a wider scope, shows the runs within it.
             List<object> data = new List<object>(m_OperationManager.FetchDashboardMetrics());
-            data.AddRange(m_OperationManager.FetchNewExecutionEvents());
+            data.AddRange(m_Runs);
             foreach (TabItem tab in tabViews.Items)
             {
                 foreach (object item in data)

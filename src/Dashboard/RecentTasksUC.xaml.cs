@@ -60,9 +60,10 @@ namespace BelveNex.SMC.GUI.Dashboard
         {
             if (ReportMetric == null) return;
             ExecutionEventItemGUIConstruct eventItem = ReportMetric as ExecutionEventItemGUIConstruct;
-            // Null and non-task items are ignored, as the canvas sends only task events; an add
+            // Null and non-task items are ignored, as the canvas sends only task events, and so
+            // are those already held, as the window sends every run again at each tick; an add
             // triggers the prune and refresh handler.
-            if (eventItem != null && eventItem.Type == ConstructType.Task)
+            if (eventItem != null && eventItem.Type == ConstructType.Task && !m_ExecutionEventsCollection.Contains(eventItem))
             {
                 m_ExecutionEventsCollection.Add(eventItem);
             }

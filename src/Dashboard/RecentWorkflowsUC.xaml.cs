@@ -90,9 +90,10 @@ namespace BelveNex.SMC.GUI.Dashboard
                 return;
             
             ExecutionEventItemGUIConstruct item = ReportMetric as ExecutionEventItemGUIConstruct;
-            // Only workflow items are kept, as the canvas sends only workflow events. Adding one
-            // triggers pruning and a refresh through CollectionChanged.
-            if (item != null && item.Type == ConstructType.Workflow)
+            // Only workflow items not held yet are kept, as the canvas sends only workflow events
+            // and the window sends every run again at each tick. Adding one triggers pruning and
+            // a refresh through CollectionChanged.
+            if (item != null && item.Type == ConstructType.Workflow && !m_ExecutionEventsCollection.Contains(item))
             {
                 m_ExecutionEventsCollection.Add(item);
             }

@@ -87,6 +87,9 @@ namespace BelveNex.SMC.Tests
 
             Assert.True(view.IsPresetView);
             Assert.Equal(4, view.DashboardViewItems.Count);
+            // The counters open with the orientation the widgets start with.
+            Assert.Equal(new[] { "Horizontal", "Horizontal", "Horizontal" },
+                view.DashboardViewItems.Where(i => i.Settings != null).Select(i => i.Settings.LinearGaugeOrientation));
         }
 
         [Fact]
@@ -118,7 +121,7 @@ namespace BelveNex.SMC.Tests
         }
 
         [Fact]
-        public void ExecutionEventsComeOnceTypedAsTheCanvasRoutesThem()
+        public void ExecutionEventsComeOncePerCallerTypedAsTheCanvasRoutesThem()
         {
             LogIn();
 
@@ -129,18 +132,17 @@ namespace BelveNex.SMC.Tests
             Assert.Equal(new[] { false, false, true }, events.Select(e => e.ShowAsFailure));
             Assert.Equal(new DateTime(2024, 2, 3, 12, 30, 2, DateTimeKind.Utc).ToLocalTime(), events[2].EventTime);
             Assert.Equal("Access is denied.", events[2].Message);
-            Assert.Empty(m_Manager.FetchNewExecutionEvents());
+            Assert.Empty(m_Manager.FetchNewExecutionEvents(events[2].EventTime));
+            // A second dashboard window gets them all as well.
+            Assert.Equal(events.Select(e => e.Name), m_Manager.FetchNewExecutionEvents().Select(e => e.Name));
 
             // A task run on the connected agent is a new event, ended now.
             m_Manager.RunTasksByIDsOnAgents(new List<string> { "{2C3D4E5F-0002-4B6C-9D0E-1F2A3B4C5D02}" }, new List<string> { "{5F607182-0005-4E9F-8A3B-4C5D6E7F8A01}" }, new List<string>());
-            ExecutionEventItemGUIConstruct run = Assert.Single(m_Manager.FetchNewExecutionEvents());
+            ExecutionEventItemGUIConstruct run = Assert.Single(m_Manager.FetchNewExecutionEvents(events[2].EventTime));
             Assert.Equal(ConstructType.Task, run.Type);
             Assert.Equal(WorkFlowItemExecutionStatus.Success, run.Status);
             Assert.InRange(run.EventTime, DateTime.Now.AddMinutes(-1), DateTime.Now);
-
-            // A new connection is a new server, whose events all are new.
-            LogIn();
-            Assert.Equal(3, m_Manager.FetchNewExecutionEvents().Count);
+            Assert.Empty(m_Manager.FetchNewExecutionEvents(run.EventTime));
         }
     }
 }
