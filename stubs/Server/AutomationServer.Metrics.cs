@@ -1,7 +1,7 @@
 // Stand-in for the automation server: the dashboard's answers. The execution server and the
 // management server are both this process, so each sample carries this process's own counters;
 // the workflow counts are computed from the recorded execution events and the connected agents
-// from the connections.
+// from the agents' connections.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -72,7 +72,7 @@ namespace BelveNex.ServerStandIn
                         ThreadCount = process.Threads.Count,
                         PrivateMemory = process.PrivateMemorySize64,
                         WorkingSet = process.WorkingSet64,
-                        ConnectedAgentsCount = m_Seed.Connections.Count,
+                        ConnectedAgentsCount = m_Seed.Connections.Count(c => c.Type == ConnectionType.AgentClient),
                         WorkflowInstanceCount = started.Count(e => e.EndDateTime == default(DateTime)),
                         PeakWorkflowInstanceCount = PeakInFlight(started),
                         LifetimeWorkflowInstanceCount = started.Count,
