@@ -8,7 +8,10 @@ namespace BelveNex.SMC.GUI.Utilities
 {
     /// <summary>
     /// A Canvas whose children can be moved with the left mouse button while AllowDragging is
-    /// true. A child is moved by its Canvas.Left and Canvas.Top and is kept at 0 or more, so it
+    /// true. A press that the child's own controls take (buttons, combo boxes, the resize grip)
+    /// is left to them; any other press on the child becomes a drag once the pointer moves, so a
+    /// click in place still reaches the child's own mouse handlers. A child is moved by its
+    /// Canvas.Left and Canvas.Top and is kept at 0 or more, so it
     /// stays inside a surrounding ScrollViewer, which the canvas sizes to its children. The
     /// z-order of a child is changed with BringToFront and SendToBack.
     /// </summary>
@@ -34,7 +37,8 @@ namespace BelveNex.SMC.GUI.Utilities
         }
 
         /// <summary>
-        /// The child under the left button, from the press until the release; null otherwise.
+        /// The child under the left button, from a press its own controls leave to the canvas
+        /// until the release; null otherwise.
         /// </summary>
         public UIElement ElementBeingDragged { get; private set; }
 
@@ -92,9 +96,9 @@ namespace BelveNex.SMC.GUI.Utilities
                 SetZIndex(element, index);
         }
 
-        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            base.OnPreviewMouseLeftButtonDown(e);
+            base.OnMouseLeftButtonDown(e);
             if (!AllowDragging)
                 return;
 
@@ -106,17 +110,29 @@ namespace BelveNex.SMC.GUI.Utilities
             m_DragStart = e.GetPosition(this);
             m_StartLeft = double.IsNaN(GetLeft(child)) ? 0 : GetLeft(child);
             m_StartTop = double.IsNaN(GetTop(child)) ? 0 : GetTop(child);
-            m_IsDragging = CaptureMouse();
             e.Handled = true;
         }
 
         protected override void OnPreviewMouseMove(MouseEventArgs e)
         {
             base.OnPreviewMouseMove(e);
-            if (!m_IsDragging || ElementBeingDragged == null)
+            if (ElementBeingDragged == null)
                 return;
 
             Point position = e.GetPosition(this);
+            if (!m_IsDragging)
+            {
+                if (e.LeftButton != MouseButtonState.Pressed)
+                {
+                    EndDrag();
+                    return;
+                }
+                if (Math.Abs(position.X - m_DragStart.X) < SystemParameters.MinimumHorizontalDragDistance
+                    && Math.Abs(position.Y - m_DragStart.Y) < SystemParameters.MinimumVerticalDragDistance)
+                    return;
+
+                m_IsDragging = CaptureMouse();
+            }
             SetLeft(ElementBeingDragged, Math.Max(0, m_StartLeft + position.X - m_DragStart.X));
             SetTop(ElementBeingDragged, Math.Max(0, m_StartTop + position.Y - m_DragStart.Y));
             InvalidateMeasure();
