@@ -1,5 +1,6 @@
-// Stand-in for Actipro Gauge's digital gauge: the value in light digits on a dark panel, right
-// aligned in CharacterCount character cells, scaled to the space the gauge is given.
+// Stand-in for Actipro Gauge's digital gauge: the value in light digits on a dark panel (or in
+// FontForeground on BackgroundBrush), right aligned in CharacterCount character cells, scaled to
+// the space the gauge is given.
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,6 +19,17 @@ namespace ActiproSoftware.Windows.Controls.Gauge
             DependencyProperty.Register("CharacterCount", typeof(int), typeof(DigitalGauge),
                 new PropertyMetadata(0, (d, e) => ((DigitalGauge)d).RefreshText()));
 
+        public static readonly DependencyProperty BackgroundBrushProperty =
+            DependencyProperty.Register("BackgroundBrush", typeof(Brush), typeof(DigitalGauge),
+                new PropertyMetadata(null, (d, e) => ((DigitalGauge)d).m_Panel.Background = (Brush)e.NewValue ?? DarkPanelBrush));
+
+        public static readonly DependencyProperty FontForegroundProperty =
+            DependencyProperty.Register("FontForeground", typeof(Brush), typeof(DigitalGauge),
+                new PropertyMetadata(null, (d, e) => ((DigitalGauge)d).m_Text.Foreground = (Brush)e.NewValue ?? Brushes.LimeGreen));
+
+        private static readonly Brush DarkPanelBrush = new SolidColorBrush(Color.FromRgb(32, 32, 32));
+
+        private readonly Border m_Panel;
         private readonly TextBlock m_Text = new TextBlock()
         {
             FontFamily = new FontFamily("Consolas"),
@@ -27,14 +39,14 @@ namespace ActiproSoftware.Windows.Controls.Gauge
 
         public DigitalGauge()
         {
-            Border panel = new Border()
+            m_Panel = new Border()
             {
-                Background = new SolidColorBrush(Color.FromRgb(32, 32, 32)),
+                Background = DarkPanelBrush,
                 CornerRadius = new CornerRadius(3),
                 Padding = new Thickness(6, 2, 6, 2),
                 Child = m_Text,
             };
-            Root.Children.Add(new Viewbox() { Child = panel });
+            Root.Children.Add(new Viewbox() { Child = m_Panel });
             RefreshText();
         }
 
@@ -42,6 +54,24 @@ namespace ActiproSoftware.Windows.Controls.Gauge
         {
             get { return (double)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
+        }
+
+        /// <summary>
+        /// The panel behind the digits; the dark panel when null.
+        /// </summary>
+        public Brush BackgroundBrush
+        {
+            get { return (Brush)GetValue(BackgroundBrushProperty); }
+            set { SetValue(BackgroundBrushProperty, value); }
+        }
+
+        /// <summary>
+        /// The digits; light green when null.
+        /// </summary>
+        public Brush FontForeground
+        {
+            get { return (Brush)GetValue(FontForegroundProperty); }
+            set { SetValue(FontForegroundProperty, value); }
         }
 
         /// <summary>
