@@ -231,11 +231,11 @@ namespace BelveNex.SMC.Tests
         public void AProcessRunsOnProcessAgentsOnlyAndTheSeedConnectsOne()
         {
             Assert.Contains(m_Manager.ConnectedAgents, c => c.AgentID == Proc01ID);
-            m_Manager.FetchNewExecutionEvents();
+            DateTime before = DateTime.UtcNow;
 
             // The Servers group's task agents are left out: PROC01 alone runs it.
             m_Manager.RunProcessesOnAgents(new List<string> { RotateLogsProcessID }, new List<string> { Proc01ID }, new List<string> { ServersGroupID });
-            ExecutionEventItemGUIConstruct run = Assert.Single(m_Manager.FetchNewExecutionEvents());
+            ExecutionEventItemGUIConstruct run = Assert.Single(m_Manager.FetchNewExecutionEvents(before));
             Assert.Equal(ConstructType.Process, run.Type);
             Assert.Equal(WorkFlowItemExecutionStatus.Success, run.Status);
         }
