@@ -77,6 +77,12 @@ namespace BelveNex.SMC.GUI
             searchResults.ResultList = new ObservableCollection<ObjectSearchResultViewModel>();
             EnableSessionMenus(false);
 
+            // The old session's property lists close unsaved: none of them may save into the new connection.
+            foreach (PresentationWindow window in OwnedWindows.OfType<PresentationWindow>().Where(window => window.pnlPresentation.Children.OfType<Frame>().Any()).ToList())
+            {
+                window.Close();
+            }
+
             AuthenticationUC authentication = new AuthenticationUC { Username = username };
             while (true)
             {
@@ -589,19 +595,25 @@ namespace BelveNex.SMC.GUI
 
         /// <summary>
         /// After an Apply the nodes show their objects' names again: a Details page renames the
-        /// object it edits.
+        /// object it edits, whose info may be older than the node's if the tree was rebuilt since.
         /// </summary>
         private void OperationManager_SignalResponseReceived(object sender, EventArgs e)
         {
-            ShowNames(treeRepository.Items);
+            ShowNames(treeRepository.Items, m_OperationManager.CurrentConstructInfo);
         }
 
-        private static void ShowNames(ItemCollection nodes)
+        private static void ShowNames(ItemCollection nodes, AutomationObjectInfoConstruct applied)
         {
             foreach (TreeViewItem node in nodes)
             {
-                node.Header = ((AutomationObjectInfoConstruct)node.Tag).Name;
-                ShowNames(node.Items);
+                AutomationObjectInfoConstruct info = (AutomationObjectInfoConstruct)node.Tag;
+                if (applied != null && info.ID == applied.ID)
+                {
+                    info.Name = applied.Name;
+                }
+
+                node.Header = info.Name;
+                ShowNames(node.Items, applied);
             }
         }
 
