@@ -13,5 +13,16 @@ namespace BelveNex.SMC.GUI.Properties
         {
             get { return (string)this["TaskEditorPath"]; }
         }
+
+        /// <summary>
+        /// The workflow designer program a workflow's Edit starts
+        /// (OperationManager.WorkflowDesignerPath), relative to the console's folder unless rooted.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSetting]
+        [global::System.Configuration.DefaultSettingValue("BelveNex.WorkflowDesigner.exe")]
+        public string WorkflowDesignerPath
+        {
+            get { return (string)this["WorkflowDesignerPath"]; }
+        }
     }
 }

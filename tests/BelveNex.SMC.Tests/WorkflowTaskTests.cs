@@ -225,5 +225,30 @@ namespace BelveNex.SMC.Tests
             while (sent == steps && waited.Elapsed < TimeSpan.FromSeconds(20));
             Assert.Equal(steps + "<AMSHOWDIALOG />", sent);
         }
+
+        [Fact]
+        public void AWorkflowsEditStartsTheWorkflowDesignerOnIt()
+        {
+            // A workflow designer that records its arguments, one a line.
+            string designer = Path.Combine(m_Folder, "designer.sh");
+            string recorded = Path.Combine(m_Folder, "arguments.txt");
+            Directory.CreateDirectory(m_Folder);
+            File.WriteAllText(designer, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"" + recorded + ".part\" && mv \"" + recorded + ".part\" \"" + recorded + "\"\n");
+            if (!OperatingSystem.IsWindows())
+            {
+                File.SetUnixFileMode(designer, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            }
+            m_Manager.WorkflowDesignerPath = designer;
+            AutomationObjectInfoConstruct workflow = Info(WorkflowID);
+
+            m_Manager.EditConstruct(workflow);
+
+            Stopwatch waited = Stopwatch.StartNew();
+            while (!File.Exists(recorded) && waited.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(50);
+            }
+            Assert.Equal(new[] { "/workflow:" + WorkflowID, "/name:" + workflow.Name, "/host:localhost" }, File.ReadAllLines(recorded));
+        }
     }
 }
