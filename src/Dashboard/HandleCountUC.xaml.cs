@@ -121,9 +121,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             }
 
             CircularGaugeNeedle.Value = value;
-            // The digital readout gets the value after any division by 1000, rounded to an integer
+            // The digital readout gets the undivided value, rounded to an integer
             // by Convert.ToInt32.
-            DigitalGauge.Value = Convert.ToInt32(value);
+            DigitalGauge.Value = Convert.ToInt32(Convert.ToDouble(ReportMetric));
             LinearGaugeBar.Value = value;
 
             // m_AllPoints is a fixed-length window. SetTimelineChart fills it with 1800 points
