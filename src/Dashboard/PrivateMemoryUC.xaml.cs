@@ -399,10 +399,10 @@ namespace BelveNex.SMC.GUI.Dashboard {
 
       m_ShownTimeLineSource.SetXYMapping(p => p);
 
-      // X 0 maps to m_StartMinusTime and X 1799 to m_StartTime, so X values in seconds are drawn
+      // X 0 maps to m_StartMinusTime and X 1800 to m_StartTime, so X values in seconds are drawn
       // as clock times.
       TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime,
-          IntervalSeconds[IntervalSeconds.Length - 1] - 1, m_StartTime);
+          IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
 
       TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
 
