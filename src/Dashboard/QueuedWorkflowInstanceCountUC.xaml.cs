@@ -307,9 +307,9 @@ namespace BelveNex.SMC.GUI.Dashboard
         this.DigitalGauge.Visibility = Visibility.Hidden;
         this.TimelinePanel.Visibility = Visibility.Visible;
 
-        // Needs a valid cboInterval selection. The value is the span in seconds used by the
-        // BindData filter.
-        this.m_SampleCount = this.IntervalSeconds[this.cboInterval.SelectedIndex];
+        // With no cboInterval selection the first span is used. The value is the span in seconds
+        // used by the BindData filter.
+        this.m_SampleCount = this.IntervalSeconds[Math.Max(0, this.cboInterval.SelectedIndex)];
       }
       else
       {
@@ -477,7 +477,35 @@ namespace BelveNex.SMC.GUI.Dashboard
     /// </summary>
     private void btnCancel_Click(object sender, RoutedEventArgs e)
     {
-      // Nothing is copied into Settings here.
+      // Nothing is copied into Settings here; the controls are set back from Settings.
+      switch (this.Settings.CounterControlType)
+      {
+        case CounterControlType.CircularGauge:
+        default:
+          this.rdoCircularGauge.IsChecked = true;
+          break;
+
+        case CounterControlType.SemiCircularGauge:
+          this.rdoSemiCircularGauge.IsChecked = true;
+          break;
+
+        case CounterControlType.LinearGauge:
+          this.rdoLinear.IsChecked = true;
+          break;
+
+        case CounterControlType.Digital:
+          this.rdoDigital.IsChecked = true;
+          break;
+
+        case CounterControlType.Timeline:
+          this.rdoTimeline.IsChecked = true;
+          break;
+      }
+      this.cboColor.SelectedIndex = (int)this.Settings.DashboardThemesColor;
+      this.cboTheme.SelectedIndex = (int)this.Settings.DashboardThemesType;
+      this.cboGaugeMax.SelectedIndex = this.Settings.DashboardGaugeMax;
+      this.cboOrientation.Text = this.Settings.LinearGaugeOrientation;
+      this.cboInterval.SelectedIndex = this.Settings.TimelineInterval;
       this.mainPanel.Visibility = Visibility.Visible;
     }
 
