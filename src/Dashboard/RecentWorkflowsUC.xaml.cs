@@ -192,10 +192,11 @@ namespace BelveNex.SMC.GUI.Dashboard
 
             // Paging restarts at the first page because the filter may shrink the list.
             m_PageNumber = 1;
+            btnBack.IsEnabled = false;
             SetListView();
             Settings.ListScope = (ListScope)cboScopes.SelectedIndex;
 
-            Settings.FontFamilyName = cboFonts.SelectedItem.ToString();
+            Settings.FontFamilyName = cboFonts.SelectedItem != null ? cboFonts.SelectedItem.ToString() : lstEvents.FontFamily.ToString();
             lstEvents.FontFamily = new FontFamily(Settings.FontFamilyName);
          }
 
