@@ -266,7 +266,9 @@ namespace BelveNex.SMC.GUI.Dashboard
                 DigitalGauge.Visibility = Visibility.Collapsed;
                 TimelinePanel.Visibility = Visibility.Visible;
                 // The interval combo's index lines up with IntervalSeconds (0 = 60, 1 = 300, 2 =
-                // 1800). A timeline therefore needs an interval selected before this runs.
+                // 1800). With no interval selected, the first one is selected and used.
+                if (cboInterval.SelectedIndex < 0)
+                    cboInterval.SelectedIndex = 0;
                 m_SampleCount = IntervalSeconds[cboInterval.SelectedIndex];
             }
             else
