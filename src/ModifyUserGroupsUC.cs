@@ -85,10 +85,20 @@ namespace BelveNex.SMC.GUI
         /// </summary>
         public override void UnbindData()
         {
-            // UserIDs is rebuilt only from what the group list shows. Group IDs that were never
-            // listed are dropped, including the fixed ID skipped in BindData and IDs that match no
+            // Listed IDs are rebuilt from what the group list shows. Group IDs that were never
+            // listed are kept, including the fixed ID skipped in BindData and IDs that match no
             // user in m_Users. Stored IDs take each user's own ID casing.
+            List<string> keptIDs = new List<string>();
+            foreach (string userID in m_UserGroup.UserIDs)
+            {
+                if (!listGroupUsers.Items.Cast<UserConstruct>().Concat(listAvailableUsers.Items.Cast<UserConstruct>()).Any(u => u.ID.ToLower() == userID.ToLower()))
+                    keptIDs.Add(userID);
+            }
             m_UserGroup.UserIDs.Clear();
+            foreach (string userID in keptIDs)
+            {
+                m_UserGroup.UserIDs.Add(userID);
+            }
             foreach (UserConstruct user in listGroupUsers.Items)
             {
                 m_UserGroup.UserIDs.Add(user.ID);

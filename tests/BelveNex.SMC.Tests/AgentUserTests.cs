@@ -217,7 +217,7 @@ namespace BelveNex.SMC.Tests
         [Fact]
         public void TheAdministratorsGroupSavedWithoutTheBuiltInAdministratorLeavesHimEveryRight()
         {
-            // ModifyUserGroupsUC never lists him, so Apply with no change saves the group without him.
+            // A group saved without him, whoever removed him, leaves him every right all the same.
             m_Manager.CurrentConstructInfo = Info(AdministratorsGroupID);
             Assert.True(m_Manager.SyncUserGroup());
             ((UserGroupConstruct)m_Manager.CurrentConstruct).UserIDs.Clear();
