@@ -84,6 +84,9 @@ namespace BelveNex.SMC.GUI
                     radADPassword.IsChecked = true;
                     mskPassword.Password = string.Empty;
                     mskReenter.Password = string.Empty;
+                    // No cipher is stored for this user, so a local password must be typed.
+                    m_CachedPassword = null;
+                    m_passwordChanged = true;
                 }
                 else
                 {
