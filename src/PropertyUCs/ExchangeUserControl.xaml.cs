@@ -19,6 +19,7 @@ namespace BelveNex.SMC.GUI.PropertyUCs
 		#region -- Member Variables --
 
 		private BackgroundWorker backgroundWorker;
+		private Boolean discoveryIncludedDomain;
 
 		#endregion -- Member Variables --
 
@@ -134,6 +135,7 @@ namespace BelveNex.SMC.GUI.PropertyUCs
             
 				// Perform Discovery
 				backgroundWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
+				discoveryIncludedDomain = includeDomain;
 				backgroundWorker.DoWork += BackgroundWorker_DoWork;
 				backgroundWorker.RunWorkerCompleted += BackgroundWorker_RunWorkerCompleted;
 
@@ -329,7 +331,7 @@ namespace BelveNex.SMC.GUI.PropertyUCs
 				return;
 			}
 
-            if (String.IsNullOrWhiteSpace(result?.DomainName))
+            if (String.IsNullOrWhiteSpace(result?.DomainName) && !discoveryIncludedDomain)
             {
                 AutoDiscover(true);
             }
