@@ -47,8 +47,8 @@ namespace BelveNex.SMC.GUI.Reports
         {
             get
             {
-                // Requires the end picker to hold a value; every preset sets one.
-                return dtpEndDateTime.Value.Value;
+                // An empty end picker means no upper bound and maps to the end of today.
+                return (dtpEndDateTime.Value.HasValue) ? dtpEndDateTime.Value.Value : System.DateTime.Today.Add(m_Daylength);
             }
         }
         #endregion
