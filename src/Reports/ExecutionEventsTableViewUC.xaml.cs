@@ -54,9 +54,8 @@ namespace BelveNex.SMC.GUI.Reports
 
         public DateTime EndDateTime
         {
-            // Requires the end editor to hold a value, since Nullable.Value throws when empty.
-            // Every preset except Custom assigns one.
-            get { return dtpEndDateTime.Value.Value; }
+            // An empty end editor falls back to the end of today, as the All preset uses.
+            get { return dtpEndDateTime.Value ?? DateTime.Today.Add(m_Daylength); }
         }
 
         /// <summary>
