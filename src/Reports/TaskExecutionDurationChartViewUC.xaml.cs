@@ -488,7 +488,7 @@ namespace BelveNex.SMC.GUI.Reports
                     foreach (var item in ChartData)
                     {
                         // Durations are written with exactly three decimal places.
-                        sb.Append(string.Format("{0},{1:0.000},{2:0.000},{3:0.000}{4}", item.Name, item.Maximum, item.Minimum, item.Average, System.Environment.NewLine));
+                        sb.Append(string.Format("{0},{1:0.000},{2:0.000},{3:0.000}{4}", EscapeCsvField(item.Name), item.Maximum, item.Minimum, item.Average, System.Environment.NewLine));
                     }
                     FileUtilities.WriteAllText(sfd.FileName, sb.ToString());
                 }
@@ -497,6 +497,13 @@ namespace BelveNex.SMC.GUI.Reports
                     ExceptionManager.HandleException("Belvenex Management Console 2022", ex);
                 }
             }
+        }
+
+        private static string EscapeCsvField(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
         #endregion Export
         #endregion
