@@ -66,9 +66,16 @@ namespace BelveNex.SMC.GUI.Reports
         {
             get
             {
-                // Expects the end picker to hold a value; every preset in
-                // cboDates_SelectionChanged sets one.
-                return dtpEndDateTime.Value.Value;
+                // A cleared end picker is reported as today plus m_Daylength, the same end
+                // that the "All" preset in cboDates_SelectionChanged uses.
+                if (dtpEndDateTime.Value.HasValue)
+                {
+                    return dtpEndDateTime.Value.Value;
+                }
+                else
+                {
+                    return DateTime.Today.Add(m_Daylength);
+                }
             }
         }
 
