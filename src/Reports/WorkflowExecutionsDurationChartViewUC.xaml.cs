@@ -35,8 +35,8 @@ namespace BelveNex.SMC.GUI.Reports
 
 		public override DateTime EndDateTime
 		{
-			// Requires the end box to hold a value. Every preset except Custom sets one.
-			get { return this.dtpEndDateTime.Value.Value; }
+			// An empty end box is read as the end of today, the same end the presets use.
+			get { return (this.dtpEndDateTime.Value.HasValue) ? this.dtpEndDateTime.Value.Value : DateTime.Today.Add(m_Daylength); }
 		}
 		
 		public WorkflowExecutionsDurationChartViewUC()
