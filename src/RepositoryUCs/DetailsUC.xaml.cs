@@ -43,6 +43,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
             chkGloballyEnabled.IsChecked = ac.Enabled;
             // Made visible again on every bind, since only the Task case below collapses it.
             chkGloballyEnabled.Visibility = Visibility.Visible;
+            txtName.IsEnabled = true;
 
             switch ((ac).Type)
             {
