@@ -637,7 +637,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 		private DateTime ExpressionToTime(string theExpression)
 		{
 			// Each part must be one or two digits. Text that does not match yields midnight.
-			bool bIsMatch = Regex.IsMatch(theExpression, @"%TimeSerial\([0-9]{1,2},[0-9]{1,2},[0-9]{1,2}\)%");
+			bool bIsMatch = Regex.IsMatch(theExpression, @"^%TimeSerial\([0-9]{1,2},[0-9]{1,2},[0-9]{1,2}\)%\z");
 			DateTime time;
 			if (bIsMatch)
 			{
