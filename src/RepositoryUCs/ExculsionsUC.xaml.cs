@@ -261,6 +261,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                 if (removedExclustionPeriods.Count > 0)
                 {
                     m_OperationManager.ModifyItemExclusions(removedExclustionPeriods, ActionType.Remove);
+                    m_exclusionList.RemoveAll(p => removedExclustionPeriods.Contains(p));
                 }
             }
         }
