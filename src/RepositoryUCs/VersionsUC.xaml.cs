@@ -717,7 +717,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                             }
                             else
                             {
-                                string PropertyValue = pi.GetValue(package.Processes[0], null).ToString();
+                                string PropertyValue = Convert.ToString(pi.GetValue(package.Processes[0], null));
                                 if (pi.Name == "Version")
                                 {
                                     snapshotCollection.Add(new TagGUIConstruct("RevisionID", PropertyValue, false));
