@@ -204,7 +204,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 UIElement source = (UIElement)e.MouseDevice.DirectlyOver;
                 // Opens only when the pointer is inside the selected row's container, so
                 // double-clicks on headers or empty space do nothing.
-                if (source.IsDescendantOf((ListViewItem)listCredentials.ItemContainerGenerator.ContainerFromIndex(listCredentials.SelectedIndex)))
+                ListViewItem selectedContainer = (ListViewItem)listCredentials.ItemContainerGenerator.ContainerFromIndex(listCredentials.SelectedIndex);
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     btnModify_Click(sender, e);
                 }
