@@ -170,6 +170,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
         {
             // Lower-cased for the duplicate check only; the stored name keeps its case.
             string name = txtName.Text.Trim().ToLower();
+            if (!dateEditDay.SelectedDate.HasValue)
+            {
+                return false;
+            }
             DateTime date = dateEditDay.SelectedDate.Value;
             if (string.IsNullOrEmpty(name))
             {
@@ -348,6 +352,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 //Hit Test if in the Container, else no selection
                 if (selectedItem != null && ((UIElement)element).IsDescendantOf(selectedItem))
                 {
+                    listDays.IsEnabled = false;
                     HandleDateEdit();
                 }
             }
