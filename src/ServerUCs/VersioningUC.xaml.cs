@@ -135,11 +135,11 @@ namespace BelveNex.SMC.GUI.ServerUCs
 
 					// The chosen trim runs before the settings are saved. With neither trim option
 					// checked nothing is trimmed and the save goes ahead.
-					if (rdoTrimByDay.IsChecked == true)
+					if (chkVersion.IsChecked == true && rdoTrimByDay.IsChecked == true)
 					{
 						done = m_OperationManager.TrimRevision (AC.VersioningBehavior.TrimByDay, (int) numDays.Value);
 					}
-					else if (rdoTrimByCount.IsChecked == true)
+					else if (chkVersion.IsChecked == true && rdoTrimByCount.IsChecked == true)
 					{
 						done = m_OperationManager.TrimRevision (AC.VersioningBehavior.TrimByCount, (int) numCount.Value);
 					}
