@@ -108,7 +108,10 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 			ExecutionEventConstruct taskTriggerReport = (ExecutionEventConstruct)report[2];
 			AutomationObjectInfoConstruct taskTriggerInfo = (AutomationObjectInfoConstruct)report[3];
 
-			// These labels are set only when a run is reported.
+			// These labels are cleared, then set only when a run is reported.
+			lblLastTaskRunOnValue.Text = String.Empty;
+			lblTaskResultValue.Text = String.Empty;
+			lblTaskNameValue.Text = String.Empty;
 			if (taskTriggerReport != null)
 			{
 				lblLastTaskRunOnValue.Text = taskTriggerReport.EndDateTime.ToLocalTime().ToString("G");
@@ -125,6 +128,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 			ExecutionEventConstruct triggerSetReport = (ExecutionEventConstruct)report[4];
 			AutomationObjectInfoConstruct triggerSetInfo = (AutomationObjectInfoConstruct)report[5];
 
+			lblLastTriggerRunOnValue.Text = String.Empty;
+			lblTriggerNameValue.Text = String.Empty;
 			if (triggerSetReport != null)
 			{
 				lblLastTriggerRunOnValue.Text = triggerSetReport.EndDateTime.ToLocalTime().ToString("G");
