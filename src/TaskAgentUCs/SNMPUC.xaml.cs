@@ -79,7 +79,9 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 			}
 			// binding data
 			propertyConstruct.MIBLocation = txtPath.Text;
-			propertyConstruct.SNMPTrapPort = int.Parse(txtPort.Text);
+			int trapPort;
+			if (int.TryParse(txtPort.Text, out trapPort))
+				propertyConstruct.SNMPTrapPort = trapPort;
 		}
 		public override void HideInheritanceLinks()
 		{
