@@ -91,8 +91,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
             var viewModel = DataContext as ConstantViewModel;
             viewModel.IsHidden = rdoDataLink.IsChecked.Value;
             // In data link mode the value set by the Build dialog is kept. Only manual mode takes
-            // the value from the text box.
-            if (rdoManual.IsChecked.Value)
+            // the value from the text box, and only when the box no longer holds the mask.
+            if (rdoManual.IsChecked.Value && txtValue.Text != MASKED_STRING)
             {
                 viewModel.ClearTextValue = txtValue.Text;
             }
