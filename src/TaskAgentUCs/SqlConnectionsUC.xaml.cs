@@ -225,7 +225,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
                 // Opens the editor only when the pointer is over the selected row itself, so
                 // double clicks on headers or empty space are ignored. IsServerValue entries never
                 // open.
-                if (depObj.IsDescendantOf(listSqlConnections.ItemContainerGenerator.ContainerFromIndex(listSqlConnections.SelectedIndex)))
+                DependencyObject selectedContainer = listSqlConnections.ItemContainerGenerator.ContainerFromIndex(listSqlConnections.SelectedIndex);
+                if (selectedContainer != null && depObj.IsDescendantOf(selectedContainer))
                 {
                     ConstantViewModel constVM = listSqlConnections.SelectedItem as ConstantViewModel;
                     if (constVM != null && !constVM.IsServerValue)
