@@ -82,11 +82,14 @@ namespace BelveNex.SMC.GUI.TaskUCs
             else
                 InheritProperties(false);
 
-            // System and LogonAccount both show as index 0. A value with no case leaves the combo
-            // at its previous selection.
+            // A value with no case leaves the combo at its previous selection.
             switch (privateConstruct.OnLogged)
             {
                 case RunAsUser.System:
+                    {
+                        cboWhenLoggedOn.SelectedIndex = 2;
+                        break;
+                    }
                 case RunAsUser.LogonAccount:
                     {
                         cboWhenLoggedOn.SelectedIndex = 0;
