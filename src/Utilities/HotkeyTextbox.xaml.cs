@@ -264,7 +264,7 @@ namespace BelveNex.SMC.GUI.Utilities
                         // Do this when Control, Alt, or Shift Keys pressed
                         // or if the system key is not F10
 
-                        if (e.SystemKey == Key.F10)
+                        if (e.SystemKey == Key.F10 || e.SystemKey == Key.None)
                         {
                             modifierKeys = ModifierKeys.None;
                         }
@@ -277,16 +277,24 @@ namespace BelveNex.SMC.GUI.Utilities
                         break;
                 }
             }
-            // For system key events, e.Key is Key.System and the actual key is in SystemKey. Only
-            // Alt keys are recorded from it.
+            // For system key events, e.Key is Key.System and the actual key is in SystemKey. Modifier
+            // keys are not recorded from it.
             if (e.SystemKey != Key.None)
             {
                 // Here the OS captured and modified the key event.
                 switch (e.SystemKey)
                 {
+                    case Key.LWin:
+                    case Key.RWin:
+                    case Key.LeftShift:
+                    case Key.RightShift:
+                    case Key.LeftCtrl:
+                    case Key.RightCtrl:
                     case Key.LeftAlt:
                     case Key.RightAlt:
                     case Key.System:
+                        break;
+                    default:
                         pressedKey = e.SystemKey;
                         break;
                 }
