@@ -102,11 +102,16 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
                 cboCompletionState.IsEnabled = false;
 
             ExecutionEventConstruct result = (ExecutionEventConstruct)executionResults[2];
-            // With no run recorded, the last-run and result labels are not written.
+            // With no run recorded, the last-run and result labels are cleared.
             if (result != null)
             {
                 this.lblLastRunOnValue.Text = result.EndDateTime.ToLocalTime().ToString("G");
                 this.lblResultValue.Text = BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName((ConstructRunResultType)result.ResultCode);
+            }
+            else
+            {
+                this.lblLastRunOnValue.Text = string.Empty;
+                this.lblResultValue.Text = string.Empty;
             }
 
             // Cleared first so repeated binds do not pile up child items.
