@@ -410,7 +410,7 @@ namespace BelveNex.SMC.GUI
                     case BelvenexDetailProperties.WorkflowExclusions:
                         if (m_ExculsionsPanel == null)
                         {
-                            m_ExculsionsPanel = new ExculsionsUC() { OperationManager = m_OperationManager };
+                            m_ExculsionsPanel = new ExculsionsUC() { OperationManager = m_OperationManager, WorkflowID = m_WorkflowID };
                         }
                         // One ExculsionsUC instance serves the workflow, task, process and
                         // condition exclusion entries. SourceType is therefore set on every open,
