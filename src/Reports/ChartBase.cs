@@ -241,6 +241,17 @@ namespace BelveNex.SMC.GUI.Reports
         internal abstract void LoadingChanged(bool IsStarting);
         internal abstract void LoadChart(IEnumerable<ChartViewExecutionsConstruct> chartItems);
 
+        /// <summary>
+        /// A name as one field of an exported CSV row: quoted, with its quotes doubled, when it
+        /// holds a comma, a quote or a line break.
+        /// </summary>
+        protected static string EscapeCsvField(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
         #endregion
     }
 

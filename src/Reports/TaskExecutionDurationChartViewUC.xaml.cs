@@ -498,13 +498,6 @@ namespace BelveNex.SMC.GUI.Reports
                 }
             }
         }
-
-        private static string EscapeCsvField(string value)
-        {
-            if (string.IsNullOrEmpty(value) || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
-                return value;
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
-        }
         #endregion Export
         #endregion
 

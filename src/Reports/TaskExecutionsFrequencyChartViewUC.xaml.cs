@@ -574,7 +574,7 @@ namespace BelveNex.SMC.GUI.Reports
                         if (chkStacked.IsChecked.Value)
                         {
                             csv.Append(String.Format("{0},{1:P2},{2:P2},{3:P2},{4:P2},{5:P2}{6}",
-                               record.Name,
+                               EscapeCsvField(record.Name),
                                Convert.ToDouble(record.Success) / totalCount,
                                Convert.ToDouble(record.Failure) / totalCount,
                                Convert.ToDouble(record.Stopped) / totalCount,
@@ -585,7 +585,7 @@ namespace BelveNex.SMC.GUI.Reports
                         else
                         {
                             csv.Append(String.Format("{0},{1},{2},{3},{4},{5}{6}",
-                               record.Name,
+                               EscapeCsvField(record.Name),
                                record.Success,
                                record.Failure,
                                record.Stopped,

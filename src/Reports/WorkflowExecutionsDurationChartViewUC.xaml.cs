@@ -458,7 +458,7 @@ namespace BelveNex.SMC.GUI.Reports
                     {
                         // Durations are written with three decimals, so 2.5 becomes 2.500.
                         resultBuilder.Append(string.Format("{0},{1:0.000},{2:0.000},{3:0.000}{4}",
-                                                chartItem.Name,                                                
+                                                EscapeCsvField(chartItem.Name),
                                                 chartItem.Maximum,
                                                 chartItem.Minimum,
                                                 chartItem.Average,

@@ -486,11 +486,11 @@ namespace BelveNex.SMC.GUI.Reports
                         {
                             // Stacked mode exports shares so the file matches the full-stacked
                             // view; 3 successes and 1 failure give 75.00% and 25.00%.
-                            sb.Append(string.Format("{0},{1:P2},{2:P2},{3:P2},{4:P2},{5:P2}{6}", item.Name, item.Success / sum, item.Failure / sum, item.Stopped / sum, item.Aborted / sum, item.TimedOut / sum, Environment.NewLine));
+                            sb.Append(string.Format("{0},{1:P2},{2:P2},{3:P2},{4:P2},{5:P2}{6}", EscapeCsvField(item.Name), item.Success / sum, item.Failure / sum, item.Stopped / sum, item.Aborted / sum, item.TimedOut / sum, Environment.NewLine));
                         }
                         else
                         {
-                            sb.Append(string.Format("{0},{1},{2},{3},{4},{5}{6}", item.Name, item.Success, item.Failure, item.Stopped, item.Aborted, item.TimedOut, Environment.NewLine));
+                            sb.Append(string.Format("{0},{1},{2},{3},{4},{5}{6}", EscapeCsvField(item.Name), item.Success, item.Failure, item.Stopped, item.Aborted, item.TimedOut, Environment.NewLine));
                         }
 
                     }
