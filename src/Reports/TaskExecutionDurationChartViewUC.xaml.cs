@@ -44,9 +44,9 @@ namespace BelveNex.SMC.GUI.Reports
             }
         }
         /// <summary>
-        /// Every preset assigns an end value, so this relies on the end box never being cleared.
+        /// An empty end box falls back to the end of today, as the "All" preset uses.
         /// </summary>
-        public override DateTime EndDateTime { get { return dtpEndDateTime.Value.Value; } }
+        public override DateTime EndDateTime { get { return dtpEndDateTime.Value ?? DateTime.Today.Add(m_Daylength); } }
         #endregion
 
         #region Constructors

@@ -50,7 +50,8 @@ namespace BelveNex.SMC.GUI.Reports
 
         public override DateTime EndDateTime
         {
-            get { return dtpEndDateTime.Value.Value; }
+            // An empty end box falls back to the end of today, as the "All" preset uses.
+            get { return dtpEndDateTime.Value ?? DateTime.Today.Add(m_Daylength); }
         }
     
         #endregion Properties
