@@ -41,9 +41,10 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
             txtID.Text = (ac).ID;
             
             chkGloballyEnabled.IsChecked = ac.Enabled;
-            // Made visible again on every bind, since only the Task case below collapses it.
+            // Shown and enabled again on every bind, since the checks below hide or disable them.
             chkGloballyEnabled.Visibility = Visibility.Visible;
             txtName.IsEnabled = true;
+            pnlCompletionState.Visibility = Visibility.Visible;
 
             switch ((ac).Type)
             {
