@@ -365,10 +365,10 @@ namespace BelveNex.SMC.GUI.Reports
                     // the new duration is added. For example, Average 2.0 over Count 3 gives 6.0;
                     // adding 4.0 makes 10.0, Count becomes 4 and Average becomes 2.5. Each step
                     // rounds to three places, so later averages build on the rounded value.
-                    double charliebrown = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
-                    charliebrown += m_DurationDictionary[tabularExecution.InstanceID].Duration;
+                    double totalDuration = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
+                    totalDuration += m_DurationDictionary[tabularExecution.InstanceID].Duration;
                     m_ExecutionDictionary[tabularExecution.ConstructID].Count++;
-                    m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(charliebrown / (double)m_ExecutionDictionary[tabularExecution.ConstructID].Count,3);
+                    m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / m_ExecutionDictionary[tabularExecution.ConstructID].Count,3);
                 }
             }
             else
@@ -403,10 +403,10 @@ namespace BelveNex.SMC.GUI.Reports
                         // In this branch Count and Average change before the result switch, so a
                         // row with an unlisted result code still counts toward the average, unlike
                         // the branch above.
-                        double charliebrown = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
-                        charliebrown += tabularExecution.Duration.TotalSeconds;
+                        double totalDuration = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
+                        totalDuration += tabularExecution.Duration.TotalSeconds;
                         m_ExecutionDictionary[tabularExecution.ConstructID].Count++;
-                        m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(charliebrown / (double)m_ExecutionDictionary[tabularExecution.ConstructID].Count, 3);
+                        m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / m_ExecutionDictionary[tabularExecution.ConstructID].Count, 3);
 
                         switch (tabularExecution.ResultCode)
                         {
