@@ -201,7 +201,7 @@ namespace BelveNex.SMC.GUI.TriggerConfigUCs
 
         protected void btnUpdate_Click(object sender, RoutedEventArgs e)
         {
-            //defect 177208 update button could be clicked rapidly causing exception of duplicate results
+            //update button could be clicked rapidly causing exception of duplicate results
             if (m_UpdateClickDelayStartTime.AddSeconds(1) > System.DateTime.Now)
             {
                 return;

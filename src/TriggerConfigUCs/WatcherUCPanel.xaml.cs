@@ -116,7 +116,7 @@ namespace BelveNex.SMC.GUI.TriggerConfigUCs
 
         private void EditPane_ToggleEditorVisibility(object sender, UI.ToggleEditorVisibilityEventArgs args)
         {
-            //defect 231494 silently eat an exception where if the MainWindow is NULL, our command generates an
+            //silently eat an exception where if the MainWindow is NULL, our command generates an
             //error (this should only effect people using non UI version of console
             try
             {
