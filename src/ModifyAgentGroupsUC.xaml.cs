@@ -236,7 +236,8 @@ namespace BelveNex.SMC.GUI
 				UIElement mouseOver = (UIElement)e.MouseDevice.DirectlyOver;
 				// Moves only when the pointer is on the selected item itself, not on empty space
 				// or the list's scroll bar.
-				if (mouseOver.IsDescendantOf((ListViewItem)listAvailableAgents.ItemContainerGenerator.ContainerFromIndex(listAvailableAgents.SelectedIndex)))
+				ListViewItem selectedContainer = (ListViewItem)listAvailableAgents.ItemContainerGenerator.ContainerFromIndex(listAvailableAgents.SelectedIndex);
+				if (selectedContainer != null && mouseOver.IsDescendantOf(selectedContainer))
 				{
 					isAdd = true; moveItem();
 				}
@@ -247,7 +248,8 @@ namespace BelveNex.SMC.GUI
 			if (listGroupAgents.SelectedItems.Count == 1)
 			{
 				UIElement mouseOver = (UIElement)e.MouseDevice.DirectlyOver;
-				if (mouseOver.IsDescendantOf((ListViewItem)listGroupAgents.ItemContainerGenerator.ContainerFromIndex(listGroupAgents.SelectedIndex)))
+				ListViewItem selectedContainer = (ListViewItem)listGroupAgents.ItemContainerGenerator.ContainerFromIndex(listGroupAgents.SelectedIndex);
+				if (selectedContainer != null && mouseOver.IsDescendantOf(selectedContainer))
 				{
 					isAdd = false; moveItem();
 				}

@@ -190,7 +190,8 @@ namespace BelveNex.SMC.GUI
             if (listAvailableUsers.SelectedItems.Count == 1)
             {
                 UIElement source = (UIElement)e.MouseDevice.DirectlyOver;
-                if (source.IsDescendantOf(listAvailableUsers.ItemContainerGenerator.ContainerFromIndex(listAvailableUsers.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listAvailableUsers.ItemContainerGenerator.ContainerFromIndex(listAvailableUsers.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     isAdd = true;
                     moveItem();
@@ -203,7 +204,8 @@ namespace BelveNex.SMC.GUI
             if (listGroupUsers.SelectedItems.Count == 1)
             {
                 UIElement source = (UIElement)e.MouseDevice.DirectlyOver;
-                if (source.IsDescendantOf(listGroupUsers.ItemContainerGenerator.ContainerFromIndex(listGroupUsers.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listGroupUsers.ItemContainerGenerator.ContainerFromIndex(listGroupUsers.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     isAdd = false;
                     moveItem();

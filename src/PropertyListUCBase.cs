@@ -83,7 +83,8 @@ namespace BelveNex.SMC.GUI
 						{
 							// Ignores double-clicks on headers or empty space while a row stays
 							// selected.
-							if( item.IsDescendantOf( (ListViewItem)listView.ItemContainerGenerator.ContainerFromIndex( listView.SelectedIndex ) ) )
+							ListViewItem selectedContainer = (ListViewItem)listView.ItemContainerGenerator.ContainerFromIndex( listView.SelectedIndex );
+							if( selectedContainer != null && item.IsDescendantOf( selectedContainer ) )
 							{
 								m_IsDoubleClick = true;
 								HandleDoubleClick();
@@ -115,7 +116,8 @@ namespace BelveNex.SMC.GUI
 						{
 							// Compares against the row at SelectedIndex. A release outside that
 							// row clears the selection.
-							if( !item.IsDescendantOf( (ListViewItem)listView.ItemContainerGenerator.ContainerFromIndex( listView.SelectedIndex ) ) )
+							ListViewItem selectedContainer = (ListViewItem)listView.ItemContainerGenerator.ContainerFromIndex( listView.SelectedIndex );
+							if( selectedContainer == null || !item.IsDescendantOf( selectedContainer ) )
 							{
 								listView.SelectedIndex = -1;
 							}

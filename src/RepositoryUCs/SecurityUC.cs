@@ -428,7 +428,8 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
         UIElement originalSource = (UIElement)e.MouseDevice.DirectlyOver;
         // The move only runs when the double-click lands inside the selected row, not on a header,
         // scroll bar or empty space. isAdd is set here in case SelectionChanged has not set it.
-        if (originalSource.IsDescendantOf((ListViewItem)listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex)))
+        ListViewItem selectedContainer = (ListViewItem)listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex);
+        if (selectedContainer != null && originalSource.IsDescendantOf(selectedContainer))
         {
           isAdd = true;
           moveItem();
@@ -441,7 +442,8 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
       if (listSelectedGroups.SelectedItems.Count > 0)
       {
         UIElement originalSource = (UIElement)e.MouseDevice.DirectlyOver;
-        if (originalSource.IsDescendantOf((ListViewItem)listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex)))
+        ListViewItem selectedContainer = (ListViewItem)listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex);
+        if (selectedContainer != null && originalSource.IsDescendantOf(selectedContainer))
         {
           isAdd = false;
           moveItem();

@@ -497,7 +497,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 // on headers, scroll bars or empty space.
                 UIElement element = (UIElement)e.MouseDevice.DirectlyOver;
 
-                if (element.IsDescendantOf(listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && element.IsDescendantOf(selectedContainer))
                 {
                     isAdd = true;
                     moveItem();
@@ -512,7 +513,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             {
                 UIElement element = (UIElement)e.MouseDevice.DirectlyOver;
 
-                if (element.IsDescendantOf(listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && element.IsDescendantOf(selectedContainer))
                 {
                     isAdd = false;
                     moveItem();

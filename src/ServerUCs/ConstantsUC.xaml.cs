@@ -198,7 +198,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 ListViewItem selectedItem = (ListViewItem)listConstants.ItemContainerGenerator.ContainerFromIndex(listConstants.SelectedIndex);
 
                 //Hit Test if in the Container, else no selection
-                if (((UIElement)element).IsDescendantOf(selectedItem))
+                if (selectedItem != null && ((UIElement)element).IsDescendantOf(selectedItem))
                 {
                     btnModify_Click(sender, e);
                 }

@@ -410,7 +410,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 UIElement originalTarget = (UIElement)e.MouseDevice.DirectlyOver;
                 // A double-click counts only when the pointer is inside the selected row's
                 // container. This way, clicks on headers or empty space don't move anything.
-                if (originalTarget.IsDescendantOf(listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(listSelectableGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && originalTarget.IsDescendantOf(selectedContainer))
                 {
                     isAdd = true;
                     moveItem();
@@ -440,7 +441,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (listSelectedGroups.SelectedItems.Count > 0)
             {
                 UIElement originalTarget = (UIElement)e.MouseDevice.DirectlyOver;
-                if (originalTarget.IsDescendantOf(listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(listSelectedGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && originalTarget.IsDescendantOf(selectedContainer))
                 {
                     isAdd = false;
                     moveItem();

@@ -556,8 +556,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
 
                 // The move only happens when the double-click lands inside the selected item's
                 // container. Double-clicks on empty space or the scrollbar are ignored.
-                if (element.IsDescendantOf(
-                    (ListViewItem)(this.listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectableGroups.SelectedIndex))))
+                ListViewItem selectedContainer = (ListViewItem)(this.listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectableGroups.SelectedIndex));
+                if (selectedContainer != null && element.IsDescendantOf(selectedContainer))
                 {
                     this.isAdd = true;
                     this.moveItem();
@@ -576,8 +576,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             {
                 UIElement element = e.MouseDevice.DirectlyOver as UIElement;
 
-                if (element.IsDescendantOf(
-                    (ListViewItem)(this.listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectedGroups.SelectedIndex))))
+                ListViewItem selectedContainer = (ListViewItem)(this.listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectedGroups.SelectedIndex));
+                if (selectedContainer != null && element.IsDescendantOf(selectedContainer))
                 {
                     this.isAdd = false;
                     this.moveItem();

@@ -143,7 +143,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 // are you over a selection
                 UIElement source = (UIElement)e.MouseDevice.DirectlyOver;
                 // Moves only when the pointer is over the selected row, not blank list space.
-                if (source.IsDescendantOf((ListViewItem)listSelectable.ItemContainerGenerator.ContainerFromIndex(listSelectable.SelectedIndex)))
+                ListViewItem selectedContainer = (ListViewItem)listSelectable.ItemContainerGenerator.ContainerFromIndex(listSelectable.SelectedIndex);
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     isAdd = true;
                     moveItem();
@@ -158,7 +159,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             {
                 // are you over a selection
                 UIElement source = (UIElement)e.MouseDevice.DirectlyOver;
-                if (source.IsDescendantOf((ListViewItem)listSelected.ItemContainerGenerator.ContainerFromIndex(listSelected.SelectedIndex)))
+                ListViewItem selectedContainer = (ListViewItem)listSelected.ItemContainerGenerator.ContainerFromIndex(listSelected.SelectedIndex);
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     isAdd = false;
                     moveItem();

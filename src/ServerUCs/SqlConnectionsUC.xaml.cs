@@ -195,7 +195,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 UIElement ue = e.MouseDevice.DirectlyOver as UIElement;
                 // Compares against the container of the selected row, so double-clicks on headers
                 // or empty space do not open the editor.
-                if (ue.IsDescendantOf(listSqlConnections.ItemContainerGenerator.ContainerFromIndex(listSqlConnections.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = listSqlConnections.ItemContainerGenerator.ContainerFromIndex(listSqlConnections.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && ue.IsDescendantOf(selectedContainer))
                 {
                     btnModify_Click(sender, e);
                 }

@@ -596,7 +596,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 UIElement source = e.MouseDevice.DirectlyOver as UIElement;
                 // Only a double-click inside the selected row's container moves it. Double-clicks
                 // on headers or empty space are ignored.
-                if (source.IsDescendantOf(this.listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectableGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = this.listSelectableGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectableGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     isAdd = true;
                     this.moveItem();
@@ -623,7 +624,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
             if (this.listSelectedGroups.SelectedItems.Count > 0)
             {
                 UIElement source = e.MouseDevice.DirectlyOver as UIElement;
-                if (source.IsDescendantOf(this.listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectedGroups.SelectedIndex) as ListViewItem))
+                ListViewItem selectedContainer = this.listSelectedGroups.ItemContainerGenerator.ContainerFromIndex(this.listSelectedGroups.SelectedIndex) as ListViewItem;
+                if (selectedContainer != null && source.IsDescendantOf(selectedContainer))
                 {
                     this.isAdd = false;
                     this.moveItem();

@@ -252,7 +252,8 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 				// The editor opens only when the double-click lands inside the selected row's
 				// container, not on headers or empty space.
 				UIElement element = (UIElement)e.MouseDevice.DirectlyOver;
-				if (element.IsDescendantOf((ListViewItem)listConstants.ItemContainerGenerator.ContainerFromIndex(listConstants.SelectedIndex)))
+				ListViewItem selectedContainer = (ListViewItem)listConstants.ItemContainerGenerator.ContainerFromIndex(listConstants.SelectedIndex);
+				if (selectedContainer != null && element.IsDescendantOf(selectedContainer))
 				{
                     ConstantViewModel constantViewModel = listConstants.SelectedItem as ConstantViewModel;
 				    if (constantViewModel != null && !constantViewModel.IsServerValue)
