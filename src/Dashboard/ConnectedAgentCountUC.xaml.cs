@@ -411,10 +411,10 @@ namespace BelveNex.SMC.GUI.Dashboard
             m_HorizontalAxisLabelProvider = dateTimeAxisControl.MayorLabelProvider as MayorDateTimeLabelProvider;
 
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            // Maps X to time: X = 0 is m_StartMinusTime and X = 1799 is m_StartTime. X therefore
+            // Maps X to time: X = 0 is m_StartMinusTime and X = 1800 is m_StartTime. X therefore
             // counts seconds since m_StartMinusTime, and BindData computes its X values the same
             // way.
-            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1] - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
 
             TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
             //Obtain LineGraph object so that its color can be changed when the color control setting is changed

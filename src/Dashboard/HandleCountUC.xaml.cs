@@ -375,7 +375,7 @@ namespace BelveNex.SMC.GUI.Dashboard
             m_HorizontalAxisLabelProvider = axisControl.MayorLabelProvider as MayorDateTimeLabelProvider;
 
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            TimelineChart.SetHorizontalAxisMapping(0d, m_StartMinusTime, longestInterval - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0d, m_StartMinusTime, longestInterval, m_StartTime);
 
             TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2d);
             m_LineGraph = TimelineChart.Children[TimelineChart.Children.Count - 1] as LineGraph;

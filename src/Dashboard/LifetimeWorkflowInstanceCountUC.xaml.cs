@@ -476,9 +476,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             this.m_HorizontalAxisLabelProvider = dt_content.MayorLabelProvider as MayorDateTimeLabelProvider;
             
             this.m_ShownTimeLineSource.SetXYMapping(p => p);
-            // Maps X = 0 to m_StartMinusTime and X = 1799 to m_StartTime, so one X unit equals one
+            // Maps X = 0 to m_StartMinusTime and X = 1800 to m_StartTime, so one X unit equals one
             // second on the time axis.
-            this.TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, (IntervalSeconds[IntervalSeconds.Length - 1] - 1), m_StartTime);
+            this.TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
             this.TimelineChart.AddLineGraph(this.m_ShownTimeLineSource, System.Windows.Media.Colors.CornflowerBlue, 2);
             // AddLineGraph appends the graph as the chart's last child, which is where it is
             // picked up here.

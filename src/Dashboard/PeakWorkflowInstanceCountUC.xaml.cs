@@ -434,9 +434,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             var dax = ha.Content as DateTimeAxisControl;
             m_HorizontalAxisLabelProvider = dax.MayorLabelProvider as MayorDateTimeLabelProvider;
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            // Maps X = 0 to m_StartMinusTime and X = 1799 to m_StartTime, so the axis labels the
+            // Maps X = 0 to m_StartMinusTime and X = 1800 to m_StartTime, so the axis labels the
             // seconds-based X values as clock times.
-            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1] - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
             TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
             // The last child is the graph AddLineGraph just added. ApplyNewSettings recolours it,
             // so this must run before the first ApplyNewSettings.

@@ -416,7 +416,7 @@ namespace BelveNex.SMC.GUI.Dashboard
     {
       this.m_StartTime = DateTime.Now;
       // X values are seconds counted from a moment one longest span (1800 s) before construction.
-      // Mapping X 0 to that moment and X 1799 to construction time lets plain seconds be drawn as
+      // Mapping X 0 to that moment and X 1800 to construction time lets plain seconds be drawn as
       // clock times.
       this.m_StartMinusTime = DateTime.Now.AddSeconds(-1 * this.IntervalSeconds[this.IntervalSeconds.Length - 1]);
 
@@ -435,7 +435,7 @@ namespace BelveNex.SMC.GUI.Dashboard
       m_HorizontalAxisLabelProvider = axisControl.MayorLabelProvider as MayorDateTimeLabelProvider;
 
       m_ShownTimeLineSource.SetXYMapping(p => p);
-      this.TimelineChart.SetHorizontalAxisMapping(0d, m_StartMinusTime, this.IntervalSeconds[this.IntervalSeconds.Length - 1] - 1, m_StartTime);
+      this.TimelineChart.SetHorizontalAxisMapping(0d, m_StartMinusTime, this.IntervalSeconds[this.IntervalSeconds.Length - 1], m_StartTime);
 
       this.TimelineChart.AddLineGraph(m_ShownTimeLineSource, System.Windows.Media.Colors.CornflowerBlue, 2d);
 

@@ -263,7 +263,7 @@ namespace BelveNex.SMC.GUI.Dashboard
             var content = horizontal.Content as DateTimeAxisControl;
             m_HorizontalAxisLabelProvider = content.MayorLabelProvider as MayorDateTimeLabelProvider;
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, longest - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, longest, m_StartTime);
             TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
             m_LineGraph = TimelineChart.Children[TimelineChart.Children.Count - 1] as LineGraph;
             TimelineChart.LegendVisible = false;

@@ -377,9 +377,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             var content = horizontal.Content as DateTimeAxisControl;
             m_HorizontalAxisLabelProvider = content.MayorLabelProvider as MayorDateTimeLabelProvider;
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            // X = 0 maps to m_StartMinusTime and X = 1799 maps to m_StartTime. This lets the
+            // X = 0 maps to m_StartMinusTime and X = 1800 maps to m_StartTime. This lets the
             // date-time axis label the X values as seconds since m_StartMinusTime.
-            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1] - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
             TimelineChart.AddLineGraph(m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
             // AddLineGraph's graph is the last child of the chart. The graph is kept so
             // ApplyNewSettings can restyle its stroke.

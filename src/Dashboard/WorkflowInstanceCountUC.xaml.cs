@@ -374,9 +374,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             Microsoft.Research.DynamicDataDisplay.Charts.DateTimeAxisControl dateAxisControl = horAxis.Content as Microsoft.Research.DynamicDataDisplay.Charts.DateTimeAxisControl;
             m_HorizontalAxisLabelProvider = dateAxisControl.MayorLabelProvider as MayorDateTimeLabelProvider;
             m_ShownTimeLineSource.SetXYMapping(p => p);
-            // Maps X = 0 to m_StartMinusTime and X = 1799 to construction time, so a point's X in
+            // Maps X = 0 to m_StartMinusTime and X = 1800 to construction time, so a point's X in
             // seconds reads as a clock time on the axis.
-            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1] - 1, m_StartTime);
+            TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1], m_StartTime);
             this.TimelineChart.AddLineGraph(m_ShownTimeLineSource, System.Windows.Media.Colors.CornflowerBlue, 2);
             // The graph that AddLineGraph added is taken as the chart's last child.
             this.m_LineGraph = TimelineChart.Children[TimelineChart.Children.Count - 1] as Microsoft.Research.DynamicDataDisplay.LineGraph;

@@ -451,9 +451,9 @@ namespace BelveNex.SMC.GUI.Dashboard
             this.m_HorizontalAxisLabelProvider = control.MayorLabelProvider as MayorDateTimeLabelProvider;
 
             this.m_ShownTimeLineSource.SetXYMapping(p => p);
-            // Maps X 0 to m_StartMinusTime and X 1799 to m_StartTime, so that one X unit is one
+            // Maps X 0 to m_StartMinusTime and X 1800 to m_StartTime, so that one X unit is one
             // second.
-            this.TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1] - 1,m_StartTime);
+            this.TimelineChart.SetHorizontalAxisMapping(0, m_StartMinusTime, IntervalSeconds[IntervalSeconds.Length - 1],m_StartTime);
             this.TimelineChart.AddLineGraph(this.m_ShownTimeLineSource, Colors.CornflowerBlue, 2);
 
             // Taken as the last child right after AddLineGraph, so nothing may be added to
