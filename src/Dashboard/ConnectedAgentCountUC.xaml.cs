@@ -293,9 +293,8 @@ namespace BelveNex.SMC.GUI.Dashboard
                 LinearGauge.Visibility = Visibility.Collapsed;
                 DigitalGauge.Visibility = Visibility.Collapsed;
                 TimelinePanel.Visibility = Visibility.Visible;
-                // SelectedIndex must be 0 to 2 here. An index of -1 would fall outside
-                // IntervalSeconds.
-                m_SampleCount = IntervalSeconds[cboInterval.SelectedIndex];
+                // With no interval selected (SelectedIndex -1), the first span is used.
+                m_SampleCount = IntervalSeconds[Math.Max(0, cboInterval.SelectedIndex)];
             }
             else
             {

@@ -357,9 +357,8 @@ namespace BelveNex.SMC.GUI.Dashboard
                 this.TimelinePanel.Visibility = Visibility.Visible;
 
                 // cboInterval items were added in IntervalSeconds order, so the selected index
-                // picks the matching number of seconds. A selection must exist whenever Timeline
-                // is chosen.
-                this.m_SampleCount = IntervalSeconds[cboInterval.SelectedIndex];
+                // picks the matching number of seconds. With no selection the first span is used.
+                this.m_SampleCount = IntervalSeconds[Math.Max(0, cboInterval.SelectedIndex)];
             }
             else
             {

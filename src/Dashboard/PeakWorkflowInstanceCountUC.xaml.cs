@@ -305,9 +305,8 @@ namespace BelveNex.SMC.GUI.Dashboard
                 this.DigitalGauge.Visibility = Visibility.Collapsed;
                 this.TimelinePanel.Visibility = Visibility.Visible;
 
-                // cboInterval must have a selection here, because its index is used directly into
-                // IntervalSeconds.
-                m_SampleCount = IntervalSeconds[cboInterval.SelectedIndex];
+                // With no cboInterval selection (index -1) the first span in IntervalSeconds is used.
+                m_SampleCount = IntervalSeconds[Math.Max(0, cboInterval.SelectedIndex)];
             }
 
             else

@@ -278,7 +278,7 @@ namespace BelveNex.SMC.GUI.Dashboard {
 
         // m_SampleCount changes only here and keeps its last value while another display type is
         // shown.
-        m_SampleCount = IntervalSeconds[this.cboInterval.SelectedIndex];
+        m_SampleCount = IntervalSeconds[Math.Max(0, this.cboInterval.SelectedIndex)];
 
       } else {
         if (this.rdoSemiCircularGauge.IsChecked == true) {

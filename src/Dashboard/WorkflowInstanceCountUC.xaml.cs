@@ -252,9 +252,9 @@ namespace BelveNex.SMC.GUI.Dashboard
                 LinearGauge.Visibility = Visibility.Collapsed;
                 DigitalGauge.Visibility = Visibility.Collapsed;
                 TimelinePanel.Visibility = Visibility.Visible;
-                // Needs cboInterval to have a selection in 0..2. m_SampleCount keeps its last
+                // With no cboInterval selection the first span is used. m_SampleCount keeps its last
                 // value while another display type is shown.
-                m_SampleCount = IntervalSeconds[cboInterval.SelectedIndex];
+                m_SampleCount = IntervalSeconds[Math.Max(0, cboInterval.SelectedIndex)];
             }
             else
             {

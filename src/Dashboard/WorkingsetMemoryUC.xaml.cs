@@ -326,7 +326,7 @@ namespace BelveNex.SMC.GUI.Dashboard
                 this.DigitalGauge.Visibility = Visibility.Collapsed;
                 this.TimelinePanel.Visibility = Visibility.Visible;
 
-                this.m_SampleCount = this.IntervalSeconds[this.cboInterval.SelectedIndex];
+                this.m_SampleCount = this.IntervalSeconds[Math.Max(0, this.cboInterval.SelectedIndex)];
             }
             else
             {
