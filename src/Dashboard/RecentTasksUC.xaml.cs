@@ -148,13 +148,14 @@ namespace BelveNex.SMC.GUI.Dashboard
             }
             // Any filter or scope change restarts paging at the first page.
             m_PageNumber = 1;
+            btnBack.IsEnabled = false;
             SetListView();
 
             // The scope box is filled in Enum.GetValues order, so the index maps back to ListScope
             // only while the enum values run 0, 1, 2 in order.
             Settings.ListScope = (ListScope)(cboScopes.SelectedIndex);
 
-            Settings.FontFamilyName = cboFonts.SelectedItem.ToString();
+            Settings.FontFamilyName = cboFonts.SelectedItem != null ? cboFonts.SelectedItem.ToString() : lstEvents.FontFamily.ToString();
             lstEvents.FontFamily = new System.Windows.Media.FontFamily(Settings.FontFamilyName);
         }
 
