@@ -400,8 +400,33 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Shows the display again without applying. The edited controls keep their values
-            // until the next Apply or ApplySettings.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            cboServerType.SelectedIndex = (int)Settings.DashboardItemServerType;
+
+            switch (Settings.CounterControlType)
+            {
+                case CounterControlType.SemiCircularGauge:
+                    rdoSemiCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.LinearGauge:
+                    rdoLinear.IsChecked = true;
+                    break;
+                case CounterControlType.Digital:
+                    rdoDigital.IsChecked = true;
+                    break;
+                case CounterControlType.Timeline:
+                    rdoTimeline.IsChecked = true;
+                    break;
+                default:
+                    rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+
+            cboColor.SelectedIndex = (int)Settings.DashboardThemesColor;
+            cboTheme.SelectedIndex = (int)Settings.DashboardThemesType;
+            cboGaugeMax.SelectedIndex = Settings.DashboardGaugeMax;
+            cboOrientation.Text = Settings.LinearGaugeOrientation;
+            cboInterval.SelectedIndex = Settings.TimelineInterval;
             mainPanel.Visibility = Visibility.Visible;
         }
 

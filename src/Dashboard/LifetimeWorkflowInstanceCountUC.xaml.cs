@@ -122,8 +122,34 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // The settings controls keep any edits made. Only the view is restored, and a later
-            // Apply will use those edits.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            switch (this.Settings.CounterControlType)
+            {
+                case CounterControlType.CircularGauge:
+                    this.rdoCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.SemiCircularGauge:
+                    this.rdoSemiCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.LinearGauge:
+                    this.rdoLinear.IsChecked = true;
+                    break;
+                case CounterControlType.Digital:
+                    this.rdoDigital.IsChecked = true;
+                    break;
+                case CounterControlType.Timeline:
+                    this.rdoTimeline.IsChecked = true;
+                    break;
+                default:
+                    this.rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+
+            this.cboColor.SelectedIndex = (int)this.Settings.DashboardThemesColor;
+            this.cboTheme.SelectedIndex = (int)this.Settings.DashboardThemesType;
+            this.cboGaugeMax.SelectedIndex = this.Settings.DashboardGaugeMax;
+            this.cboOrientation.Text = this.Settings.LinearGaugeOrientation;
+            this.cboInterval.SelectedIndex = this.Settings.TimelineInterval;
             this.mainPanel.Visibility = Visibility.Visible;
         }
 

@@ -463,11 +463,49 @@ namespace BelveNex.SMC.GUI.Dashboard
         }
 
         /// <summary>
-        /// Returns to the main view without applying. The edited control values stay and are read
-        /// by the next ApplyNewSettings.
+        /// Nothing is copied into Settings here; the controls are set back from Settings.
         /// </summary>
         private void btnCancel_Click(Object sender, RoutedEventArgs e)
         {
+            switch (this.Settings.CounterControlType)
+            {
+                case CounterControlType.CircularGauge:
+                    {
+                        this.rdoCircularGauge.IsChecked = true;
+                        break;
+                    }
+                case CounterControlType.SemiCircularGauge:
+                    {
+                        this.rdoSemiCircularGauge.IsChecked = true;
+                        break;
+                    }
+                case CounterControlType.LinearGauge:
+                    {
+                        this.rdoLinear.IsChecked = true;
+                        break;
+                    }
+                case CounterControlType.Digital:
+                    {
+                        this.rdoDigital.IsChecked = true;
+                        break;
+                    }
+                case CounterControlType.Timeline:
+                    {
+                        this.rdoTimeline.IsChecked = true;
+                        break;
+                    }
+                default:
+                    {
+                        this.rdoCircularGauge.IsChecked = true;
+                        break;
+                    }
+            }
+
+            this.cboColor.SelectedIndex = (Int32)this.Settings.DashboardThemesColor;
+            this.cboTheme.SelectedIndex = (Int32)this.Settings.DashboardThemesType;
+            this.cboGaugeMax.SelectedIndex = this.Settings.DashboardGaugeMax;
+            this.cboOrientation.Text = this.Settings.LinearGaugeOrientation;
+            this.cboInterval.SelectedIndex = this.Settings.TimelineInterval;
             this.mainPanel.Visibility = Visibility.Visible;
         }
 

@@ -433,6 +433,32 @@ namespace BelveNex.SMC.GUI.Dashboard {
     #endregion
 
     private void btnCancel_Click(object sender, RoutedEventArgs e) {
+      // Nothing is copied into Settings here; the controls are set back from Settings.
+      this.cboServerType.SelectedIndex = (int)Settings.DashboardItemServerType;
+
+      switch (Settings.CounterControlType) {
+        case CounterControlType.SemiCircularGauge:
+          this.rdoSemiCircularGauge.IsChecked = true;
+          break;
+        case CounterControlType.LinearGauge:
+          this.rdoLinear.IsChecked = true;
+          break;
+        case CounterControlType.Digital:
+          this.rdoDigital.IsChecked = true;
+          break;
+        case CounterControlType.Timeline:
+          this.rdoTimeline.IsChecked = true;
+          break;
+        default:
+          this.rdoCircularGauge.IsChecked = true;
+          break;
+      }
+
+      this.cboColor.SelectedIndex = (int)Settings.DashboardThemesColor;
+      this.cboTheme.SelectedIndex = (int)Settings.DashboardThemesType;
+      this.cboGaugeMax.SelectedIndex = Settings.DashboardGaugeMax;
+      this.cboOrientation.Text = Settings.LinearGaugeOrientation;
+      this.cboInterval.SelectedIndex = Settings.TimelineInterval;
       this.mainPanel.Visibility = Visibility.Visible;
     }
 

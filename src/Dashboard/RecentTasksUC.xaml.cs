@@ -318,8 +318,28 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Cancel only hides the settings; the controls keep their edited values until the next
-            // Apply.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            cboScopes.SelectedIndex = (int)(Settings.ListScope);
+            switch (Settings.ListViewableItems)
+            {
+                case ListViewableItems.All:
+                    rdoAll.IsChecked = true;
+                    break;
+                case ListViewableItems.OnlySuccess:
+                    rdoSuccess.IsChecked = true;
+                    break;
+                case ListViewableItems.OnlyFailure:
+                    rdoFailure.IsChecked = true;
+                    break;
+                default:
+                    rdoAll.IsChecked = true;
+                    break;
+            }
+
+            if (Settings.FontFamilyName != null)
+            {
+                cboFonts.Text = Settings.FontFamilyName.ToString();
+            }
             mainPanel.Visibility = Visibility.Visible;
         }
 

@@ -393,7 +393,28 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Returns to the list without applying the edited settings.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            cboScopes.SelectedIndex = (int)Settings.ListScope;
+
+            switch (Settings.ListViewableItems)
+            {
+                case ListViewableItems.OnlySuccess:
+                    rdoSuccess.IsChecked = true;
+                    break;
+
+                case ListViewableItems.OnlyFailure:
+                    rdoFailure.IsChecked = true;
+                    break;
+
+                default:
+                    rdoAll.IsChecked = true;
+                    break;
+            }
+
+            if(Settings.FontFamilyName != null)
+            {
+                cboFonts.Text = Settings.FontFamilyName.ToString();
+            }
             this.mainPanel.Visibility = System.Windows.Visibility.Visible;
         }
 

@@ -288,10 +288,33 @@ namespace BelveNex.SMC.GUI.Dashboard
         }
 
         /// <summary>
-        /// Cancel only brings the gauge back; the choices take effect on the next Apply.
+        /// Nothing is copied into Settings here; the controls are set back from Settings.
         /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
+            cboServerType.SelectedIndex = (int)Settings.DashboardItemServerType;
+            switch (Settings.CounterControlType)
+            {
+                case CounterControlType.SemiCircularGauge:
+                    rdoSemiCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.LinearGauge:
+                    rdoLinear.IsChecked = true;
+                    break;
+                case CounterControlType.Digital:
+                    rdoDigital.IsChecked = true;
+                    break;
+                case CounterControlType.Timeline:
+                    rdoTimeline.IsChecked = true;
+                    break;
+                default:
+                    rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+            cboColor.SelectedIndex = (int)Settings.DashboardThemesColor;
+            cboTheme.SelectedIndex = (int)Settings.DashboardThemesType;
+            cboOrientation.Text = Settings.LinearGaugeOrientation;
+            cboInterval.SelectedIndex = Settings.TimelineInterval;
             mainPanel.Visibility = Visibility.Visible;
         }
 

@@ -406,11 +406,34 @@ namespace BelveNex.SMC.GUI.Dashboard
         }
 
         /// <summary>
-        /// Cancel only brings the gauge back. Control edits are not undone; they take effect the
-        /// next time ApplyNewSettings runs.
+        /// Nothing is copied into Settings here; the controls are set back from Settings.
         /// </summary>
         private void btnCancel_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            cboServerType.SelectedIndex = (int)Settings.DashboardItemServerType;
+            switch (Settings.CounterControlType)
+            {
+                case CounterControlType.SemiCircularGauge:
+                    rdoSemiCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.LinearGauge:
+                    rdoLinear.IsChecked = true;
+                    break;
+                case CounterControlType.Digital:
+                    rdoDigital.IsChecked = true;
+                    break;
+                case CounterControlType.Timeline:
+                    rdoTimeline.IsChecked = true;
+                    break;
+                default:
+                    rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+            cboColor.SelectedIndex = (int)Settings.DashboardThemesColor;
+            cboTheme.SelectedIndex = (int)Settings.DashboardThemesType;
+            cboGaugeMax.SelectedIndex = Settings.DashboardGaugeMax;
+            cboOrientation.Text = Settings.LinearGaugeOrientation;
+            cboInterval.SelectedIndex = Settings.TimelineInterval;
             mainPanel.Visibility = System.Windows.Visibility.Visible;
         }
         private void btnApply_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -402,8 +402,31 @@ namespace BelveNex.SMC.GUI.Dashboard
         }
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Cancel only covers the settings again. Edited controls keep their values and are
-            // read by the next ApplyNewSettings.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            switch (Settings.CounterControlType)
+            {
+                case CounterControlType.SemiCircularGauge:
+                    rdoSemiCircularGauge.IsChecked = true;
+                    break;
+                case CounterControlType.LinearGauge:
+                    rdoLinear.IsChecked = true;
+                    break;
+                case CounterControlType.Digital:
+                    rdoDigital.IsChecked = true;
+                    break;
+                case CounterControlType.Timeline:
+                    rdoTimeline.IsChecked = true;
+                    break;
+                case CounterControlType.CircularGauge:
+                default:
+                    rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+            cboColor.SelectedIndex = (int)Settings.DashboardThemesColor;
+            cboTheme.SelectedIndex = (int)Settings.DashboardThemesType;
+            cboGaugeMax.SelectedIndex = Settings.DashboardGaugeMax;
+            cboOrientation.Text = Settings.LinearGaugeOrientation;
+            cboInterval.SelectedIndex = Settings.TimelineInterval;
             mainPanel.Visibility = System.Windows.Visibility.Visible;
         }
         private void btnApply_Click(object sender, RoutedEventArgs e)

@@ -481,8 +481,41 @@ namespace BelveNex.SMC.GUI.Dashboard
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            // Only hides the settings. Control edits are not reverted, so the next Apply still
-            // picks them up.
+            // Nothing is copied into Settings here; the controls are set back from Settings.
+            this.cboServerType.SelectedIndex = (int)this.Settings.DashboardItemServerType;
+
+            switch (this.Settings.CounterControlType)
+            {
+                case Constructs.CounterControlType.CircularGauge:
+                    this.rdoCircularGauge.IsChecked = true;
+                    break;
+
+                case Constructs.CounterControlType.SemiCircularGauge:
+                    this.rdoSemiCircularGauge.IsChecked = true;
+                    break;
+
+                case Constructs.CounterControlType.LinearGauge:
+                    this.rdoLinear.IsChecked = true;
+                    break;
+
+                case Constructs.CounterControlType.Digital:
+                    this.rdoDigital.IsChecked = true;
+                    break;
+
+                case Constructs.CounterControlType.Timeline:
+                    this.rdoTimeline.IsChecked = true;
+                    break;
+
+                default:
+                    this.rdoCircularGauge.IsChecked = true;
+                    break;
+            }
+
+            this.cboColor.SelectedIndex = ((int)this.Settings.DashboardThemesColor);
+            this.cboTheme.SelectedIndex = ((int)this.Settings.DashboardThemesType);
+            this.cboGaugeMax.SelectedIndex = this.Settings.DashboardGaugeMax;
+            this.cboOrientation.Text = this.Settings.LinearGaugeOrientation;
+            this.cboInterval.SelectedIndex = this.Settings.TimelineInterval;
             this.mainPanel.Visibility = Visibility.Visible;
         }
 
