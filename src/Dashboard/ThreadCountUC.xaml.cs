@@ -39,14 +39,14 @@ namespace BelveNex.SMC.GUI.Dashboard
             // index.
             for (int i = 0; i < IntervalSeconds.Length; i++)
             {
-                ComboBoxItem audioItems = new ComboBoxItem();
+                ComboBoxItem intervalItem = new ComboBoxItem();
                 // The singular unit label is used only for the one-minute entry.
                 if (IntervalSeconds[i] == 60)
-                    audioItems.Content = (IntervalSeconds[i] / 60).ToString() + " " + BelveNex.Resources.SMC.GUI.R.CommonMinute;
+                    intervalItem.Content = (IntervalSeconds[i] / 60).ToString() + " " + BelveNex.Resources.SMC.GUI.R.CommonMinute;
                 else
-                    audioItems.Content = (IntervalSeconds[i] / 60).ToString() + " " + BelveNex.Resources.SMC.GUI.R.CommonMinutes;
+                    intervalItem.Content = (IntervalSeconds[i] / 60).ToString() + " " + BelveNex.Resources.SMC.GUI.R.CommonMinutes;
 
-                cboInterval.Items.Add(audioItems);
+                cboInterval.Items.Add(intervalItem);
             }
             // Combo indices are later cast straight to these enums. This assumes each enum's
             // values run 0, 1, 2… in the order Enum.GetValues returns them.
