@@ -559,9 +559,9 @@ namespace BelveNex.SMC.GUI.ServerUCs
         {
             // Detach first so a later reply cannot close this page again.
             this.m_OperationManager.VaultConnectionsReceived -= OperationManager_VaultConnectionsReceived;
-            VaultConnectionsEventArgs fdear = e as VaultConnectionsEventArgs;
+            VaultConnectionsEventArgs args = e as VaultConnectionsEventArgs;
             //if an error occurred, keep the user on this page until they cancel out.
-            if (!fdear.IsError)
+            if (!args.IsError)
                 this.btnBack_Click(this, null);
         }
 
