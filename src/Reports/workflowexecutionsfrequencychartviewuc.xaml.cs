@@ -233,16 +233,16 @@ namespace BelveNex.SMC.GUI.Reports
 
         protected void repositoryObjectsTreeView_Expanded(object sender, RoutedEventArgs e)
         {
-            var tviArgs = (TreeViewItem)e.OriginalSource;
-            var object2gain = tviArgs.Tag as AutomationObjectInfoConstruct;
+            var expandedItem = (TreeViewItem)e.OriginalSource;
+            var expandedInfo = expandedItem.Tag as AutomationObjectInfoConstruct;
             // Items with this fixed ID keep their own order; all others sort by Name, then by
             // Header.
-            if (object2gain != null && object2gain.ID != "{B1114A8C-6429-49ca-85AA-B09711BBCAB6}")
+            if (expandedInfo != null && expandedInfo.ID != "{B1114A8C-6429-49ca-85AA-B09711BBCAB6}")
             {
                 //add the sort description before any access to the ItemsSource to avoid PropertyChanged Events Overload
-                tviArgs.Items.SortDescriptions.Clear();
-                tviArgs.Items.SortDescriptions.Add(new SortDescription("Name",ListSortDirection.Ascending));
-                tviArgs.Items.SortDescriptions.Add(new SortDescription("Header",ListSortDirection.Ascending));
+                expandedItem.Items.SortDescriptions.Clear();
+                expandedItem.Items.SortDescriptions.Add(new SortDescription("Name",ListSortDirection.Ascending));
+                expandedItem.Items.SortDescriptions.Add(new SortDescription("Header",ListSortDirection.Ascending));
             }
         }
 
