@@ -291,25 +291,25 @@ namespace BelveNex.SMC.GUI.Reports
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
-            var task = sender as DispatcherTimer;
-            task.Stop();
+            var timer = sender as DispatcherTimer;
+            timer.Stop();
 
-            DocumentPreviewWindow tabWindow = new DocumentPreviewWindow() { Owner = Application.Current.MainWindow };
+            DocumentPreviewWindow previewWindow = new DocumentPreviewWindow() { Owner = Application.Current.MainWindow };
             SimpleLink link = new SimpleLink();
             // One detail band holds the single chart image, which link_CreateDetail supplies and
             // the PrintingData template shows.
             link.DetailCount = 1;
             link.DetailTemplate = (DataTemplate)this.Resources["PrintingData"];
             link.CreateDetail += link_CreateDetail;
-            tabWindow.PreviewControl.DocumentSource = link;
+            previewWindow.PreviewControl.DocumentSource = link;
             
             link.PaperKind = PaperKind.Letter;
             link.Landscape = true;
 
             link.PrintingSystem.AfterBuildPages += PrintingSystem_AfterBuildPages;
             link.CreateDocument(true);
-            ThemeManager.SetThemeName(tabWindow, "Office2016Black");
-            tabWindow.ShowDialog();
+            ThemeManager.SetThemeName(previewWindow, "Office2016Black");
+            previewWindow.ShowDialog();
         }
 
         private void link_CreateDetail(object sender, CreateAreaEventArgs e)
