@@ -298,10 +298,10 @@ namespace BelveNex.SMC.GUI.Reports
         //build print document after a delay to allow circle to start
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
-            DispatcherTimer realTimeHours = sender as DispatcherTimer;
+            DispatcherTimer timer = sender as DispatcherTimer;
             // Stop before doing any work so this runs once. A one-millisecond repeating timer
             // would otherwise open more preview windows.
-            realTimeHours.Stop();
+            timer.Stop();
 
             DocumentPreviewWindow preview = new DocumentPreviewWindow();
             preview.Owner = Application.Current.MainWindow;
