@@ -348,11 +348,11 @@ namespace BelveNex.SMC.GUI.Reports
             // becomes 400 by 600. In actual size, the bitmap keeps the on-screen size.
             if (OperationManager.SMCReportingPrefs.ReportFitToPage)
             {
-                double xPageRatio = 600.0;
-                double yPageRatio = 800.0;
+                double pageHeight = 600.0;
+                double pageWidth = 800.0;
 
                 // First, determine the page ratio
-                double pageRatio = xPageRatio / yPageRatio;
+                double pageRatio = pageHeight / pageWidth;
 
                 // Next, determine chart's aspect ratio
                 double chartAspectRatio = height / width;
@@ -360,13 +360,13 @@ namespace BelveNex.SMC.GUI.Reports
                 // the 800 by 600 box.
                 if (chartAspectRatio > pageRatio)
                 {
-                    width = xPageRatio / chartAspectRatio;
-                    height = xPageRatio;
+                    width = pageHeight / chartAspectRatio;
+                    height = pageHeight;
                 }
                 else
                 {
-                    height = yPageRatio * chartAspectRatio;
-                    width = yPageRatio;
+                    height = pageWidth * chartAspectRatio;
+                    width = pageWidth;
                 }
             }
             drawingContext.DrawRectangle(chartBrush, null, new Rect(0, 0, width, height));
