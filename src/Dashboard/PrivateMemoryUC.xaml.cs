@@ -56,18 +56,18 @@ namespace BelveNex.SMC.GUI.Dashboard {
       }
 
       //apply locallization values to color choices
-      foreach (DashboardThemesColor tmpme in Enum.GetValues(typeof(DashboardThemesColor))) {
-        cboColor.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(tmpme));
+      foreach (DashboardThemesColor colorTheme in Enum.GetValues(typeof(DashboardThemesColor))) {
+        cboColor.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(colorTheme));
       }
 
       //apply locallization values to theme types
-      foreach (DashboardThemesType tmpme in Enum.GetValues(typeof(DashboardThemesType))) {
-        cboTheme.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(tmpme));
+      foreach (DashboardThemesType mainTheme in Enum.GetValues(typeof(DashboardThemesType))) {
+        cboTheme.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(mainTheme));
       }
 
       //applied localized values to server type selection
-      foreach (ServerType tmpme in Enum.GetValues(typeof(ServerType))) {
-        cboServerType.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(tmpme));
+      foreach (ServerType serverType in Enum.GetValues(typeof(ServerType))) {
+        cboServerType.Items.Add(DashboardCollectionConstruct.GetLocalizedFieldName(serverType));
       }
 
       ExpandingControlHeight = 195;
