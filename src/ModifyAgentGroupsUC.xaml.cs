@@ -104,9 +104,9 @@ namespace BelveNex.SMC.GUI
 			AgentGroupConstruct agtGrpCons = (AgentGroupConstruct)m_OperationManager.CurrentConstruct;
 			agtGrpCons.AgentIDs.Clear();
 
-			foreach (GUI.Constructs.BelveNexGUIConstruct amError in listGroupAgents.Items)
+			foreach (GUI.Constructs.BelveNexGUIConstruct agent in listGroupAgents.Items)
 			{
-				agtGrpCons.AgentIDs.Add(amError.ID);
+				agtGrpCons.AgentIDs.Add(agent.ID);
 			}
 		}
 		#endregion
@@ -164,13 +164,13 @@ namespace BelveNex.SMC.GUI
 
 				if (listGroupAgents.SelectedIndex < (listGroupAgents.Items.Count - 1))
 				{
-					GUI.Constructs.BelveNexGUIConstruct amError = (GUI.Constructs.BelveNexGUIConstruct)listGroupAgents.SelectedItem;
+					GUI.Constructs.BelveNexGUIConstruct agent = (GUI.Constructs.BelveNexGUIConstruct)listGroupAgents.SelectedItem;
 					// Example with A, B, C and A selected: B is selected at 1, then removing A
 					// leaves B at 0. Inserting A at 0 + 1 gives B, A, C.
 					listGroupAgents.SelectedIndex++;
-					listGroupAgents.Items.Remove(amError);
-					listGroupAgents.Items.Insert((listGroupAgents.SelectedIndex + 1), amError);
-					listGroupAgents.SelectedItem = amError;
+					listGroupAgents.Items.Remove(agent);
+					listGroupAgents.Items.Insert((listGroupAgents.SelectedIndex + 1), agent);
+					listGroupAgents.SelectedItem = agent;
 				}
 			}
 			catch (Exception ex) { ExceptionManager.HandleException("Belvenex Management Console 2022", ex); }
@@ -182,13 +182,13 @@ namespace BelveNex.SMC.GUI
 				if (listGroupAgents.SelectedItems.Count != 1) { return; }
 				if (listGroupAgents.SelectedIndex > 0)
 				{
-					GUI.Constructs.BelveNexGUIConstruct amError = (GUI.Constructs.BelveNexGUIConstruct)listGroupAgents.SelectedItem;
+					GUI.Constructs.BelveNexGUIConstruct agent = (GUI.Constructs.BelveNexGUIConstruct)listGroupAgents.SelectedItem;
 					// Example with A, B, C and B selected: A is selected at 0, then removing B
 					// leaves A at 0. Inserting B at 0 gives B, A, C.
 					listGroupAgents.SelectedIndex--;
-					listGroupAgents.Items.Remove(amError);
-					listGroupAgents.Items.Insert(listGroupAgents.SelectedIndex, amError);
-					listGroupAgents.SelectedItem = amError;
+					listGroupAgents.Items.Remove(agent);
+					listGroupAgents.Items.Insert(listGroupAgents.SelectedIndex, agent);
+					listGroupAgents.SelectedItem = agent;
 				}
 			}
 			catch (Exception ex) { ExceptionManager.HandleException("Belvenex Management Console 2022", ex); }
