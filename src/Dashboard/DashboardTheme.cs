@@ -215,19 +215,19 @@ namespace BelveNex.SMC.GUI.Dashboard
                     scaleBackground.GradientStops.Add(new GradientStop(Colors.DarkGray, 1));
 
                     //Red
-                    LinearGradientBrush pointerCapBackground = new LinearGradientBrush()
+                    LinearGradientBrush pointerBackground = new LinearGradientBrush()
                     {
                         StartPoint = new Point(1.0, 0.0)
                     };
-                    pointerCapBackground.GradientStops.Add(new GradientStop(Color.FromRgb(219, 7, 7), 0));
-                    pointerCapBackground.GradientStops.Add(new GradientStop(Color.FromRgb(255, 4, 4), 1));
+                    pointerBackground.GradientStops.Add(new GradientStop(Color.FromRgb(219, 7, 7), 0));
+                    pointerBackground.GradientStops.Add(new GradientStop(Color.FromRgb(255, 4, 4), 1));
 
-                    LinearGradientBrush pointerNeedle = new LinearGradientBrush()
+                    LinearGradientBrush pointerCap = new LinearGradientBrush()
                     {
                         StartPoint = new Point(1.0, 0.0)
                     };
-                    pointerNeedle.GradientStops.Add(new GradientStop(Color.FromRgb(117, 21, 21), 0));
-                    pointerNeedle.GradientStops.Add(new GradientStop(Color.FromRgb(153, 14, 14), 1));
+                    pointerCap.GradientStops.Add(new GradientStop(Color.FromRgb(117, 21, 21), 0));
+                    pointerCap.GradientStops.Add(new GradientStop(Color.FromRgb(153, 14, 14), 1));
 
                     // Each call creates new SolidColorBrush and gradient instances, so bindings
                     // receive a different object on every call, even when the colours are equal.
@@ -238,8 +238,8 @@ namespace BelveNex.SMC.GUI.Dashboard
                     // be modified through these properties.
                     this.TickMarkBackgroundBrush = Brushes.White;
                     this.TickMarkBorderBrush = Brushes.Black;
-                    this.PointerBackgroundBrush = pointerCapBackground;
-                    this.PointerCapBrush = pointerNeedle;
+                    this.PointerBackgroundBrush = pointerBackground;
+                    this.PointerCapBrush = pointerCap;
                     this.FontForeground = Brushes.White;
                     break;
                 case DashboardThemesColor.Green:
