@@ -81,8 +81,8 @@ namespace BelveNex.SMC.GUI.Dashboard
         /// </summary>
         private static object CoerceExpandingControlHeight(DependencyObject d, Object value)
         {
-            double correctedWidth = ((int)(((double)value + (GRIDSPACING / 2)) / GRIDSPACING) * GRIDSPACING);
-            return correctedWidth;
+            double correctedHeight = ((int)(((double)value + (GRIDSPACING / 2)) / GRIDSPACING) * GRIDSPACING);
+            return correctedHeight;
         }
 
         public double ExpandingControlHeight
