@@ -61,7 +61,7 @@ namespace BelveNex.SMC.GUI
                 // This relies on the fetch having replaced CurrentConstruct with agent properties.
                 // If it is left null, the first Specified check below throws. If it holds another
                 // construct type, the cast throws.
-                AgentPropertiesConstruct propeCon = (AgentPropertiesConstruct)m_OperationManager.CurrentConstruct;
+                AgentPropertiesConstruct agentProperties = (AgentPropertiesConstruct)m_OperationManager.CurrentConstruct;
 
                 ObservableCollection<PropertyGUIConstruct> items = new ObservableCollection<PropertyGUIConstruct>();
                 // Only some tooltips take the agent name as their format argument. The rest use
@@ -81,35 +81,35 @@ namespace BelveNex.SMC.GUI
                 // agent does not specify it, the entry carries the inherited text and the
                 // "DoubleChevy" marker. Both forms map to the same detail property, so a
                 // double-click opens the same panel either way.
-                if (propeCon.DefaultUserPropertiesSpecified)
+                if (agentProperties.DefaultUserPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesDefaultUserTitle, R.PropertiesGroupingAgentProperties, "DefaultUser", string.Format(R.TaskAgentPropertiesTooltipsTextFormatDefaultUser, agentname), BelvenexDetailProperties.DefaultUser));
                 else
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesDefaultUserTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "DefaultUser", "DoubleChevy", string.Format(R.TaskAgentPropertiesTooltipsTextFormatDefaultUser, agentname), BelvenexDetailProperties.DefaultUser));
                 }
 
-                if (propeCon.IndicatorsPropertiesSpecified)
+                if (agentProperties.IndicatorsPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesIndicatorsTitle, R.PropertiesGroupingAgentProperties, "Indicators", R.TaskAgentPropertiesTooltipsTextFormatIndicators, BelvenexDetailProperties.Indicator));
                 else
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesIndicatorsTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "Indicators", "DoubleChevy", R.TaskAgentPropertiesTooltipsTextFormatIndicators, BelvenexDetailProperties.Indicator));
                 }
 
-                if (propeCon.SNMPPropertiesSpecified)
+                if (agentProperties.SNMPPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesSNMPTitle, R.PropertiesGroupingAgentProperties, "SNMP", R.TaskAgentPropertiesTooltipsTextFormatSNMP, BelvenexDetailProperties.SNMP));
                 else
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesSNMPTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "SNMP", "DoubleChevy", R.TaskAgentPropertiesTooltipsTextFormatSNMP, BelvenexDetailProperties.SNMP));
                 }
 
-                if (propeCon.SMTPPropertiesSpecified)
+                if (agentProperties.SMTPPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesNotificationsTitle, R.PropertiesGroupingAgentProperties, "Mail", R.TaskAgentPropertiesTooltipsTextFormatSMTP, BelvenexDetailProperties.Notification));
                 else
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesNotificationsTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "Mail", "DoubleChevy", R.TaskAgentPropertiesTooltipsTextFormatNotifications, BelvenexDetailProperties.Notification));
                 }
 
-                if (propeCon.ProxyPropertiesSpecified)
+                if (agentProperties.ProxyPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesProxyTitle, R.PropertiesGroupingAgentProperties, "Proxy", R.TaskAgentPropertiesTooltipsTextFormatProxy, BelvenexDetailProperties.Proxy));
                 else
                 {
@@ -120,7 +120,7 @@ namespace BelveNex.SMC.GUI
                 // shown as inherited.
                 if (m_OperationManager.EnableFeature(LicensedFeature.Staging))
                 {
-                    if (propeCon.StagingPropertiesSpecified)
+                    if (agentProperties.StagingPropertiesSpecified)
                         items.Add(new PropertyGUIConstruct(R.PropertiesStagingTitle, R.PropertiesGroupingAgentProperties, "Staging", string.Format(R.TaskAgentPropertiesTooltipsTextFormatStaging, agentname), BelvenexDetailProperties.Staging));
                     else
                     {
@@ -133,13 +133,13 @@ namespace BelveNex.SMC.GUI
                 items.Add(new PropertyGUIConstruct(R.PropertiesConstantsTitle, R.PropertiesGroupingAgentProperties, "Constants", string.Format(R.TaskAgentPropertiesTooltipsTextFormatConstants, agentname), BelvenexDetailProperties.Constants));
                 items.Add(new PropertyGUIConstruct(R.PropertiesSQLConnectionsTitle, R.PropertiesGroupingAgentProperties, "SQLConnections", string.Format(R.TaskAgentPropertiesTooltipsTextFormatSQLConnections, agentname), BelvenexDetailProperties.SQLConnections));
 
-                if (propeCon.LoadManagementPropertiesSpecified)
+                if (agentProperties.LoadManagementPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesLoadManagementTitle, R.PropertiesGroupingAgentProperties, "LoadManagement", string.Format(R.TaskAgentPropertiesTooltipsTextFormatLoadManagment, agentname), BelvenexDetailProperties.LoadManagement));
                 else
                 {
                     items.Add(new PropertyGUIConstruct(R.PropertiesLoadManagementTitle, R.CommonInherited, R.PropertiesGroupingAgentProperties, "LoadManagement", "DoubleChevy", string.Format(R.TaskAgentPropertiesTooltipsTextFormatLoadManagment, agentname), BelvenexDetailProperties.LoadManagement));
                 }
-                if (propeCon.TaskIsolationPropertiesSpecified)
+                if (agentProperties.TaskIsolationPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesTaskIsolationTitle, R.PropertiesGroupingAgentProperties, "TaskIsolation", BelvenexDetailProperties.TaskIsolation));
                 else
                 {
@@ -150,7 +150,7 @@ namespace BelveNex.SMC.GUI
 
                 // The Miscellaneous entry follows SystemPropertiesSpecified and opens the system
                 // panel.
-                if (propeCon.SystemPropertiesSpecified)
+                if (agentProperties.SystemPropertiesSpecified)
                     items.Add(new PropertyGUIConstruct(R.PropertiesMiscellaneousTitle, R.PropertiesGroupingAgentProperties, "Misc", BelvenexDetailProperties.Miscellaneous));
                 else
                 {
