@@ -117,11 +117,11 @@ namespace BelveNex.SMC.GUI.TaskUCs
         {
             if (CalledFromEventHandler)
             {
-                TaskPropertiesConstruct conUPC = (TaskPropertiesConstruct)m_OperationManager.CurrentConstruct;
+                TaskPropertiesConstruct taskProperties = (TaskPropertiesConstruct)m_OperationManager.CurrentConstruct;
                 // The flag is cleared before the construct is handed to the fetch as the
                 // prototype.
-                conUPC.ErrorNotificationPropertiesSpecified = false;
-                BindDataPart1(conUPC);
+                taskProperties.ErrorNotificationPropertiesSpecified = false;
+                BindDataPart1(taskProperties);
             }
 
             inheritedPanel.Visibility = Visibility.Visible;

@@ -104,9 +104,9 @@ namespace BelveNex.SMC.GUI.TaskUCs
         {
             if (CalledFromEventHandler)
             {
-                TaskPropertiesConstruct conUPC = (TaskPropertiesConstruct)m_OperationManager.CurrentConstruct;
-                conUPC.ExecutionPropertiesSpecified = false;
-                BindDataPart1(conUPC);
+                TaskPropertiesConstruct taskProperties = (TaskPropertiesConstruct)m_OperationManager.CurrentConstruct;
+                taskProperties.ExecutionPropertiesSpecified = false;
+                BindDataPart1(taskProperties);
             }
 
             inheritedPanel.Visibility = Visibility.Visible;
