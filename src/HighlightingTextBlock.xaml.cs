@@ -46,22 +46,22 @@ namespace BelveNex.SMC.GUI
             set { SetValue(MatchTextProperty, value); }
         }
 
-        private void HighlightText(object itx, string text)
+        private void HighlightText(object target, string text)
         {
             // empty: no match text takes the highlight away (the branch below)
             if (text == null)
                 text = string.Empty;
 
-            if (itx == null)
+            if (target == null)
                 return;
 
-            if (itx is TextBlock)
+            if (target is TextBlock)
             {
                 // The match text is escaped, so "." or "*" match literally. The capture group
                 // makes Split keep the matches, for example "Backup job" with "UP" splits into
                 // "Back", "up" and " job".
                 Regex regExp = new Regex("(" + Regex.Escape(text) + ")", RegexOptions.IgnoreCase);
-                TextBlock txt = itx as TextBlock;
+                TextBlock txt = target as TextBlock;
                 if (text.Length == 0)
                 {
                     string s = txt.Text;
