@@ -24,7 +24,6 @@ namespace BelveNex.SMC.GUI
 
         public static void TextChangedHandler(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            string text = e.NewValue as string;
             HighlightingTextBlock sampleControl = (HighlightingTextBlock)sender;
             sampleControl.UpdateText();
         }
@@ -36,7 +35,6 @@ namespace BelveNex.SMC.GUI
 
         public static void MatchTextChangedHandler(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            string text = e.NewValue as string;
             HighlightingTextBlock sampleControl = (HighlightingTextBlock)sender;
             sampleControl.UpdateHighlight();
         }
