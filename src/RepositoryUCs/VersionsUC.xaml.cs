@@ -469,7 +469,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                         // these common fields.
                         triggerProps.AddRange(taskTriggerProps);
                         var triggerPropertyList = new List<PropertyInfo>(package.Triggers[0].GetType().GetProperties()).OrderBy(pi => pi.Name);
-                        PropertyInfo credPI = null;
+                        PropertyInfo deferredProperty = null;
                         foreach (PropertyInfo pi in triggerPropertyList)
                         {
                             // Only whitelisted property names are shown; every other reflected
@@ -514,17 +514,17 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                     // until after the loop so their grouped rows come last. Only
                                     // one slot is kept, and no trigger list names more than one of
                                     // the three.
-                                    credPI = pi;
+                                    deferredProperty = pi;
                                     continue;
                                 }
                                 else if (pi.Name == "WindowControl")//Special cases deal with complex object type WindowControl
                                 {
-                                    credPI = pi;
+                                    deferredProperty = pi;
                                     continue;
                                 }
                                 else if (pi.Name == "EmailFilters")//Special cases deal with complex object type EmailFilter
                                 {
-                                    credPI = pi;
+                                    deferredProperty = pi;
                                     continue;
                                 }                                
                                 else if (pi.Name == "CreatedBy" || pi.Name == "LockedBy") //have to translate ID because it's as less descriptive
@@ -576,11 +576,11 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                         // Each group is rendered as a heading row per item ("Credentials 1",
                         // "Credentials 2", ...) followed by its properties indented by three
                         // spaces. An empty collection yields a single heading with no number.
-                        if (credPI != null)
+                        if (deferredProperty != null)
                         {
-                            if(credPI.Name == "Credentials")
+                            if(deferredProperty.Name == "Credentials")
                             { 
-                                ArrayList credentials = (ArrayList)credPI.GetValue(package.Triggers[0], null);
+                                ArrayList credentials = (ArrayList)deferredProperty.GetValue(package.Triggers[0], null);
                                 if (credentials.Count == 0)
                                 {
                                     snapshotCollection.Add(new TagGUIConstruct("Credentials", string.Empty, true));
@@ -589,7 +589,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                 triggerPropertyList = new List<PropertyInfo>(typeof(SNMPCredential).GetProperties()).OrderBy(pi => pi.Name);
                                 foreach (SNMPCredential credential in credentials)
                                 {
-                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", credPI.Name, i), string.Empty, true));
+                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", deferredProperty.Name, i), string.Empty, true));
                                     foreach(PropertyInfo pi in triggerPropertyList)
                                     {
                                         if (!pi.Name.Equals("ID"))
@@ -609,9 +609,9 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                     i += 1;
                                 }
                             }
-                            else if (credPI.Name == "WindowControl")
+                            else if (deferredProperty.Name == "WindowControl")
                             {
-                                ArrayList windowControls = (ArrayList)credPI.GetValue(package.Triggers[0], null);
+                                ArrayList windowControls = (ArrayList)deferredProperty.GetValue(package.Triggers[0], null);
                                 if (windowControls.Count == 0)
                                 {
                                     snapshotCollection.Add(new TagGUIConstruct("WindowControl", string.Empty, true));
@@ -620,7 +620,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                 triggerPropertyList = new List<PropertyInfo>(typeof(WindowControl).GetProperties()).OrderBy(pi => pi.Name);
                                 foreach (WindowControl windowControl in windowControls)
                                 {
-                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", credPI.Name, i), string.Empty, true));
+                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", deferredProperty.Name, i), string.Empty, true));
                                     foreach (PropertyInfo pi in triggerPropertyList)
                                     {
                                         if (pi.Name == "ID") { continue; }
@@ -629,12 +629,12 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                     i += 1;
                                 }
                             }
-                            else if (credPI.Name == "EmailFilters")
+                            else if (deferredProperty.Name == "EmailFilters")
                             {
                                 // The empty collection is replaced immediately by the trigger's
                                 // own collection.
                                 ObservableCollection<EmailFilter> emailFilters = new ObservableCollection<EmailFilter>();
-                                emailFilters = (ObservableCollection<EmailFilter>)credPI.GetValue(package.Triggers[0], null);
+                                emailFilters = (ObservableCollection<EmailFilter>)deferredProperty.GetValue(package.Triggers[0], null);
                                 if (emailFilters.Count == 0)
                                 {
                                     snapshotCollection.Add(new TagGUIConstruct("EmailFilters", string.Empty, true));
@@ -643,7 +643,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                                 triggerPropertyList = new List<PropertyInfo>(typeof(EmailFilter).GetProperties()).OrderBy(pi => pi.Name);
                                 foreach (EmailFilter emailFilter in emailFilters)
                                 {
-                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", credPI.Name, i), string.Empty, true));
+                                    snapshotCollection.Add(new TagGUIConstruct(string.Format("{0} {1}", deferredProperty.Name, i), string.Empty, true));
                                     foreach (PropertyInfo pi in triggerPropertyList)
                                     {
                                         // ID and EmailTriggerID are internal keys and are not
