@@ -631,10 +631,7 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
                             }
                             else if (deferredProperty.Name == "EmailFilters")
                             {
-                                // The empty collection is replaced immediately by the trigger's
-                                // own collection.
-                                ObservableCollection<EmailFilter> emailFilters = new ObservableCollection<EmailFilter>();
-                                emailFilters = (ObservableCollection<EmailFilter>)deferredProperty.GetValue(package.Triggers[0], null);
+                                ObservableCollection<EmailFilter> emailFilters = (ObservableCollection<EmailFilter>)deferredProperty.GetValue(package.Triggers[0], null);
                                 if (emailFilters.Count == 0)
                                 {
                                     snapshotCollection.Add(new TagGUIConstruct("EmailFilters", string.Empty, true));
