@@ -189,18 +189,18 @@ namespace BelveNex.SMC.GUI.ServerUCs
             List<UserGroupConstruct> ugcs = this.m_OperationManager.FetchUserGroups();
             foreach (UserGroupConstruct ug in ugcs)
             {
-                BelveNexGUIConstruct agc = new BelveNexGUIConstruct(ug.Name, "Group", ug.ID);
+                BelveNexGUIConstruct groupRow = new BelveNexGUIConstruct(ug.Name, "Group", ug.ID);
                 // AllowedUsers holds the comma-joined IDs that GetUserIDs writes, so IndexOf finds
                 // each member. For a new connection everything starts on the selectable side.
                 if (!this.isNew && vaultConstruct.VaultConnectionConstruct.AllowedUsers.IndexOf(ug.ID) > -1)
                 {
                     m_SelectedGroups.Add(ug);
-                    selectedGroupsCollection.Add(agc);
+                    selectedGroupsCollection.Add(groupRow);
                 }
                 else
                 {
                     m_SelectableGroups.Add(ug);
-                    selectableGroupsCollection.Add(agc);
+                    selectableGroupsCollection.Add(groupRow);
                 }
             }
 
@@ -212,16 +212,16 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 if (uc.ID == "{6AD627E8-373B-4104-81B7-9670A9D2F430}")
                     continue;
 
-                BelveNexGUIConstruct agc = new BelveNexGUIConstruct(uc.Name, "User", uc.ID);
+                BelveNexGUIConstruct userRow = new BelveNexGUIConstruct(uc.Name, "User", uc.ID);
                 if (!this.isNew && vaultConstruct.VaultConnectionConstruct.AllowedUsers.IndexOf(uc.ID) > -1)
                 {
                     m_SelectedUsers.Add(uc);
-                    selectedGroupsCollection.Add(agc);
+                    selectedGroupsCollection.Add(userRow);
                 }
                 else
                 {
                     m_SelectableUsers.Add(uc);
-                    selectableGroupsCollection.Add(agc);
+                    selectableGroupsCollection.Add(userRow);
                 }
             }
 
