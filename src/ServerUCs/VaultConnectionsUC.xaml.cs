@@ -291,15 +291,15 @@ namespace BelveNex.SMC.GUI.ServerUCs
 			// Removing with a new delegate works because delegates compare equal by target and
 			// method.
 			m_OperationManager.VaultConnectionsReceived -= new EventHandler (OperationManager_VaultConnectionsReceived);
-			VaultConnectionsEventArgs cea = e as VaultConnectionsEventArgs;
+			VaultConnectionsEventArgs args = e as VaultConnectionsEventArgs;
 
-			if (cea != null)
+			if (args != null)
 			{
 				// The bound collection is changed only through the dispatcher, since WPF requires
 				// that for collections bound to controls.
 				this.Dispatcher.Invoke ((Action) (() =>
 				{
-					foreach (AC.VaultConnectionConstruct vaultConnectionConstruct in cea.List)
+					foreach (AC.VaultConnectionConstruct vaultConnectionConstruct in args.List)
 					{
 						VaultConnectionsViewModel vaultConnectionsViewModel = new VaultConnectionsViewModel (vaultConnectionConstruct, m_users, m_usergroups);
 						vaultConnectionsCollection.Add (vaultConnectionsViewModel);
@@ -311,7 +311,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 		/// <summary>
 		/// Recieves message from server if one or more items were successfully removed.
 		/// </summary>
-		private void OperationManager_VaultConnectionsReceived2 (object sender, EventArgs cea)
+		private void OperationManager_VaultConnectionsReceived2 (object sender, EventArgs e)
 		{
 			// Each reply counts down one delete. Once all have answered (counter below 1), the
 			// handler detaches and the list is reloaded from the server.
