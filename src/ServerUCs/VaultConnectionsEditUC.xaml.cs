@@ -95,13 +95,13 @@ namespace BelveNex.SMC.GUI.ServerUCs
             else
             {
                 // The fetched copy becomes the new DataContext in
-                // OperationManager_VaultConnectionsReceived2. It is cleared before the fetch, so a
+                // OperationManager_VaultConnectionRecordFetched. It is cleared before the fetch, so a
                 // reply that arrives during the call is not wiped. The certificate and allowed-user
                 // code below still reads the local vaultConstruct taken before this line.
                 this.DataContext = null;
                 // Subscribe before sending the fetch so the reply is not missed; the handler
                 // unsubscribes itself, so it runs once per BindData.
-                this.m_OperationManager.VaultConnectionsReceived += OperationManager_VaultConnectionsReceived2;
+                this.m_OperationManager.VaultConnectionsReceived += OperationManager_VaultConnectionRecordFetched;
                 this.m_OperationManager.ModifyVaultConnections(vaultConstruct.VaultConnectionConstruct, ActionType.AMFetch);
 
                 this.isNew = false;
@@ -244,7 +244,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
         {
             VaultConnectionsViewModel vaultConstruct = this.DataContext as VaultConnectionsViewModel;
             // PasswordBox.Password is not a dependency property and cannot be bound, so the value
-            // is copied by hand here and in OperationManager_VaultConnectionsReceived2.
+            // is copied by hand here and in OperationManager_VaultConnectionRecordFetched.
             vaultConstruct.Password = this.txtPassword.Password;
             vaultConstruct.UseCertificate = this.chkUseCertificate.IsChecked.Value;
             // With no certificate, fixed defaults are stored and the search value is emptied,
@@ -565,9 +565,9 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 this.btnBack_Click(this, null);
         }
 
-        private void OperationManager_VaultConnectionsReceived2(object sender, EventArgs e)
+        private void OperationManager_VaultConnectionRecordFetched(object sender, EventArgs e)
         {
-            this.m_OperationManager.VaultConnectionsReceived -= OperationManager_VaultConnectionsReceived2;
+            this.m_OperationManager.VaultConnectionsReceived -= OperationManager_VaultConnectionRecordFetched;
             VaultConnectionsEventArgs vcea = e as VaultConnectionsEventArgs;
             // The reply is handled through the Dispatcher because it sets controls and the
             // DataContext.

@@ -211,7 +211,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 				// counter holds one pending reply per delete request. The handler is attached
 				// before any request is sent so no reply is missed.
 				counter = listVaultConnections.SelectedItems.Count;
-				m_OperationManager.VaultConnectionsReceived += new EventHandler (OperationManager_VaultConnectionsReceived2);
+				m_OperationManager.VaultConnectionsReceived += new EventHandler (OperationManager_VaultConnectionsRemoveReplied);
 
 				foreach (VaultConnectionsViewModel vaultConnectionsViewModel in listVaultConnections.SelectedItems)
 				{
@@ -311,7 +311,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 		/// <summary>
 		/// Recieves message from server if one or more items were successfully removed.
 		/// </summary>
-		private void OperationManager_VaultConnectionsReceived2 (object sender, EventArgs e)
+		private void OperationManager_VaultConnectionsRemoveReplied (object sender, EventArgs e)
 		{
 			// Each reply counts down one delete. Once all have answered (counter below 1), the
 			// handler detaches and the list is reloaded from the server.
@@ -319,7 +319,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
 
 			if (counter < 1)
 			{
-				m_OperationManager.VaultConnectionsReceived -= new EventHandler (OperationManager_VaultConnectionsReceived2);
+				m_OperationManager.VaultConnectionsReceived -= new EventHandler (OperationManager_VaultConnectionsRemoveReplied);
 
 				this.Dispatcher.Invoke ((Action) (() =>
 				{
