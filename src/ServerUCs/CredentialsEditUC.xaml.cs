@@ -94,15 +94,15 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 // modified credential --> hydrate the object with full details
 
                 // DataContext stays empty until the hydrated record arrives. Until then the bound
-                // fields show nothing, and OperationManager_CredentialsReceived2 sets a new view
+                // fields show nothing, and OperationManager_CredentialRecordFetched sets a new view
                 // model. It is cleared before the request, so a reply that arrives during the
                 // call is not wiped.
                 DataContext = null;
                 
-                m_OperationManager.CredentialsReceived += OperationManager_CredentialsReceived2;                  
+                m_OperationManager.CredentialsReceived += OperationManager_CredentialRecordFetched;                  
                 // The handler is attached before the Select request is sent, so a reply raised
                 // during the call is not missed. The full record arrives later in
-                // OperationManager_CredentialsReceived2.
+                // OperationManager_CredentialRecordFetched.
                 m_OperationManager.ModifyCredentials(credentialVM.CredentialConstruct, ActionType.Select);
 
                 isNew = false;
@@ -354,11 +354,11 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 btnBack_Click(this, null);
         }
 
-        private void OperationManager_CredentialsReceived2(object sender, EventArgs e)
+        private void OperationManager_CredentialRecordFetched(object sender, EventArgs e)
         {
             // The handler removes itself, so each Select request is handled once and later replies
             // don't refill this screen.
-            m_OperationManager.CredentialsReceived -= OperationManager_CredentialsReceived2;
+            m_OperationManager.CredentialsReceived -= OperationManager_CredentialRecordFetched;
 
             CredentialsEventArgs cea = e as CredentialsEventArgs;
 

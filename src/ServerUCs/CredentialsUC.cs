@@ -190,7 +190,7 @@ namespace BelveNex.SMC.GUI.ServerUCs
                 // after the last one. With 3 selected, counter goes 3, 2, 1, 0, and BindData runs
                 // at 0.
                 counter = listCredentials.SelectedItems.Count;
-                m_OperationManager.CredentialsReceived += OperationManager_CredentialsReceived2;
+                m_OperationManager.CredentialsReceived += OperationManager_CredentialsRemoveReplied;
                 foreach (CredentialViewModel credential in listCredentials.SelectedItems)
                     CommitChanges(credential.CredentialConstruct, ActionType.Remove);
             }
@@ -284,12 +284,12 @@ namespace BelveNex.SMC.GUI.ServerUCs
         /// Every CredentialsReceived raised while a removal is pending counts toward the total,
         /// whichever request caused it.
         /// </summary>
-        private void OperationManager_CredentialsReceived2(object sender, EventArgs e)
+        private void OperationManager_CredentialsRemoveReplied(object sender, EventArgs e)
         {
             counter--;
             if (counter < 1)
             {
-                m_OperationManager.CredentialsReceived -= OperationManager_CredentialsReceived2;
+                m_OperationManager.CredentialsReceived -= OperationManager_CredentialsRemoveReplied;
                 // BindData clears bound collections, so it runs on the UI thread.
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(BindData));
             }
