@@ -41,21 +41,21 @@ namespace BelveNex.SMC.GUI.AgentGroupUCs
 
             // Bind the workflows association list source to a collection (for sorting)
             this.workflowSource.Source = this.workflowCollection;
-            Binding actionsBinding = new Binding();
-            actionsBinding.Source = this.workflowSource;
-            BindingOperations.SetBinding(this.listWorkflows, ListView.ItemsSourceProperty, actionsBinding);
+            Binding workflowsBinding = new Binding();
+            workflowsBinding.Source = this.workflowSource;
+            BindingOperations.SetBinding(this.listWorkflows, ListView.ItemsSourceProperty, workflowsBinding);
 
             // Bind the tasks association list source to a collection (for sorting)
             this.taskSource.Source = this.taskCollection;
-            Binding eventsBinding = new Binding();
-            eventsBinding.Source = this.taskSource;
-            BindingOperations.SetBinding(this.listTasks, ListView.ItemsSourceProperty, eventsBinding);
+            Binding tasksBinding = new Binding();
+            tasksBinding.Source = this.taskSource;
+            BindingOperations.SetBinding(this.listTasks, ListView.ItemsSourceProperty, tasksBinding);
 
             // Bind the triggers association list source to a collection (for sorting)
             this.triggerSource.Source = this.triggerCollection;
-            Binding schedWatcherBinding = new Binding();
-            schedWatcherBinding.Source = this.triggerSource;
-            BindingOperations.SetBinding(this.listTriggers, ListView.ItemsSourceProperty, schedWatcherBinding);
+            Binding triggersBinding = new Binding();
+            triggersBinding.Source = this.triggerSource;
+            BindingOperations.SetBinding(this.listTriggers, ListView.ItemsSourceProperty, triggersBinding);
         }
         #endregion
 
@@ -89,24 +89,24 @@ namespace BelveNex.SMC.GUI.AgentGroupUCs
 			// Each collection is cleared before refilling, so rebinding replaces the rows instead
 			// of appending to them.
 			this.workflowCollection.Clear();
-            List<AutomationObjectInfoConstruct> actionDatasource = (List<AutomationObjectInfoConstruct>)reports[2];
-			foreach (AutomationObjectInfoConstruct tempaction in actionDatasource)
+            List<AutomationObjectInfoConstruct> workflowDatasource = (List<AutomationObjectInfoConstruct>)reports[2];
+			foreach (AutomationObjectInfoConstruct tempworkflow in workflowDatasource)
 			{
-				this.workflowCollection.Add(tempaction);
+				this.workflowCollection.Add(tempworkflow);
 			}
 
 			this.taskCollection.Clear();
-			List<AutomationObjectInfoConstruct> eventDatasource = (List<AutomationObjectInfoConstruct>)reports[3];
-			foreach (AutomationObjectInfoConstruct tempevent in eventDatasource)
+			List<AutomationObjectInfoConstruct> taskDatasource = (List<AutomationObjectInfoConstruct>)reports[3];
+			foreach (AutomationObjectInfoConstruct temptask in taskDatasource)
 			{
-				this.taskCollection.Add(tempevent);
+				this.taskCollection.Add(temptask);
 			}
 
 			this.triggerCollection.Clear();
-			List<AutomationObjectInfoConstruct> schedWatcherDatasource = (List<AutomationObjectInfoConstruct>)reports[4];
-			foreach (AutomationObjectInfoConstruct tempschedWatcher in schedWatcherDatasource)
+			List<AutomationObjectInfoConstruct> triggerDatasource = (List<AutomationObjectInfoConstruct>)reports[4];
+			foreach (AutomationObjectInfoConstruct temptrigger in triggerDatasource)
 			{
-				this.triggerCollection.Add(tempschedWatcher);
+				this.triggerCollection.Add(temptrigger);
 			}
 		}
 
