@@ -113,14 +113,14 @@ namespace BelveNex.SMC.GUI.AgentGroupUCs
 		public override void UnbindData()
 		{
             AutomationConstruct group = (AutomationConstruct)m_OperationManager.CurrentConstruct;
-            AutomationConstruct construct2 = m_OperationManager.CurrentConstructInfo;
+            AutomationConstruct treeNodeInfo = m_OperationManager.CurrentConstructInfo;
 
 			group.Name = this.txtName.Text.Trim();
 			// IsChecked is null only for three-state check boxes, and this one is not three-state,
 			// so the cast holds.
 			group.Enabled = (Boolean)chkGloballyEnabled.IsChecked;
 
-			construct2.Name = this.txtName.Text.Trim();
+			treeNodeInfo.Name = this.txtName.Text.Trim();
 		}
 
 		public override bool ValidateData()

@@ -126,11 +126,11 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
         public override void UnbindData()
         {
             AutomationConstruct theWorkflow = (AutomationConstruct)this.m_OperationManager.CurrentConstruct;
-            AutomationConstruct auto1 = this.m_OperationManager.CurrentConstructInfo;
+            AutomationConstruct treeNodeInfo = this.m_OperationManager.CurrentConstructInfo;
             theWorkflow.Name = this.txtName.Text.Trim();
             theWorkflow.CompletionState = (CompletionState)this.cboCompletionState.SelectedIndex;
             theWorkflow.Enabled = chkGloballyEnabled.IsChecked.Value;
-            auto1.Name = txtName.Text.Trim(); //update name in main tree
+            treeNodeInfo.Name = txtName.Text.Trim(); //update name in main tree
             // LockedBy is written only when the box is enabled; checked makes the active user the
             // holder, unchecked stores an empty string, which BindData reads as unlocked.
             if (chkLockedBy.IsEnabled)
