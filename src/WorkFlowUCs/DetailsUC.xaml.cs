@@ -116,8 +116,8 @@ namespace BelveNex.SMC.GUI.WorkFlowUCs
 
             // Cleared first so repeated binds do not pile up child items.
             this.workflowCollection.Clear();
-            var m_objChildInfo = (List<AutomationObjectInfoConstruct>)executionResults[3];
-            foreach (AutomationObjectInfoConstruct info in m_objChildInfo)
+            var childItems = (List<AutomationObjectInfoConstruct>)executionResults[3];
+            foreach (AutomationObjectInfoConstruct info in childItems)
             {
                 this.workflowCollection.Add(info);
             }
