@@ -49,25 +49,25 @@ namespace BelveNex.SMC.GUI
 
             if (m_OperationManager.DoesObjectExist(m_OperationManager.CurrentConstructInfo))
             {
-                ObservableCollection<PropertyGUIConstruct> m_ViewCollection = new ObservableCollection<PropertyGUIConstruct>();
+                ObservableCollection<PropertyGUIConstruct> viewCollection = new ObservableCollection<PropertyGUIConstruct>();
                 // Throws InvalidCastException if CurrentConstructInfo is not an ObjectConstruct.
                 string name = ((ObjectConstruct)m_OperationManager.CurrentConstructInfo).Name;
 
                 if (((ObjectConstruct)m_OperationManager.CurrentConstructInfo).Type == ConstructType.Folder)
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesDetailsTitle, R.PropertiesGroupingGeneralProperties, "Details", string.Format(R.CommonPropertiesTooltipsTextFormatDetails, name), BelvenexDetailProperties.Details));
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesNotesTitle, R.PropertiesGroupingGeneralProperties, "Notes", string.Format(R.CommonPropertiesTooltipsTextFormatNotes, name), BelvenexDetailProperties.Notes));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesDetailsTitle, R.PropertiesGroupingGeneralProperties, "Details", string.Format(R.CommonPropertiesTooltipsTextFormatDetails, name), BelvenexDetailProperties.Details));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesNotesTitle, R.PropertiesGroupingGeneralProperties, "Notes", string.Format(R.CommonPropertiesTooltipsTextFormatNotes, name), BelvenexDetailProperties.Notes));
                 }
 
                 if (m_OperationManager.EnableFeature(LicensedFeature.SecurityProperties))
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesSecurityTitle, R.PropertiesGroupingGeneralProperties, "Security", string.Format(R.CommonPropertiesTooltipsTextFormatSecurity, name), BelvenexDetailProperties.Security));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesSecurityTitle, R.PropertiesGroupingGeneralProperties, "Security", string.Format(R.CommonPropertiesTooltipsTextFormatSecurity, name), BelvenexDetailProperties.Security));
                 }
 
                 // One header is shown per distinct Group string, and entries keep their insertion
                 // order within a group.
                 CollectionViewSource viewSource = new CollectionViewSource();
-                viewSource.Source = m_ViewCollection;
+                viewSource.Source = viewCollection;
                 viewSource.GroupDescriptions.Add(new PropertyGroupDescription("Group"));
 
                 // Binding to the CollectionViewSource makes the ListView use its grouped view

@@ -71,65 +71,65 @@ namespace BelveNex.SMC.GUI
 
                 // Throws InvalidCastException if the fetch leaves a construct of a different type.
                 TaskPropertiesConstruct propertyConstruct = (TaskPropertiesConstruct)m_OperationManager.CurrentConstruct;
-                ObservableCollection<PropertyGUIConstruct> m_ViewCollection = new ObservableCollection<PropertyGUIConstruct>();
+                ObservableCollection<PropertyGUIConstruct> viewCollection = new ObservableCollection<PropertyGUIConstruct>();
                 string name = ((ObjectConstruct)m_OperationManager.CurrentConstructInfo).Name;
                 // Uses the four-argument form, so the tooltip equals the formatted label.
-                m_ViewCollection.Add(new PropertyGUIConstruct(string.Format(R.CommonEditItemStringFormat, name), R.PropertiesGroupingOperations, "EditTask", BelvenexDetailProperties.LaunchEdit));
-                m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesDetailsTitle, R.PropertiesGroupingGeneralProperties, "Details", string.Format(R.CommonPropertiesTooltipsTextFormatDetails, name), BelvenexDetailProperties.Details));
-                m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesNotesTitle, R.PropertiesGroupingGeneralProperties, "Notes", string.Format(R.CommonPropertiesTooltipsTextFormatNotes, name), BelvenexDetailProperties.Notes));
+                viewCollection.Add(new PropertyGUIConstruct(string.Format(R.CommonEditItemStringFormat, name), R.PropertiesGroupingOperations, "EditTask", BelvenexDetailProperties.LaunchEdit));
+                viewCollection.Add(new PropertyGUIConstruct(R.PropertiesDetailsTitle, R.PropertiesGroupingGeneralProperties, "Details", string.Format(R.CommonPropertiesTooltipsTextFormatDetails, name), BelvenexDetailProperties.Details));
+                viewCollection.Add(new PropertyGUIConstruct(R.PropertiesNotesTitle, R.PropertiesGroupingGeneralProperties, "Notes", string.Format(R.CommonPropertiesTooltipsTextFormatNotes, name), BelvenexDetailProperties.Notes));
 
                 if (m_OperationManager.EnableFeature(LicensedFeature.VersionProperties))
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesVersionsTitle, R.PropertiesGroupingGeneralProperties, "WorkflowPreviousVersions", string.Format(R.CommonPropertiesTooltipsTextFormatVersions, name), BelvenexDetailProperties.Versions));                    
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesVersionsTitle, R.PropertiesGroupingGeneralProperties, "WorkflowPreviousVersions", string.Format(R.CommonPropertiesTooltipsTextFormatVersions, name), BelvenexDetailProperties.Versions));                    
                 }
 
                 if (m_OperationManager.EnableFeature(LicensedFeature.SecurityProperties))
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesSecurityTitle, R.PropertiesGroupingGeneralProperties, "Security", string.Format(R.CommonPropertiesTooltipsTextFormatSecurity, name), BelvenexDetailProperties.Security));                    
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesSecurityTitle, R.PropertiesGroupingGeneralProperties, "Security", string.Format(R.CommonPropertiesTooltipsTextFormatSecurity, name), BelvenexDetailProperties.Security));                    
                 }
                 // A setting the task does not specify itself gets the inherited variant, with
                 // R.CommonInherited as subtext and "DoubleChevy" as second image. Both variants
                 // carry the same detail property, so double-click opens the same panel either way.
                 if (propertyConstruct.LogonPropertiesSpecified)
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesLogonTitle, R.PropertiesGroupingTaskProperties, "Logon", string.Format(R.TaskPropertiesTooltipsTextFormatLogon, name), BelvenexDetailProperties.Logon));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesLogonTitle, R.PropertiesGroupingTaskProperties, "Logon", string.Format(R.TaskPropertiesTooltipsTextFormatLogon, name), BelvenexDetailProperties.Logon));
                 else
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesLogonTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Logon", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatLogon, name), BelvenexDetailProperties.Logon));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesLogonTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Logon", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatLogon, name), BelvenexDetailProperties.Logon));
                 }
                 if (propertyConstruct.PriorityPropertiesSpecified)
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesPrioritiesTitle, R.PropertiesGroupingTaskProperties, "Priority", string.Format(R.TaskPropertiesTooltipsTextFormatPriority, name), BelvenexDetailProperties.TaskPriorities));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesPrioritiesTitle, R.PropertiesGroupingTaskProperties, "Priority", string.Format(R.TaskPropertiesTooltipsTextFormatPriority, name), BelvenexDetailProperties.TaskPriorities));
                 else
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesPrioritiesTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Priority", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatPriority, name), BelvenexDetailProperties.TaskPriorities));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesPrioritiesTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Priority", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatPriority, name), BelvenexDetailProperties.TaskPriorities));
                 }
                 if (propertyConstruct.ExecutionPropertiesSpecified)
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesExecutionTitle, R.PropertiesGroupingTaskProperties, "Execution", string.Format(R.TaskPropertiesTooltipsTextFormatExecution, name), BelvenexDetailProperties.Execution));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesExecutionTitle, R.PropertiesGroupingTaskProperties, "Execution", string.Format(R.TaskPropertiesTooltipsTextFormatExecution, name), BelvenexDetailProperties.Execution));
                 else
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesExecutionTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Execution", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatExecution, name), BelvenexDetailProperties.Execution));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesExecutionTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Execution", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatExecution, name), BelvenexDetailProperties.Execution));
                 }
 
                 if (propertyConstruct.IsolationPropertiesSpecified)
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.PropertiesGroupingTaskProperties, "Isolation", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.PropertiesGroupingTaskProperties, "Isolation", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
                 else
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Isolation", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesIsolationTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "Isolation", "DoubleChevy", string.Format(R.TaskPropertiesTooltipsTextFormatIsolation, name), BelvenexDetailProperties.Isolation));
                 }
 
                 // Exclusions are always listed, with no inheritance check.
-                m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesTaskExclusionTitle, R.PropertiesGroupingTaskProperties, "TaskExclusions", string.Format(R.CommonPropertiesTooltipsTextFormatExclusions, name), BelvenexDetailProperties.TaskExclusions));
+                viewCollection.Add(new PropertyGUIConstruct(R.PropertiesTaskExclusionTitle, R.PropertiesGroupingTaskProperties, "TaskExclusions", string.Format(R.CommonPropertiesTooltipsTextFormatExclusions, name), BelvenexDetailProperties.TaskExclusions));
 
                 // This tooltip is used as it stands, without the task name formatted in.
                 if (propertyConstruct.ErrorNotificationPropertiesSpecified)
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesOnTaskErrorTitle, R.PropertiesGroupingTaskProperties, "OnError", R.TaskPropertiesTooltipsTextFormatOnTaskError, BelvenexDetailProperties.OnTaskError));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesOnTaskErrorTitle, R.PropertiesGroupingTaskProperties, "OnError", R.TaskPropertiesTooltipsTextFormatOnTaskError, BelvenexDetailProperties.OnTaskError));
                 else
                 {
-                    m_ViewCollection.Add(new PropertyGUIConstruct(R.PropertiesOnTaskErrorTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "OnError", "DoubleChevy", R.TaskPropertiesTooltipsTextFormatOnTaskError, BelvenexDetailProperties.OnTaskError));
+                    viewCollection.Add(new PropertyGUIConstruct(R.PropertiesOnTaskErrorTitle, R.CommonInherited, R.PropertiesGroupingTaskProperties, "OnError", "DoubleChevy", R.TaskPropertiesTooltipsTextFormatOnTaskError, BelvenexDetailProperties.OnTaskError));
                 }
                 // Same grouping as the repository list: one header per distinct Group string, with
                 // insertion order kept inside each.
                 CollectionViewSource viewSource = new CollectionViewSource();
-                viewSource.Source = m_ViewCollection;
+                viewSource.Source = viewCollection;
                 viewSource.GroupDescriptions.Add(new PropertyGroupDescription("Group"));
 
                 Binding groupBinding = new Binding();
