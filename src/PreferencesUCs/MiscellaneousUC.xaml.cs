@@ -28,11 +28,11 @@ namespace BelveNex.SMC.GUI.PreferencesUCs
 
             // This is the shared prefs object. The UI copies into it only in UnbindData, and it is
             // saved only on Apply.
-            AMADesktopUserPrefsConstruct m_Prefs = m_OperationManager.DesktopUserPrefs;
+            AMADesktopUserPrefsConstruct prefs = m_OperationManager.DesktopUserPrefs;
 
             // A value not listed leaves no radio checked, and UnbindData then leaves DoubleClick
             // unchanged.
-            switch(m_Prefs.DoubleClick)
+            switch(prefs.DoubleClick)
             {
                 case DoubleClickAction.Properties:
                     this.radProperties.IsChecked = true;
@@ -47,20 +47,20 @@ namespace BelveNex.SMC.GUI.PreferencesUCs
                     break;
             }
 
-            this.chkConfirmDelete.IsChecked = m_Prefs.ConfirmDelete;
-            this.chkAuthPrompt.IsChecked = m_Prefs.AlwaysAskToAuthenticate;
-            this.chkAllowOnlyOne.IsChecked = m_Prefs.AllowOnlyOneInstance;
-            this.chkAlternating.IsChecked = m_Prefs.ShowAlternatingRows;
+            this.chkConfirmDelete.IsChecked = prefs.ConfirmDelete;
+            this.chkAuthPrompt.IsChecked = prefs.AlwaysAskToAuthenticate;
+            this.chkAllowOnlyOne.IsChecked = prefs.AllowOnlyOneInstance;
+            this.chkAlternating.IsChecked = prefs.ShowAlternatingRows;
 
-                this.chkFastPanels.IsChecked = m_Prefs.FastPanels;
-                this.chkUseWizard.IsChecked = m_Prefs.UseWizard;
+                this.chkFastPanels.IsChecked = prefs.FastPanels;
+                this.chkUseWizard.IsChecked = prefs.UseWizard;
             
             // Documented Value
             // Value of 2 signifies not to open any window.
             // Value of 0 signifies, to show or to open output window.
             // Value of 1 signifies, to set focus on execution window
             // Any other value signifies, to open both windows.
-            switch (m_Prefs.DockWindowsOpenState)
+            switch (prefs.DockWindowsOpenState)
             {
                 // Any value other than 0, 1 or 2 shows both panels. UnbindData writes -1 for both,
                 // so a stored 5 displays both and is saved back as -1.
@@ -82,7 +82,7 @@ namespace BelveNex.SMC.GUI.PreferencesUCs
                     break;
             }
 
-            if (m_Prefs.HeaderPanelExpanded)
+            if (prefs.HeaderPanelExpanded)
                 this.radNormalTopPanel.IsChecked = true;
             else
                 this.radCompactTopPanel.IsChecked = true;
@@ -90,23 +90,23 @@ namespace BelveNex.SMC.GUI.PreferencesUCs
             
         public override void UnbindData()
         {
-            AMADesktopUserPrefsConstruct m_Prefs = m_OperationManager.DesktopUserPrefs;
+            AMADesktopUserPrefsConstruct prefs = m_OperationManager.DesktopUserPrefs;
 
             if (this.radProperties.IsChecked == true)
-                m_Prefs.DoubleClick = DoubleClickAction.Properties;
+                prefs.DoubleClick = DoubleClickAction.Properties;
             if (this.radEdit.IsChecked == true)
-                m_Prefs.DoubleClick = DoubleClickAction.Edit;
+                prefs.DoubleClick = DoubleClickAction.Edit;
             if (this.radRun.IsChecked == true)
-                m_Prefs.DoubleClick = DoubleClickAction.Run;
+                prefs.DoubleClick = DoubleClickAction.Run;
 
             // IsChecked.Value needs a non-null state. These checkboxes are two-state, so it is
             // always true or false here.
-            m_Prefs.ConfirmDelete = this.chkConfirmDelete.IsChecked.Value;
-            m_Prefs.AlwaysAskToAuthenticate = this.chkAuthPrompt.IsChecked.Value;
-            m_Prefs.FastPanels = this.chkFastPanels.IsChecked.Value;
-            m_Prefs.UseWizard = this.chkUseWizard.IsChecked.Value;
-            m_Prefs.AllowOnlyOneInstance = this.chkAllowOnlyOne.IsChecked.Value;
-            m_Prefs.ShowAlternatingRows = this.chkAlternating.IsChecked.Value;
+            prefs.ConfirmDelete = this.chkConfirmDelete.IsChecked.Value;
+            prefs.AlwaysAskToAuthenticate = this.chkAuthPrompt.IsChecked.Value;
+            prefs.FastPanels = this.chkFastPanels.IsChecked.Value;
+            prefs.UseWizard = this.chkUseWizard.IsChecked.Value;
+            prefs.AllowOnlyOneInstance = this.chkAllowOnlyOne.IsChecked.Value;
+            prefs.ShowAlternatingRows = this.chkAlternating.IsChecked.Value;
 
             // Documented Value
             // Value of -1 signifies, to open both windows.
@@ -115,26 +115,26 @@ namespace BelveNex.SMC.GUI.PreferencesUCs
             // Value of 2 signifies not to open any window.
             if (this.chkOutputPanel.IsChecked == true && this.chkExecutionPanel.IsChecked == true)
             {
-                m_Prefs.DockWindowsOpenState = -1;
+                prefs.DockWindowsOpenState = -1;
             }
             else if (this.chkOutputPanel.IsChecked == true)
             {
-                m_Prefs.DockWindowsOpenState = 0;
+                prefs.DockWindowsOpenState = 0;
             }
             else if (this.chkExecutionPanel.IsChecked == true)
             {
-                m_Prefs.DockWindowsOpenState = 1;
+                prefs.DockWindowsOpenState = 1;
             }
             else 
             {
-                m_Prefs.DockWindowsOpenState = 2;
+                prefs.DockWindowsOpenState = 2;
             }
 
             // Normal unchecked, including when neither radio is checked, saves compact (false).
             if (this.radNormalTopPanel.IsChecked.Value == true)
-                m_Prefs.HeaderPanelExpanded = true;
+                prefs.HeaderPanelExpanded = true;
             else
-                m_Prefs.HeaderPanelExpanded = false;
+                prefs.HeaderPanelExpanded = false;
         }
 
         #endregion		
