@@ -48,8 +48,8 @@ namespace BelveNex.SMC.GUI.ServerUCs
 			// default view in place.
 			try
 			{
-				AU.OSType m_OperatingSystem = AU.InfoManager.GetOSVersion ();
-				switch(m_OperatingSystem)
+				AU.OSType operatingSystem = AU.InfoManager.GetOSVersion ();
+				switch(operatingSystem)
 				{
 					case AU.OSType.Win7:
 					case AU.OSType.WinXP:
