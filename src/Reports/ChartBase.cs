@@ -288,7 +288,7 @@ namespace BelveNex.SMC.GUI.Reports
     /// </summary>
     internal static class ChartExecutions
     {
-        internal static IEnumerable<ChartViewExecutionsConstruct> Add(IEnumerable<TabularExecutionEventsConstruct> itemsList, Dictionary<string, ChartViewExecutionsConstruct> m_ExecutionDictionary, Dictionary<string, ExecutionDuration> m_DurationDictionary)
+        internal static IEnumerable<ChartViewExecutionsConstruct> Add(IEnumerable<TabularExecutionEventsConstruct> itemsList, Dictionary<string, ChartViewExecutionsConstruct> executionDictionary, Dictionary<string, ExecutionDuration> durationDictionary)
         {
             // InfoManagerConstants.MASTER_SWITCH chooses how durations are measured: from the
             // spread of event start times per instance here, or from each row's own Duration
@@ -297,32 +297,32 @@ namespace BelveNex.SMC.GUI.Reports
             {
                 foreach (TabularExecutionEventsConstruct tabularExecution in itemsList)
                 {
-                    if (!m_DurationDictionary.ContainsKey(tabularExecution.InstanceID))
+                    if (!durationDictionary.ContainsKey(tabularExecution.InstanceID))
                     {
                         ExecutionDuration duration = new ExecutionDuration(tabularExecution.InstanceID, tabularExecution.ConstructID);
-                        m_DurationDictionary.Add(tabularExecution.InstanceID, duration);
+                        durationDictionary.Add(tabularExecution.InstanceID, duration);
                     }
 
                     // StartTime keeps the earliest Start seen for the instance and EndTime keeps
                     // the latest Start, so an instance's Duration grows as its later events
                     // arrive.
-                    if (m_DurationDictionary[tabularExecution.InstanceID].StartTime > tabularExecution.Start)
+                    if (durationDictionary[tabularExecution.InstanceID].StartTime > tabularExecution.Start)
                     {
-                        m_DurationDictionary[tabularExecution.InstanceID].StartTime = tabularExecution.Start;
+                        durationDictionary[tabularExecution.InstanceID].StartTime = tabularExecution.Start;
                     }
 
-                    if (m_DurationDictionary[tabularExecution.InstanceID].EndTime < tabularExecution.Start)
+                    if (durationDictionary[tabularExecution.InstanceID].EndTime < tabularExecution.Start)
                     {
-                        m_DurationDictionary[tabularExecution.InstanceID].EndTime = tabularExecution.Start;
+                        durationDictionary[tabularExecution.InstanceID].EndTime = tabularExecution.Start;
                     }
 
-                    if (!m_ExecutionDictionary.ContainsKey(tabularExecution.ConstructID))
+                    if (!executionDictionary.ContainsKey(tabularExecution.ConstructID))
                     {
                         ChartViewExecutionsConstruct newEntry = new ChartViewExecutionsConstruct();
                         // Path and Name are joined with no separator; LoadChart receives the
                         // entries ordered by this value.
                         newEntry.Name = tabularExecution.Path + tabularExecution.Name;
-                        m_ExecutionDictionary.Add(tabularExecution.ConstructID, newEntry);
+                        executionDictionary.Add(tabularExecution.ConstructID, newEntry);
                     }
 
                     // An unrecognised result code skips the rest of the iteration. The instance
@@ -331,44 +331,44 @@ namespace BelveNex.SMC.GUI.Reports
                     switch (tabularExecution.ResultCode)
                     {
                         case BelveNex.Constructs.v11.ConstructRunResultType.Aborted:
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Aborted++;
+                            executionDictionary[tabularExecution.ConstructID].Aborted++;
                             break;
                         case BelveNex.Constructs.v11.ConstructRunResultType.Exception:
                         // Exception and Failure share the Failure count.
                         case BelveNex.Constructs.v11.ConstructRunResultType.Failure:
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Failure++;
+                            executionDictionary[tabularExecution.ConstructID].Failure++;
                             break;
                         case BelveNex.Constructs.v11.ConstructRunResultType.Stopped:
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Stopped++;
+                            executionDictionary[tabularExecution.ConstructID].Stopped++;
                             break;
                         case BelveNex.Constructs.v11.ConstructRunResultType.Success:
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Success++;
+                            executionDictionary[tabularExecution.ConstructID].Success++;
                             break;
                         case BelveNex.Constructs.v11.ConstructRunResultType.TimedOut:
-                            m_ExecutionDictionary[tabularExecution.ConstructID].TimedOut++;
+                            executionDictionary[tabularExecution.ConstructID].TimedOut++;
                             break;
                         default:
                             continue;
                     }
 
-                    if (m_DurationDictionary[tabularExecution.InstanceID].Duration < m_ExecutionDictionary[tabularExecution.ConstructID].Minimum)
+                    if (durationDictionary[tabularExecution.InstanceID].Duration < executionDictionary[tabularExecution.ConstructID].Minimum)
                     {
-                        m_ExecutionDictionary[tabularExecution.ConstructID].Minimum = m_DurationDictionary[tabularExecution.InstanceID].Duration;
+                        executionDictionary[tabularExecution.ConstructID].Minimum = durationDictionary[tabularExecution.InstanceID].Duration;
                     }
 
-                    if (m_DurationDictionary[tabularExecution.InstanceID].Duration > m_ExecutionDictionary[tabularExecution.ConstructID].Maximum)
+                    if (durationDictionary[tabularExecution.InstanceID].Duration > executionDictionary[tabularExecution.ConstructID].Maximum)
                     {
-                        m_ExecutionDictionary[tabularExecution.ConstructID].Maximum = m_DurationDictionary[tabularExecution.InstanceID].Duration;
+                        executionDictionary[tabularExecution.ConstructID].Maximum = durationDictionary[tabularExecution.InstanceID].Duration;
                     }
 
                     // Running average: the old Average times Count restores the running sum before
                     // the new duration is added. For example, Average 2.0 over Count 3 gives 6.0;
                     // adding 4.0 makes 10.0, Count becomes 4 and Average becomes 2.5. Each step
                     // rounds to three places, so later averages build on the rounded value.
-                    double totalDuration = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
-                    totalDuration += m_DurationDictionary[tabularExecution.InstanceID].Duration;
-                    m_ExecutionDictionary[tabularExecution.ConstructID].Count++;
-                    m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / m_ExecutionDictionary[tabularExecution.ConstructID].Count,3);
+                    double totalDuration = executionDictionary[tabularExecution.ConstructID].Average * executionDictionary[tabularExecution.ConstructID].Count;
+                    totalDuration += durationDictionary[tabularExecution.InstanceID].Duration;
+                    executionDictionary[tabularExecution.ConstructID].Count++;
+                    executionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / executionDictionary[tabularExecution.ConstructID].Count,3);
                 }
             }
             else
@@ -379,59 +379,59 @@ namespace BelveNex.SMC.GUI.Reports
                     // InfoManager.GetMinDateTime(); other rows are skipped and create no entry.
                     if (tabularExecution.Start.ToUniversalTime() > InfoManager.GetMinDateTime() && tabularExecution.End.ToUniversalTime() > InfoManager.GetMinDateTime())
                     {
-                        if (!m_ExecutionDictionary.ContainsKey(tabularExecution.ConstructID))
+                        if (!executionDictionary.ContainsKey(tabularExecution.ConstructID))
                         {
                             ChartViewExecutionsConstruct newEntry = new ChartViewExecutionsConstruct();
                             newEntry.Name = tabularExecution.Path + tabularExecution.Name;
-                            m_ExecutionDictionary.Add(tabularExecution.ConstructID, newEntry);
+                            executionDictionary.Add(tabularExecution.ConstructID, newEntry);
                         }
 
                         // Minimum and Maximum use the duration rounded to three places, so 1.23456
                         // s becomes 1.235; the average adds the unrounded seconds.
                         double temp = Math.Round(tabularExecution.Duration.TotalSeconds, 3);
 
-                        if (temp < m_ExecutionDictionary[tabularExecution.ConstructID].Minimum)
+                        if (temp < executionDictionary[tabularExecution.ConstructID].Minimum)
                         {
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Minimum = temp;
+                            executionDictionary[tabularExecution.ConstructID].Minimum = temp;
                         }
 
-                        if (temp > m_ExecutionDictionary[tabularExecution.ConstructID].Maximum)
+                        if (temp > executionDictionary[tabularExecution.ConstructID].Maximum)
                         {
-                            m_ExecutionDictionary[tabularExecution.ConstructID].Maximum = temp;
+                            executionDictionary[tabularExecution.ConstructID].Maximum = temp;
                         }
 
                         // In this branch Count and Average change before the result switch, so a
                         // row with an unlisted result code still counts toward the average, unlike
                         // the branch above.
-                        double totalDuration = m_ExecutionDictionary[tabularExecution.ConstructID].Average * m_ExecutionDictionary[tabularExecution.ConstructID].Count;
+                        double totalDuration = executionDictionary[tabularExecution.ConstructID].Average * executionDictionary[tabularExecution.ConstructID].Count;
                         totalDuration += tabularExecution.Duration.TotalSeconds;
-                        m_ExecutionDictionary[tabularExecution.ConstructID].Count++;
-                        m_ExecutionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / m_ExecutionDictionary[tabularExecution.ConstructID].Count, 3);
+                        executionDictionary[tabularExecution.ConstructID].Count++;
+                        executionDictionary[tabularExecution.ConstructID].Average = Math.Round(totalDuration / executionDictionary[tabularExecution.ConstructID].Count, 3);
 
                         switch (tabularExecution.ResultCode)
                         {
                             case BelveNex.Constructs.v11.ConstructRunResultType.Aborted:
-                                m_ExecutionDictionary[tabularExecution.ConstructID].Aborted++;
+                                executionDictionary[tabularExecution.ConstructID].Aborted++;
                                 break;
                             case BelveNex.Constructs.v11.ConstructRunResultType.Exception:
                             case BelveNex.Constructs.v11.ConstructRunResultType.Failure:
-                                m_ExecutionDictionary[tabularExecution.ConstructID].Failure++;
+                                executionDictionary[tabularExecution.ConstructID].Failure++;
                                 break;
                             case BelveNex.Constructs.v11.ConstructRunResultType.Stopped:
-                                m_ExecutionDictionary[tabularExecution.ConstructID].Stopped++;
+                                executionDictionary[tabularExecution.ConstructID].Stopped++;
                                 break;
                             case BelveNex.Constructs.v11.ConstructRunResultType.Success:
-                                m_ExecutionDictionary[tabularExecution.ConstructID].Success++;
+                                executionDictionary[tabularExecution.ConstructID].Success++;
                                 break;
                             case BelveNex.Constructs.v11.ConstructRunResultType.TimedOut:
-                                m_ExecutionDictionary[tabularExecution.ConstructID].TimedOut++;
+                                executionDictionary[tabularExecution.ConstructID].TimedOut++;
                                 break;
                         }
                     }
                 }
             }
 
-            foreach (ChartViewExecutionsConstruct construct in m_ExecutionDictionary.Values)
+            foreach (ChartViewExecutionsConstruct construct in executionDictionary.Values)
             {
                 // A Minimum still at double.MaxValue or a Maximum still at double.MinValue was
                 // never changed by a duration; both are shown as 0.0.
@@ -447,7 +447,7 @@ namespace BelveNex.SMC.GUI.Reports
             }
 
             // Entries reach LoadChart sorted by Name using the default string comparer.
-            return m_ExecutionDictionary.Values.OrderBy(cec => cec.Name);
+            return executionDictionary.Values.OrderBy(cec => cec.Name);
         }
     }
 }
