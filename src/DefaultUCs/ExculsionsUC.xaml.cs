@@ -153,7 +153,7 @@ namespace BelveNex.SMC.GUI.DefaultUCs
 			// nothing is sent.
 			if (closeResult != null && (bool)closeResult)
 			{
-				ExclusionPeriod exclusion = (ExclusionPeriod)details.Exclusion;
+				ExclusionPeriod exclusion = details.Exclusion;
 
 				exclusion.ConstructID = "{F910794D-0969-409d-9096-BB9A5BF3D5FE}";
 				// The new period takes this screen's source type, so it belongs to the same kind
@@ -186,7 +186,7 @@ namespace BelveNex.SMC.GUI.DefaultUCs
 				bool? closeResult = thePresentationWindow.ShowDialog();
 				if (closeResult != null && (bool)closeResult)
 				{
-					ExclusionPeriod exclusion = (ExclusionPeriod)details.Exclusion;
+					ExclusionPeriod exclusion = details.Exclusion;
 					List<ExclusionPeriod> modifyExclusions = new List<ExclusionPeriod>();
 					modifyExclusions.Add(exclusion);
 					m_OperationManager.ModifyItemExclusions(modifyExclusions, ActionType.Modify);
