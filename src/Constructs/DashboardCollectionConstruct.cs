@@ -32,13 +32,12 @@ namespace BelveNex.SMC.GUI.Constructs
             {
                 // Restore 'views' from serialized stream
                 serializer = new DataContractSerializer(typeof(DashboardCollectionConstruct));
-                DashboardCollectionConstruct returnViews = (DashboardCollectionConstruct)serializer.ReadObject(stream);
-                return returnViews;
+                return (DashboardCollectionConstruct)serializer.ReadObject(stream);
             }
             catch (Exception)
             {
                 // Safely handle restore failure scenario
-                return (DashboardCollectionConstruct)null;
+                return null;
             }
 
         }
