@@ -623,15 +623,13 @@ namespace BelveNex.SMC.GUI.RepositoryUCs
 		private string DateToExpression(DateTime theDate)
 		{
 			// Parts are not zero-padded, so month 3, day 5 gives "...,3,5)%".
-			string Expression = string.Format("%DateSerial({0},{1},{2})%", theDate.Year.ToString(), theDate.Month.ToString(), theDate.Day.ToString());
-			return Expression;
+			return string.Format("%DateSerial({0},{1},{2})%", theDate.Year.ToString(), theDate.Month.ToString(), theDate.Day.ToString());
 		}
 
 		private string TimeToExpression(DateTime theTime)
 		{
 			// For example, 09:05:00 gives "%TimeSerial(9,5,0)%".
-			string Expression = string.Format("%TimeSerial({0},{1},{2})%", theTime.Hour.ToString(), theTime.Minute.ToString(), theTime.Second.ToString());
-			return Expression;
+			return string.Format("%TimeSerial({0},{1},{2})%", theTime.Hour.ToString(), theTime.Minute.ToString(), theTime.Second.ToString());
 		}
 
 		private DateTime ExpressionToTime(string theExpression)
