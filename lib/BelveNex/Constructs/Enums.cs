@@ -101,7 +101,7 @@ namespace BelveNex.Constructs.v11
     }
 
     /// <summary>
-    /// Result of a run; ExecutionEventConstruct.ResultCode holds it as an int.
+    /// Result of a run; ExecutionEventConstruct.ResultCode is of this type.
     /// </summary>
     public enum ConstructRunResultType
     {
