@@ -100,7 +100,7 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
                 this.InheritProperties(false);
 
             //make sure that fetched construct's OnBeforeErrorAction always is assigned a valid value of Continue or RetryTaskAfterDelay and warn the user if not
-            //this is to prevent an unexpected state reported in DE4316
+            //this is to prevent an unexpected state
             switch (theConstruct.OnBeforeErrorAction)
             {
                 case OnErrorActions.Continue:
@@ -120,7 +120,7 @@ namespace BelveNex.SMC.GUI.WorkFlowItemUCs
 
 
             //make sure that fetched construct's OnErrorAction always is assigned a valid value of Continue, StopCurrent, StopOther, or StopWorkflow and warn the user if not
-            //this is to prevent an unexpected state reported in DE4316
+            //this is to prevent an unexpected state
             switch (theConstruct.OnErrorAction)
             {
                 case OnErrorActions.Continue:
