@@ -39,7 +39,7 @@ namespace BelveNex.SMC.GUI
             }
         }
 
-        //SMCTest case C1037523-Message warning
+        //turns the warning into an OK-only message box
         public void MakeOKMessageBoxType()
         {
             // Only the Yes button remains, relabelled OK, so the buttons can only return true.

@@ -25,7 +25,7 @@ namespace BelveNex.SMC.GUI.TriggerConfigUCs
             ccTrigUI.Content = EditPane;
             EditPane.UIError += EditPane_UIError;
 
-            //SMCTest case C1037522-Help File
+            //the editor can ask for the console's main window to be shown or hidden
             EditPane.ToggleEditorVisibility += EditPane_ToggleEditorVisibility;
 
             // Picks the help topic for this trigger type. ActiveX and any type not listed fall
