@@ -78,7 +78,7 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
 
 		public override void BindData()
 		{
-			//fix bug regarding when scrollbar property changes, the scrollbar remains in place but does not disappear, requiring scrolling down then back up to clear it.
+			//scroll to the top so that, when the scrollbar is no longer needed, it disappears instead of staying until the user scrolls down and back up.
 			UCScrollViewer.ScrollToHome();
 
 			// Reset, then fetch; the cast below expects the fetch to leave an AutomationConstruct.
