@@ -266,19 +266,19 @@ namespace BelveNex.SMC.GUI.Dashboard
                 case DashboardThemesColor.Red:
 
                     //Fire Red
-                    LinearGradientBrush redRed = new LinearGradientBrush()
+                    LinearGradientBrush redPointer = new LinearGradientBrush()
                     {
                         StartPoint = new Point(1.0, 0.0)
                     };
-                    redRed.GradientStops.Add(new GradientStop(Colors.IndianRed, 0));
-                    redRed.GradientStops.Add(new GradientStop(Colors.Salmon, 1));
+                    redPointer.GradientStops.Add(new GradientStop(Colors.IndianRed, 0));
+                    redPointer.GradientStops.Add(new GradientStop(Colors.Salmon, 1));
 
                     this.BackgroundBrush = Brushes.IndianRed;
                     this.RimBrush = Brushes.Firebrick;
                     this.ScaleBackgroundBrush = null;
                     this.TickMarkBackgroundBrush = Brushes.White;
                     this.TickMarkBorderBrush = Brushes.Black;
-                    this.PointerBackgroundBrush = redRed;
+                    this.PointerBackgroundBrush = redPointer;
                     this.PointerCapBrush = Brushes.Firebrick;
                     this.FontForeground = Brushes.White;
                     break;
@@ -298,19 +298,19 @@ namespace BelveNex.SMC.GUI.Dashboard
                 default:
 
                     // Turning the blue up slightly on the pointer
-                    LinearGradientBrush darkBlueDarkBlue = new LinearGradientBrush()
+                    LinearGradientBrush bluePointer = new LinearGradientBrush()
                     {
                         StartPoint = new Point(1.0, 0.0)
                     };
-                    darkBlueDarkBlue.GradientStops.Add(new GradientStop(Colors.CornflowerBlue, 0));
-                    darkBlueDarkBlue.GradientStops.Add(new GradientStop(Color.FromRgb(75, 84, 160), 1));
+                    bluePointer.GradientStops.Add(new GradientStop(Colors.CornflowerBlue, 0));
+                    bluePointer.GradientStops.Add(new GradientStop(Color.FromRgb(75, 84, 160), 1));
 
                     this.BackgroundBrush = new SolidColorBrush(Color.FromRgb(86, 118, 121));
                     this.RimBrush = new SolidColorBrush(Color.FromRgb(14, 9, 67));
                     this.ScaleBackgroundBrush = null;
                     this.TickMarkBackgroundBrush = Brushes.White;
                     this.TickMarkBorderBrush = Brushes.White;
-                    this.PointerBackgroundBrush = darkBlueDarkBlue;
+                    this.PointerBackgroundBrush = bluePointer;
                     this.PointerCapBrush = new SolidColorBrush(Color.FromRgb(75, 84, 160));
                     this.FontForeground = Brushes.White;
                     break;
