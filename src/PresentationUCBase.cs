@@ -37,10 +37,10 @@ namespace BelveNex.SMC.GUI
                     return;
                 }
 
-                // DialogResult is set to true before unbinding, so the result is already recorded
-                // when the window closes.
-                this.ParentWindow.DialogResult = true;
+                // The data is unbound before DialogResult is set, because setting it closes the
+                // dialog: an error while unbinding keeps it open and the caller gets no success.
                 this.UnbindData();
+                this.ParentWindow.DialogResult = true;
                 this.ParentWindow.Close();
             }
             catch (Exception ex)

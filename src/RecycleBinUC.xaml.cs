@@ -134,8 +134,9 @@ namespace BelveNex.SMC.GUI
             // Filled before the request because the response handler resolves paths from it.
             SetAncestoryDictionary();
 
-            // The handler removes itself on the first response, so each request holds one
-            // subscription.
+            // The handler removes itself on the first response. A refresh before that response
+            // replaces the waiting subscription, so the rows are added once.
+            m_OperationManager.SnapshotsInfoReceived -= OperationManager_SnapshotsInfoReceived;
             m_OperationManager.SnapshotsInfoReceived += OperationManager_SnapshotsInfoReceived;
             m_OperationManager.RequestRecycleBinContent(RecycleBinType);
         }

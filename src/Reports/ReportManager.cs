@@ -1492,18 +1492,22 @@ namespace BelveNex.SMC.GUI.Reports
         {
             var executionConstructInfoList = ((ExecutionQueryEventArgs)e).List;
             string selectedID = string.Empty;
+            List<AutomationObjectInfoConstruct> repositoryContent = null;
 
             // The tree view belongs to the UI thread, so its selection is read through the
             // dispatcher. Invoke is synchronous, so selectedID is filled in before the filtering
-            // loop below runs. Only chart views set it; the events table leaves it unchanged.
+            // loop below runs. Only chart views set it; the events table leaves it unchanged, and
+            // so does a view of another report that replaced them. The repository list is taken
+            // there too, as a tree reload on the UI thread sets it to null until its reply comes.
             CurrentView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
             {
+                repositoryContent = m_RepositoryContent;
                 TreeViewItem selectedTreeViewItem = null;
                 if (CurrentView is ExecutionEventsTableViewUC)
                 {
                     var executionEventsView = CurrentView as ExecutionEventsTableViewUC;
                 }
-                else
+                else if (CurrentView is ChartBase)
                 {
                     var chartView = CurrentView as ChartBase;
                     selectedTreeViewItem = chartView.RepositoryTreeView.Tag as TreeViewItem;
@@ -1579,18 +1583,18 @@ namespace BelveNex.SMC.GUI.Reports
                     // Object IDs are matched case-insensitively; an unmatched ID is shown as the
                     // name.
                     string constructName = executionConstructInfo.ConstructID;
-                    for (int i = 0; i < m_RepositoryContent.Count; i++)
+                    for (int i = 0; i < repositoryContent.Count; i++)
                     {
-                        if (executionConstructInfo.ConstructID.ToLower() == m_RepositoryContent[i].ID.ToLower())
+                        if (executionConstructInfo.ConstructID.ToLower() == repositoryContent[i].ID.ToLower())
                         {
-                            constructName = m_RepositoryContent[i].Name;
-                            if (m_RepositoryContent[i].AutomationObjectType == ConstructType.Condition)
+                            constructName = repositoryContent[i].Name;
+                            if (repositoryContent[i].AutomationObjectType == ConstructType.Condition)
                             {
                                 triggerType = "Condition";
                             }
                             else
                             {
-                                triggerType = BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(m_RepositoryContent[i].AutomationObjectType);
+                                triggerType = BelveNex.Resources.SMC.LocalizedEnumConverter.GetLocalizedFieldName(repositoryContent[i].AutomationObjectType);
                             }
                             break;
                         }
@@ -1613,7 +1617,7 @@ namespace BelveNex.SMC.GUI.Reports
                     // sorted by start time only.
                     executionEventsView.BindData(tableContent.OrderBy(gi => gi.Start).ThenBy(gi => gi.Type).ThenBy(gi => gi.Path));
                 }
-                else
+                else if (CurrentView is ChartBase)
                 {
                     var chartView = CurrentView as ChartBase;
                     chartView.BindData(tableContent.OrderBy(gi => gi.Start));
@@ -1636,7 +1640,7 @@ namespace BelveNex.SMC.GUI.Reports
                     var executionEventsView = CurrentView as ExecutionEventsTableViewUC;
                     executionEventsView.LoadingChanged(false);
                 }
-                else
+                else if (CurrentView is ChartBase)
                 {
                     var chartView = CurrentView as ChartBase;
                     chartView.LoadingChanged(false);
@@ -1670,7 +1674,10 @@ namespace BelveNex.SMC.GUI.Reports
                 var tabularGeneralEventsConstruct = new TabularGeneralEventsConstruct(generalEventConstructInfo, userName);
                 tableContent.Add(tabularGeneralEventsConstruct);
             }
-            auditEventsView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => auditEventsView.BindData(tableContent)));
+            // A view of another report that replaced the audit table while pages still arrive gets
+            // none of them.
+            if (auditEventsView != null)
+                auditEventsView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => auditEventsView.BindData(tableContent)));
         }
 
         private void OperationManager_ReportsGeneralEventConstructsFinished(object sender, EventArgs e)
@@ -1678,10 +1685,11 @@ namespace BelveNex.SMC.GUI.Reports
             OperationManager.ReportsGeneralEventConstructsReceived -= OperationManager_ReportsGeneralEventConstructsReceived;
             OperationManager.ReportsGeneralEventConstructsFinished -= OperationManager_ReportsGeneralEventConstructsFinished;
             var auditEventsView = CurrentView as AuditEventsTableViewUC;
-            auditEventsView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
-            {
-                auditEventsView.LoadingChanged(false);
-            }));
+            if (auditEventsView != null)
+                auditEventsView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
+                {
+                    auditEventsView.LoadingChanged(false);
+                }));
         }
 
         private void OperationManager_ReportsWorkflowConstructsReceived(object sender, EventArgs e)
@@ -1718,8 +1726,11 @@ namespace BelveNex.SMC.GUI.Reports
                     tableContent.Add(tabularWorkflowTriggerConstruct);
                 }
             }
+            // A view of another report that replaced the table while replies still arrive gets none
+            // of them.
             var workflowInfoTableView = CurrentView as WorkflowTriggersViewUC;
-            workflowInfoTableView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => workflowInfoTableView.BindData(tableContent)));
+            if (workflowInfoTableView != null)
+                workflowInfoTableView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => workflowInfoTableView.BindData(tableContent)));
 
             // Remove OperationManager receiver when all requests are completed; the load ends
             // after the last reply's rows are bound, so "No items" shows only over none.
@@ -1730,7 +1741,8 @@ namespace BelveNex.SMC.GUI.Reports
                 CurrentView.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                 {
                     var workflowInfoView = CurrentView as WorkflowTriggersViewUC;
-                    workflowInfoView.LoadingChanged(false);
+                    if (workflowInfoView != null)
+                        workflowInfoView.LoadingChanged(false);
                 }));
             }
         }

@@ -350,8 +350,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
 
             CredentialsEventArgs cea = e as CredentialsEventArgs;
 
+            // Leaving the screen goes through the Dispatcher, as the reply may come on another
+            // thread.
             if (!cea.IsError)
-                btnBack_Click(this, null);
+                Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => btnBack_Click(this, null)));
         }
 
         private void OperationManager_CredentialRecordFetched(object sender, EventArgs e)

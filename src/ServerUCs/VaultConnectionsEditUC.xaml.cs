@@ -560,9 +560,10 @@ namespace BelveNex.SMC.GUI.ServerUCs
             // Detach first so a later reply cannot close this page again.
             this.m_OperationManager.VaultConnectionsReceived -= OperationManager_VaultConnectionsReceived;
             VaultConnectionsEventArgs args = e as VaultConnectionsEventArgs;
-            //if an error occurred, keep the user on this page until they cancel out.
+            //if an error occurred, keep the user on this page until they cancel out. Leaving it goes
+            // through the Dispatcher, as the reply may come on another thread.
             if (!args.IsError)
-                this.btnBack_Click(this, null);
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => this.btnBack_Click(this, null)));
         }
 
         private void OperationManager_VaultConnectionRecordFetched(object sender, EventArgs e)

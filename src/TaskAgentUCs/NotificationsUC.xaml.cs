@@ -128,15 +128,17 @@ namespace BelveNex.SMC.GUI.TaskAgentUCs
                 {
                     case Security.STARTTLS:
                         cboSMTPSecurity.SelectedIndex = 1;
-                        // Certificate and passphrase are loaded only for the two TLS modes. With
-                        // no security the boxes keep whatever they held.
+                        // Certificate, passphrase and the certificate check are loaded only for the
+                        // two TLS modes. With no security the boxes keep whatever they held.
                         txtSMTPCertificate.Text = agent.ConfigurationConstruct.EmailServer.Certificate;
                         txtSMTPCertPassphrase.Password = agent.ConfigurationConstruct.EmailServer.Passphrase;
+                        chkSMTPServerCert.IsChecked = agent.ConfigurationConstruct.EmailServer.IgnoreServerCertificate;
                         break;
                     case Security.ImplicitSsl:
                         cboSMTPSecurity.SelectedIndex = 2;
                         txtSMTPCertificate.Text = agent.ConfigurationConstruct.EmailServer.Certificate;
                         txtSMTPCertPassphrase.Password = agent.ConfigurationConstruct.EmailServer.Passphrase;
+                        chkSMTPServerCert.IsChecked = agent.ConfigurationConstruct.EmailServer.IgnoreServerCertificate;
                         break;
                     default:
                         cboSMTPSecurity.SelectedIndex = 0;
